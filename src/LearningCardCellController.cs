@@ -1,0 +1,8 @@
+using UnityEngine;
+using TMPro;
+
+/// <summary>
+/// Holds no members or behaviour.
+/// </summary>
+public class LearningCardCellController : MonoBehaviour {
+}

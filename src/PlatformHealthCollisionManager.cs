@@ -1,0 +1,30 @@
+using UnityEngine;
+
+/// <summary>
+/// Repair pickup: the robot gains 10 health and credits. If the asteroid reaches it first, it is
+/// removed with no reward.
+/// </summary>
+public class PlatformHealthCollisionManager : MonoBehaviour
+{
+    private PlatformEventController eventController;
+
+    void Awake()
+    {
+        eventController = GameObject.FindGameObjectWithTag("EventController").GetComponent(typeof(PlatformEventController)) as PlatformEventController;
+    }
+
+    void OnCollisionEnter2D(Collision2D coll)
+    {
+        if (coll.gameObject.tag == "Player")
+        {
+            eventController.AddHealth(h: 10.0f);
+            eventController.EarnCreditsFromObject(this.gameObject, 1);
+            GetComponent<DeathScript>().Die();
+        }
+
+        if (coll.gameObject.tag == "RollingAsteroid")
+        {
+            GetComponent<DeathScript>().QuietDeath();
+        }
+    }
+}

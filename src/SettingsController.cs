@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// This component holds no members.
+/// </summary>
+public class SettingsController : MonoBehaviour {
+}
