@@ -270,7 +270,7 @@ public class PersistentUIController : Singleton<PersistentUIController> {
 		}
 	}
 
-	public void ClosePauseMenu(bool immidiatly)
+	public void ClosePauseMenu(bool immidiatly = false)
 	{
 		if (disableVolumePanelCoroutine != null){
 			StopCoroutine(disableVolumePanelCoroutine);

@@ -12,7 +12,7 @@ public class PointsLabelAttributes
     public float xOffset;
     public float yOffset;
 
-    public PointsLabelAttributes(string text, int fontsize, Color color, float lifespan, float xOffset, float yOffset)
+    public PointsLabelAttributes(string text, int fontsize, Color color, float lifespan, float xOffset = 0f, float yOffset = 0f)
     {
         this.text = text;
         this.fontSize = fontsize;

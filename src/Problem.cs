@@ -33,7 +33,7 @@ public class Problem {
   }
 
   /// <summary>
-  /// Display symbols only; Equation still uses the raw procedure, such as "*".
+  /// Display symbols, also used by Equation so that its keys match the heatmaps.
   /// </summary>
   public string prettyProcedure()
   {
@@ -54,14 +54,14 @@ public class Problem {
   {
     if (blank_position == 1)
     {
-      return "?" + procedure + second_operand.ToString() + "=" + answer;
+      return "?" + prettyProcedure() + second_operand.ToString() + "=" + answer;
     }
     else if (blank_position == 2)
     {
-      return first_operand.ToString() + procedure + "?=" + answer;
+      return first_operand.ToString() + prettyProcedure() + "?=" + answer;
     }
 
-    return first_operand.ToString() + procedure + second_operand.ToString() + "=?";
+    return first_operand.ToString() + prettyProcedure() + second_operand.ToString() + "=?";
   }
 
   public string FullEquation()

@@ -276,7 +276,7 @@ public class Sprint
         return incorrectProblem;
     }
 
-    public string StrigifiedProcedure(StringCase stringCase)
+    public string StrigifiedProcedure(StringCase stringCase = StringCase.Default)
     {
         if (this.procedure == "+")
         {

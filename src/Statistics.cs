@@ -1097,9 +1097,9 @@ public class Statistics
 			return result.Value.Replace(firstValue, String.Empty).Replace(secondValue, String.Empty).Replace("\\", String.Empty).Replace("u003e", String.Empty).Replace("\"=\"", "\":\"")
 				.Replace("*", "×").Replace("/", "÷");
 		}			
-		// With no end marker the match runs to the end of the line, and the × and ÷ replacements
-		// are not applied, so keys from this path keep '*' and '/'.
-		return result.Value.Replace(firstValue, String.Empty).Replace("\\", String.Empty).Replace("u003e", String.Empty).Replace("\"=\"", "\":\"");
+		// With no end marker the match runs to the end of the line.
+		return result.Value.Replace(firstValue, String.Empty).Replace("\\", String.Empty).Replace("u003e", String.Empty).Replace("\"=\"", "\":\"")
+			.Replace("*", "×").Replace("/", "÷");
 	}
 
 	/// <summary>

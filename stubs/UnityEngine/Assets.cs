@@ -10,6 +10,8 @@ namespace UnityEngine
     {
         public int width { get; protected set; } = 4;
         public int height { get; protected set; } = 4;
+        public FilterMode filterMode = FilterMode.Bilinear;
+        public int anisoLevel = 1;
     }
 
     public class Texture2D : Texture
@@ -53,6 +55,7 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly System.Collections.Generic.Dictionary<string, float> floats = new System.Collections.Generic.Dictionary<string, float>();
+        readonly System.Collections.Generic.Dictionary<string, Vector4> vectors = new System.Collections.Generic.Dictionary<string, Vector4>();
 
         public Color color = Color.white;
         public Vector2 mainTextureOffset;
@@ -65,6 +68,8 @@ namespace UnityEngine
         public void SetFloat(string property, float value) { floats[property] = value; }
 
         public float GetFloat(string property) { return floats.TryGetValue(property, out var v) ? v : 0f; }
+
+        public void SetVector(string property, Vector4 value) { vectors[property] = value; }
     }
 
     public class AudioClip : Object

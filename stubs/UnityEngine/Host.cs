@@ -117,6 +117,7 @@ namespace UnityEngine
             RunCoroutines(false);
             RunTimed();
             ForEachActive("LateUpdate");
+            ForEachActive("OnGUI");
             RunCoroutines(true);
             foreach (var o in destroyQueue.ToArray()) DestroyNow(o);
             destroyQueue.Clear();

@@ -17,6 +17,8 @@ namespace UnityEngine
 
         public virtual string name { get { return objectName; } set { objectName = value; } }
 
+        public HideFlags hideFlags;
+
         public int GetInstanceID() { return id; }
 
         internal Object ShallowCopy()
@@ -103,6 +105,9 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
     }
+
+    [Flags]
+    public enum HideFlags { None = 0, DontUnloadUnusedAsset = 32 }
 
     /// <summary>Stand-in of Unity's asset data objects: one shared instance per Resources path.</summary>
     public class ScriptableObject : Object

@@ -44,7 +44,12 @@ namespace UnityEngine
 
         public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
-        public Vector3 right { get { return rotation * Vector3.right; } }
+        /// <summary>Setting it turns the transform about z so that its x axis points that way (2D use).</summary>
+        public Vector3 right
+        {
+            get { return rotation * Vector3.right; }
+            set { rotation = Quaternion.Euler(0, 0, Mathf.Atan2(value.y, value.x) * Mathf.Rad2Deg); }
+        }
 
         public Vector3 up { get { return rotation * Vector3.up; } }
 
@@ -147,6 +152,14 @@ namespace UnityEngine
         {
             get { return new Vector2(localPosition.x, localPosition.y); }
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
+        }
+
+        public enum Axis { Horizontal, Vertical }
+
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            if (axis == Axis.Horizontal) sizeDelta = new Vector2(size, sizeDelta.y);
+            else sizeDelta = new Vector2(sizeDelta.x, size);
         }
 
         public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }

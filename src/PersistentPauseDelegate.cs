@@ -1,0 +1,7 @@
+/// <summary>
+/// Told by PersistentUIController when its pause button opens or closes the pause menu.
+/// </summary>
+public interface PersistentPauseDelegate
+{
+    void PauseMenuToggled(bool isOpen);
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Graphics quality level chosen by the player.
+/// </summary>
+public enum Quality
+{
+    High,
+    Medium,
+    Low
+}
