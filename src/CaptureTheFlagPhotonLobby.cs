@@ -18,7 +18,6 @@ public class CaptureTheFlagPhotonLobby : MonoBehaviour
 
     private PhotonLobbyHUDController hud;
     private CTFMultiplayerData ctfData;
-    private bool searching;
     private bool startingGame;
 
     private void Start()
@@ -51,23 +50,8 @@ public class CaptureTheFlagPhotonLobby : MonoBehaviour
         RefreshRoom();
     }
 
-    private void OnConnectedToMaster()
-    {
-        JoinRoom();
-    }
-
     private void OnJoinedLobby()
     {
-        JoinRoom();
-    }
-
-    private void JoinRoom()
-    {
-        if (searching)
-        {
-            return;
-        }
-        searching = true;
         if (ctfData.onlyCreateRound || ctfData.onePlayerTestRound)
         {
             CreateRoom();

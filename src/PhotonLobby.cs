@@ -98,22 +98,8 @@ public class PhotonLobby : MonoBehaviour, IRequestDelegate
         RequestSuccess();
     }
 
-    private void OnConnectedToMaster()
-    {
-        ConnectedToPhoton();
-    }
-
     private void OnJoinedLobby()
     {
-        ConnectedToPhoton();
-    }
-
-    private void ConnectedToPhoton()
-    {
-        if (connectedToPhoton)
-        {
-            return;
-        }
         connectedToPhoton = true;
         JoinRoom();
     }
