@@ -120,6 +120,10 @@ public class CaptureTheFlagPhotonLobby : MonoBehaviour
         RefreshRoom();
     }
 
+    /// <summary>
+    /// Once a start time is in the room every client starts. Until then the players, their ready
+    /// flags, the status and the teams are shown, and the start is tried.
+    /// </summary>
     private void RefreshRoom()
     {
         if (PhotonNetwork.room == null || startingGame)
@@ -165,6 +169,7 @@ public class CaptureTheFlagPhotonLobby : MonoBehaviour
         {
             PhotonNetwork.room.IsOpen = false;
         }
+        // The teams alternate along the room's players in id order.
         ctfData.SetMyTeam();
         ctfData.SetPlayerCustomBool(PhotonNetwork.player, "is_girl", Data.Instance.currentStudent.is_girl);
         yield return new WaitForSecondsRealtime(ctfData.testDelayCTFLobbyTransition);

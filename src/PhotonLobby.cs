@@ -31,8 +31,9 @@ public class PhotonLobby : MonoBehaviour, IRequestDelegate
             data.maxRoundPlayers = 1;
         }
 
-        // Every property the lobby HUD shows is read as a string, is_girl too (the game's astronaut
-        // parses it back). The game-scene flags start false on every player: they are cast to bool.
+        // The player properties both games share. Every one the lobby HUD shows is read as a string,
+        // is_girl too (the game's astronaut parses it back). The game-scene flags start false on every
+        // player, as they are cast to bool.
         Hashtable properties = CTFMultiplayerData.Instance.GetDefaultCustomProperties();
         properties["is_girl"] = Data.Instance.currentStudent.is_girl.ToString();
         properties["arrived_in_game_scene"] = false;

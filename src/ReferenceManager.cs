@@ -16,7 +16,7 @@ public class ReferenceManager : Singleton<ReferenceManager>
     public GameObject Find(string name)
     {
         GameObject inactive = null;
-        GameObject[] objects = Host.Objects();
+        GameObject[] objects = Resources.FindObjectsOfTypeAll<GameObject>();
         for (int i = objects.Length - 1; i >= 0; i--)
         {
             if (objects[i].name != name)

@@ -10,7 +10,7 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal bool persistent;
+        internal bool persistent, isAsset;
         internal string sceneName;
         bool activeSelfValue = true;
         readonly Transform transformValue;

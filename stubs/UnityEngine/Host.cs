@@ -135,6 +135,13 @@ namespace UnityEngine
 
         internal static void Register(GameObject go) { objects.Add(go); }
 
+        internal static void MakeAsset(GameObject go)
+        {
+            go.isAsset = true;
+            objects.Remove(go);
+            foreach (var child in go.transform.children) MakeAsset(child.gameObject);
+        }
+
         /// <summary>Live GameObjects, oldest first.</summary>
         public static GameObject[] Objects() { return objects.Where(o => !o.destroyed).ToArray(); }
 
@@ -150,7 +157,7 @@ namespace UnityEngine
 
         internal static void ComponentAdded(Component c)
         {
-            if (c is MonoBehaviour mb && c.gameObject.activeInHierarchy) Wake(mb);
+            if (c is MonoBehaviour mb && c.gameObject.activeInHierarchy && !c.gameObject.isAsset) Wake(mb);
         }
 
         static void Wake(MonoBehaviour mb)
@@ -165,6 +172,7 @@ namespace UnityEngine
 
         internal static void HierarchyActivationChanged(GameObject go, bool active)
         {
+            if (go.isAsset) return;
             foreach (var c in go.components.ToArray())
             {
                 if (!(c is MonoBehaviour mb) || mb.destroyed) continue;
@@ -181,7 +189,7 @@ namespace UnityEngine
 
         internal static void EnabledChanged(Behaviour b, bool value)
         {
-            if (!(b is MonoBehaviour mb) || mb.destroyed || !mb.gameObject.activeInHierarchy) return;
+            if (!(b is MonoBehaviour mb) || mb.destroyed || mb.gameObject.isAsset || !mb.gameObject.activeInHierarchy) return;
             if (value) Wake(mb);
             else if (mb.awoken) Lifecycle(mb, "OnDisable");
         }

@@ -66,8 +66,25 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
-        /// <summary>Host side: what a path holds (a prefab, a text asset...).</summary>
-        public static void Register(string path, Object asset) { loaded[path] = asset; }
+        /// <summary>Host side: what a path holds (a prefab, a text asset...). A GameObject becomes an asset:
+        /// it leaves the scene (no updates, not found, kept across loads) and is only cloned.</summary>
+        public static void Register(string path, Object asset)
+        {
+            loaded[path] = asset;
+            if (asset is GameObject go) Host.MakeAsset(go);
+        }
+
+        /// <summary>Every live GameObject (or component of a type), active or not.</summary>
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            var found = new List<T>();
+            foreach (var go in Host.Objects())
+            {
+                if (go is T t) found.Add(t);
+                foreach (var c in go.components) if (!c.destroyed && c is T ct) found.Add(ct);
+            }
+            return found.ToArray();
+        }
 
         public static Object Load(string path) { return loaded.TryGetValue(path, out var o) ? o : null; }
 
