@@ -276,10 +276,10 @@ public class CaptureTheFlagGoalManager : MonoBehaviour
                         announcementManager = FindObjectOfType<CaptureTheFlagAnnouncementManager>();
                     }
 
-                    announcementManager.DisplayAnnouncementOnAll("NotificationGoalScore", CTFMultiplayerData.Instance.GetMyTeamNameKey(PhotonNetwork.player), null);
+                    announcementManager.DisplayAnnouncementOnAll("NotificationGoalScore", CTFMultiplayerData.Instance.GetMyTeamNameKey(playerManager.controllingPlayer), null);
 
                     // Each goal is worth 800 credits.
-                    eventController.EarnCreditsFromObject(gameObject, 800);
+                    FindObjectOfType<CaptureTheFlagNetworkManager>().PlayerScoredPoints(playerManager.controllingPlayer, 800);
 					AudioManager.Instance.PlaySuccess();
                 }
             }

@@ -1,0 +1,262 @@
+using System;
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.UI.ProceduralImage;
+
+/// <summary>
+/// The Capture The Flag scenes: the lobby (CTFLobbyHUD with the team slots) and the arena, 8000 units
+/// wide on one ground strip: team A's base and flag on the left, team B's on the right, a speed power-up
+/// in the middle; the HUD, the scene views (fixed ids) and the robot prefab the network manager spawns.
+/// </summary>
+public static partial class Scenes
+{
+    public const float CtfBaseX = 3500f;
+
+    static partial void RegisterCaptureTheFlag()
+    {
+        Host.RegisterScene("CaptureTheFlagLobby", CtfLobby);
+        Host.RegisterScene("CaptureTheFlag", CtfArena);
+    }
+
+    /// <summary>Named children, each with the components given.</summary>
+    static void Many(Transform parent, Type[] components, params string[] names)
+    {
+        foreach (var name in names) Make(name, parent, components);
+    }
+
+    static T Add<T>(string name, Transform parent) where T : Component
+    {
+        return Make(name, parent, typeof(T)).GetComponent<T>();
+    }
+
+    static readonly Type[] Label = { typeof(TextMeshProUGUI) };
+
+    /// <summary>An avatar as the avatar controllers look for it.</summary>
+    static void Avatar(Transform parent, Type controller)
+    {
+        var avatar = Make("Avatar", parent);
+        Many(avatar.transform, new[] { typeof(Image) }, "AvatarBase", "AvatarVisor", "AvatarIcon", "AvatarPattern");
+        Make("Ring", avatar.transform, typeof(ProceduralImage));
+        avatar.AddComponent(controller);
+    }
+
+    static void CtfLobby()
+    {
+        var root = new GameObject("CTFLobby");
+        root.SetActive(false);
+        var t = root.transform;
+        Make("ChooseScopePanel", t);
+        Make("WaitingPanel", t);
+        Make("PlayerPanelContainer", t);
+        var panel = Make("PlayerPanelContainerCTF", t).transform;
+        Many(t, new[] { typeof(Button) }, "ChooseClassButton", "ChoosePublicButton");
+        Many(t, Label, "JetpackPartySubTitleLabel", "SchoolPlayerCountLabel", "WorldPlayerCountLabel", "NameTeamA", "NameTeamB");
+        Many(t, new[] { typeof(Image) }, "NameGradientA", "NameGradientB", "GameTypeLogo");
+        var waiting = Make("WaitingLobbyPlayerContainerCTF", t);
+        Avatar(waiting.transform, typeof(LobbyAvatarController));
+        waiting.AddComponent<PhotonLobbyPlayerContainer>();
+        for (int i = 1; i <= 8; i++)
+        {
+            var slot = Make("LobbyPlayerContainerCTF" + i, panel).transform;
+            Many(slot, Label, "NameLabel", "SchoolLabel", "StatusLabel");
+            Make("StatusImage", Make("StatusContainer", slot).transform, typeof(Image));
+            Make("ReadyButtonLabel", Make("ReadyButton", slot, typeof(Button)).transform, typeof(TextMeshProUGUI));
+            Avatar(slot, typeof(LobbyAvatarController));
+            slot.gameObject.AddComponent<PhotonLobbyPlayerContainer>();
+        }
+        Make("CTFLobbyHUD", t, typeof(PhotonLobbyHUDController), typeof(CaptureTheFlagPhotonLobby));
+        root.SetActive(true);
+    }
+
+    static void CtfArena()
+    {
+        var root = new GameObject("CaptureTheFlagArena");
+        root.SetActive(false);
+        var t = root.transform;
+
+        var cam = Make("Main Camera", t, typeof(Camera), typeof(CaptureTheFlagCameraController));
+        cam.tag = "MainCamera";
+        cam.GetComponent<Camera>().orthographic = true;
+
+        // The level: ground, both bases (goal triggers under the score manager) and both flags.
+        var ground = Add<BoxCollider2D>("Ground", t);
+        ground.gameObject.layer = LayerMask.NameToLayer("Ground");
+        ground.size = new Vector2(10000f, 1000f);
+        ground.transform.position = new Vector3(0f, -500f, 0f);
+        var bounds = Add<BoxCollider2D>("LevelBounds", t);
+        bounds.size = new Vector2(8000f, 4000f);
+        bounds.isTrigger = true;
+        bounds.transform.position = new Vector3(0f, 2000f, 0f);
+
+        var score = Make("CTFScoreManager", t);
+        score.AddComponent<PhotonView>().viewID = 3;
+        int goalId = 4;
+        foreach (var team in new[] { "A", "B" })
+        {
+            float x = team == "A" ? -CtfBaseX : CtfBaseX;
+            var flag = Make("CaptureTheFlagFlag" + team, t);
+            flag.layer = LayerMask.NameToLayer("Flag");
+            flag.transform.position = new Vector3(x, 150f, 0f);
+            var flagBox = flag.AddComponent<BoxCollider2D>();
+            flagBox.size = new Vector2(100f, 300f);
+            flagBox.isTrigger = true;
+            Make("FlagSprite", flag.transform, typeof(SpriteRenderer));
+            flag.AddComponent<CaptureTheFlagFlagManager>().flagTeam = team;
+
+            var goal = Make("GoalManagerTeam" + team, score.transform);
+            goal.transform.position = new Vector3(x, 200f, 0f);
+            var goalBox = goal.AddComponent<BoxCollider2D>();
+            goalBox.size = new Vector2(400f, 400f);
+            goalBox.isTrigger = true;
+            goal.AddComponent<PhotonView>().viewID = goalId++;
+            Make("GoalLabel", goal.transform, typeof(TextMeshPro));
+            goal.AddComponent<CaptureTheFlagGoalManager>().myTeam = team;
+            Make("Team" + team + "BaseArrow", t);
+            var spawn = Make("SpawnTeam" + team, t);
+            spawn.transform.position = new Vector3(x, 240f, 0f);
+        }
+        score.AddComponent<CaptureTheFlagScoreManager>();
+
+        var speed = Make("SpeedPowerup", t);
+        speed.transform.position = new Vector3(0f, 150f, 0f);
+        var speedBox = speed.AddComponent<CircleCollider2D>();
+        speedBox.radius = 100f;
+        speedBox.isTrigger = true;
+        speed.AddComponent<PhotonView>().viewID = 6;
+        Make("PowerupSprite", speed.transform, typeof(SpriteRenderer));
+        speed.AddComponent<CaptureTheFlagSpeedPowerupManager>();
+
+        var spawner = Make("CaptureTheFlagPowerupSpawner", t);
+        spawner.AddComponent<PhotonView>().viewID = 7;
+        spawner.AddComponent<CaptureTheFlagPowerupSpawner>();
+
+        CtfHud(t);
+
+        var world = Make("WorldDisplay", t, typeof(Canvas));
+        var announcements = Make("Announcements", world.transform, typeof(VerticalLayoutGroup));
+        var bar = Make("AnnouncementBar", announcements.transform);
+        var barScript = bar.AddComponent<CaptureTheFlagAnnouncementBar>();
+        barScript.notificationText = Add<TextMeshProUGUI>("AnnouncementText", bar.transform);
+        barScript.background = Add<ProceduralImage>("AnnouncementBackground", bar.transform);
+        barScript.border = Add<ProceduralImage>("AnnouncementBorder", bar.transform);
+        bar.SetActive(false);
+        var announcer = Make("CaptureTheFlagAnnouncementManager", t);
+        announcer.AddComponent<PhotonView>().viewID = 2;
+        var manager = announcer.AddComponent<CaptureTheFlagAnnouncementManager>();
+        manager.verticalLayoutGroup = announcements.GetComponent<VerticalLayoutGroup>();
+        manager.announcementObj = bar;
+        manager.maxAnnouncements = 3;
+        var visuals = Make("ScoreVisuals", t).AddComponent<CaptureTheFlagScoreVisualManager>();
+        visuals.teamANameText = Add<TextMeshProUGUI>("TeamAScoreLabel", visuals.transform);
+        visuals.teamBNameText = Add<TextMeshProUGUI>("TeamBScoreLabel", visuals.transform);
+        Make("OnScreenIndicators", t, typeof(CaptureTheFlagOnScreenIndicatorController));
+
+        var events = Make("EventController", t);
+        events.tag = "EventController";
+        events.AddComponent<PhotonView>().viewID = 1;
+        var network = events.AddComponent<CaptureTheFlagNetworkManager>();
+        network.playerPrefab = CtfRobot();
+        network.playerSpawnPositionsTeamA = new List<Transform> { t.Find("SpawnTeamA") };
+        network.playerSpawnPositionsTeamB = new List<Transform> { t.Find("SpawnTeamB") };
+        events.AddComponent<CaptureTheFlagEventController>();
+        events.AddComponent<CaptureTheFlagIndicatorManager>();
+        events.AddComponent<InputState>();
+        root.SetActive(true);
+    }
+
+    /// <summary>The in-game HUD the event controller and its helpers look up.</summary>
+    static void CtfHud(Transform parent)
+    {
+        var hud = Make("CTFHUD", parent);
+        hud.tag = "HUD";
+        var h = hud.transform;
+        Many(h, Label, "PausedLabel", "PausedResumeButtonLabel", "PausedMainMenuButtonLabel", "PausedLogoutButtonLabel",
+            "PostGameCreditsEarnedLabel", "PostGameGamePlayTimeLabel", "PostGamePlayTimeLabel2", "PostGameLearningCardsLabel",
+            "PostGameNewlyMasteredLabel", "PostGameMasteredFractionLabel", "PostGameSemiMasteredFractionLabel",
+            "PostGameNewlySemiMasteredLabel", "PostGameLevelLabel", "GameQuestionFirstOperandLabel", "GameQuestionSecondOperandLabel",
+            "GameQuestionProcedureLabel", "GameQuestionAnswerLabel", "GameQuestionCorrectLabel", "LearningFirstOperandLabel",
+            "LearningSecondOperandLabel", "LearningProcedureLabel", "LearningEqualsLabel", "LearningAnswerLabel",
+            "LearningFirstOperandPlainTextLabel", "LearningSecondOperandPlainTextLabel", "LearningProcedurePlainTextLabel",
+            "LearningEqualsPlainTextLabel", "LearningAnswerPlainTextLabel", "LearningPageLabel", "LearningInstructionLabel",
+            "InfoClockLabel", "InfoCountdownLabel", "InfoReasonLabel", "InfoSubReasonLabel", "InfoCreditsLabel",
+            "InfoMasteredFractionLabel", "GoalScoreLabel", "PostMultiCreditsEarnedLabel", "TeamLabel1", "TeamLabel2",
+            "TeamSubText1", "TeamSubText2", "PostMultiLearningCardsLabel", "PostMultiNewlyMasteredLabel",
+            "PostMultiMasteredFractionLabel", "PostMultiSemiMasteredFractionLabel", "PostMultiNewlySemiMasteredLabel",
+            "PostMultiLevelLabel");
+        Many(h, new Type[0], "PauseMenuBlur", "PauseDeniedLabel", "PostGameMenuBlur", "LearningQuestionPanel", "LearningInfoPanel",
+            "InfoTopPanel", "PostMultMenuBlur", "PostMultiCrown");
+        Make("FlashMessageLabel", Make("FlashMessage", h).transform, typeof(TextMeshProUGUI));
+        Many(h, new[] { typeof(Button) }, "PostGameNextRoundButton", "PostGameMainMenuButton", "LearningNextRoundButton",
+            "PostMultiNextRoundButton", "PostMultiMainMenuButton", "QuestionButton");
+        Many(h, new[] { typeof(Image) }, "Streak1L", "Streak2L", "Streak3L", "Streak4L", "Streak1R", "Streak2R", "Streak3R",
+            "Streak4R", "BackgroundTeam1", "BackgroundTeam2", "TeamAColorPanel", "TeamBColorPanel");
+        Many(h, new[] { typeof(ParticleSystem) }, "Streak1LParticles", "Streak2LParticles", "Streak3LParticles", "Streak4LParticles",
+            "Streak1RParticles", "Streak2RParticles", "Streak3RParticles", "Streak4RParticles");
+        var question = Make("GameQuestionPanel", h);
+        Many(question.transform, new[] { typeof(UIMeshLine) }, "GameQuestionCorrectMeshLine", "GameQuestionFirstOperandGlowMeshLine",
+            "GameQuestionSecondOperandGlowMeshLine", "GameQuestionAnswerGlowMeshLine");
+        foreach (var bar in new[] { "InfoHealthBar", "InfoEnergyBar" }) Make("Fill", Make(bar, h).transform);
+        foreach (var control in new[] { "LeftVirtualControl", "RightVirtualControl", "DownVirtualControl", "UpVirtualControl" })
+            Make(control, h, typeof(DownStateButton), typeof(Image));
+        for (int i = 0; i <= 9; i++) Make("Button" + i, h, typeof(Button));
+        var ranking = Make("RankingPanel", h);
+        for (int i = 1; i <= 16; i++)
+        {
+            var panel = Make(i <= 8 ? "PlayerAvatar" + i : "PostMultiTeamPanel" + ((i - 9) / 4 + 1) + "Avatar" + ((i - 9) % 4 + 1), i <= 8 ? ranking.transform : h);
+            Make("NameLabel", panel.transform, typeof(TextMeshProUGUI));
+            Avatar(panel.transform, typeof(RankingAvatarController));
+            panel.AddComponent<CaptureTheFlagHUDAvatarPanel>();
+        }
+        ranking.AddComponent<CaptureTheFlagHUDAvatarPanelController>();
+        foreach (var type in new[] { typeof(PauseMenuController), typeof(PostGameMenuController), typeof(ProgressBarController),
+            typeof(TimeController), typeof(FlashMessageController), typeof(StateController), typeof(QuestionDisplayController),
+            typeof(ButtonInputController), typeof(InfoController), typeof(MathController), typeof(PointsLabelSpawner),
+            typeof(CaptureTheFlagPostMultiGameMenuController), typeof(CaptureTheFlagQuestionButtonController) })
+            hud.AddComponent(type);
+    }
+
+    /// <summary>The robot prefab (tag Player), an asset: built inactive so that it never wakes.</summary>
+    static GameObject CtfRobot()
+    {
+        var robot = new GameObject("CaptureTheFlagPlayer");
+        robot.SetActive(false);
+        robot.tag = "Player";
+        var r = robot.transform;
+        var body = Make("RobotPlayer", r).transform;
+        Make("flag", Make("FlagIcon", body).transform, typeof(SpriteRenderer));
+        Many(body, new[] { typeof(ParticleSystem) }, "Booster", "JumpSystem");
+        Many(body, new[] { typeof(SpriteRenderer) }, "shadow", "pattern", "Visor", "Icon", "RobotBase");
+        var tag = Make("QuestionTag", r).transform;
+        Make("QuestionTagText", tag, typeof(TextMesh));
+        Make("QuestionTagSprite1", tag, typeof(SpriteRenderer));
+        var name = Make("NameTag", r).transform;
+        Make("NameTagSprite", name, typeof(SpriteRenderer));
+        Make("NameText", name, typeof(TextMeshPro));
+        Make("PlayerIDLabel", r, typeof(TextMeshPro));
+        // Robot boxes in local units (the robot is scaled 2): 240 wide, 480 high, pivot 240 above its feet.
+        var head = Add<CapsuleCollider2D>("Head", r);
+        head.tag = "PlayerHead";
+        head.isTrigger = true;
+        head.size = new Vector2(80f, 20f);
+        head.offset = new Vector2(0f, 55f);
+        var foot = Add<CapsuleCollider2D>("Foot", r);
+        foot.isTrigger = true;
+        foot.size = new Vector2(80f, 20f);
+        foot.offset = new Vector2(0f, -115f);
+        foot.gameObject.AddComponent<CaptureTheFlagFootColliderDetector>();
+        Many(r, new[] { typeof(ParticleSystem) }, "SpeedPowerupSystem", "Explosion", "LowQualityExplosion", "JetSystem", "SmokeSystem");
+        Make("Bubble", r);
+        robot.AddComponent<PhotonView>();
+        robot.AddComponent<Rigidbody2D>();
+        robot.AddComponent<PolygonCollider2D>().points = new[] { new Vector2(-60f, -120f), new Vector2(60f, -120f), new Vector2(60f, 60f), new Vector2(-60f, 60f) };
+        robot.AddComponent<AudioSource>();
+        foreach (var type in new[] { typeof(CaptureTheFlagPlayerManager), typeof(CaptureTheFlagPlayerMovement), typeof(CaptureTheFlagRobotVisualManager),
+            typeof(CaptureTheFlagPlayerCollisionManager), typeof(CaptureTheFlagInputStateManager), typeof(CaptureTheFlagPowerupManager) })
+            robot.AddComponent(type);
+        Resources.Register("Prefabs/CaptureTheFlagPlayer", robot);
+        robot.SetActive(true);
+        return robot;
+    }
+}
