@@ -79,7 +79,7 @@ public class NumberLocalizationManager : Singleton<NumberLocalizationManager>
 			translationString = (firstIndex <= 2) ? string.Empty : Tens(firstIndex + "0");
 			// The joiner sits between two spaces, and the units part is skipped when the last
 			// digit is 0.
-			translationString += (secondIndex < 1) ? string.Empty : " " + TensAndOneJoiner[(int)Singleton<LocalizationManager>.Instance.CurrentSelectLangauageType] + " " + Ones(secondIndex.ToString());
+			translationString += (secondIndex < 1) ? string.Empty : " " + TensAndOneJoiner[Singleton<LocalizationManager>.Instance.CurrentSelectLangauageType] + " " + Ones(secondIndex.ToString());
 		}
 		else
 		{

@@ -52,7 +52,6 @@ public static partial class Scenes
         Make("RequestHandler", null, typeof(RequestHandler));
         Make("Data", null, typeof(Data));
         Make("SceneLoader", null, typeof(SceneLoader));
-        Make("QualityController", null, typeof(QualityController));
         Make("MultiplayerData", null, typeof(MultiplayerData));
         Make("AudioManager", null, typeof(AudioManager));
 
@@ -70,9 +69,10 @@ public static partial class Scenes
         Make("PersistentPauseButton", ui.transform, typeof(Button));
         Make("PersistentVolumePanel", ui.transform);
         Make("PersistentQualityButton", ui.transform, typeof(Button));
-        Make("PersistentQualitySection", ui.transform);
+        QualitySection(Make("PersistentQualitySection", ui.transform).transform);
         Make("PersistentPauseInstructions", ui.transform);
         ui.AddComponent<PersistentUIController>();
         ui.SetActive(true);
+        Make("QualityController", null, typeof(QualityController));
     }
 }
