@@ -168,4 +168,161 @@ public class LocalizationTests
         Assert.Equal(speed, ReferenceManager.Instance.Find("QualitySpeedLabel").GetComponent<TextMeshProUGUI>().text);
         Assert.Equal(fps, ReferenceManager.Instance.Find("QualityFPSLabel").GetComponent<TextMeshProUGUI>().text);
     }
+
+    static DeathScript Asteroid(bool shouldDestroy)
+    {
+        var go = Inactive("Asteroid", typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(AudioSource), typeof(DeathScript));
+        var death = go.GetComponent<DeathScript>();
+        death.explosion = Scenes.Make("Explosion", go.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        death.objectsToDelete = new[] { Scenes.Make("Flame", go.transform) };
+        death.systemsToStop = new[] { Scenes.Make("Trail", go.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>() };
+        death.playOnDeath = new[] { new AudioClip() };
+        death.triggerToDeleteSprite = 0.2f;
+        death.triggerToExplodeTime = 0.5f;
+        death.explodeToDieTime = 1f;
+        death.shouldDestroy = shouldDestroy;
+        go.GetComponent<AudioSource>().volume = 0.7f;
+        go.GetComponent<Rigidbody2D>().velocity = new Vector2(3, 0);
+        go.SetActive(true);
+        return death;
+    }
+
+    [Fact]
+    public void DieOnContactExplodesThenDestroys()
+    {
+        Host.Reset();
+        var death = Asteroid(true);
+        death.gameObject.AddComponent<DestroyOnTargetContact>().tag = "Planet";
+        death.GetComponent<DestroyOnTargetContact>().instantDestroy = false;
+        Scenes.Make("Earth", null, typeof(BoxCollider2D)).tag = "Planet";
+        var body = death.GetComponent<Rigidbody2D>();
+        var flame = death.objectsToDelete[0];
+
+        Host.Run(0.3f);
+        Assert.True(death.dying);
+        Assert.Equal(Color.clear, death.GetComponent<SpriteRenderer>().color);
+        Assert.True(flame == null);
+        Assert.False(death.systemsToStop[0].isPlaying);
+        Assert.False(death.explosion.isPlaying);
+        Host.Run(0.3f);
+        Assert.True(death.explosion.isPlaying);
+        Assert.False(death.GetComponent<BoxCollider2D>().enabled);
+        Assert.Equal(0f, body.gravityScale);
+        Assert.Equal(Vector2.zero, body.velocity);
+        Host.Run(1f);
+        Assert.True(death == null);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void QuietDeathDeactivatesAndReuseRestores()
+    {
+        Host.Reset();
+        var death = Asteroid(false);
+        death.QuietDeath();
+        Assert.Equal(0.1f, death.GetComponent<AudioSource>().volume, 4);
+        Host.Run(1.6f);
+        Assert.False(death.gameObject.activeSelf);
+        Assert.False(death.objectsToDelete[0].activeSelf);
+
+        death.gameObject.SetActive(true);
+        Host.Step(1f / 60f);
+        Assert.False(death.dying);
+        Assert.Equal(0.7f, death.GetComponent<AudioSource>().volume);
+        Assert.True(death.GetComponent<BoxCollider2D>().enabled);
+        Assert.True(death.objectsToDelete[0].activeSelf);
+        Assert.True(death.systemsToStop[0].isPlaying);
+        Assert.Equal(Color.white, death.GetComponent<SpriteRenderer>().color);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    static string Table(string first, string second)
+    {
+        Func<string, string> language = items => "<Language><LanguageItems>" + items + "</LanguageItems></Language>";
+        return "<LocalizationService><Languages>" + language(first) + language(second) + "</Languages></LocalizationService>";
+    }
+
+    static string Item(string key, string value) { return "<LanguageItem><Key>" + key + "</Key><Value>" + value + "</Value></LanguageItem>"; }
+
+    [Fact]
+    public void LoaderTakesFirstLanguageAsEnglishAndRejectsBrokenTables()
+    {
+        Host.Reset();
+        var manager = Scenes.Make("LocalizationManager", null, typeof(LocalizationManager)).GetComponent<LocalizationManager>();
+        Assert.Throws<NullReferenceException>(() => manager.GetCurrentTranslation("Login"));
+        manager.LoadXML(Table(Item("Login", "Entrar") + Item("Bold", "&lt;b&gt;Hi"), Item("Login", "Login") + Item("Bold", "&amp;ltb&amp;gtHola")));
+        Assert.Equal("Entrar", manager.GetCurrentTranslation("Login"));
+        manager.CurrentSelectLangauageType = LanguageType.SPANISH;
+        Assert.Equal("<b>Hola", manager.GetCurrentTranslation("Bold"));
+        Assert.Throws<KeyNotFoundException>(() => manager.GetCurrentTranslation("Logout"));
+        Assert.Throws<InvalidCastException>(() => manager.LoadXML(Table(Item("A", "a"), Item("A", "a"))));
+        Assert.Throws<ArgumentException>(() => manager.LoadXML(Table(Item("A", "a") + Item("A", "b"), Item("A", "a") + Item("B", "b"))));
+        Assert.Throws<NullReferenceException>(() => manager.LoadXML(Table(Item("A", "") + Item("B", "b"), Item("A", "a") + Item("B", "b"))));
+    }
+
+    [Fact]
+    public void ShippedTableHasEveryKeyInBothLanguages()
+    {
+        var manager = LoadedTable();
+        var languages = XDocument.Load(Path.Combine(Application.streamingAssetsPath, "LocalizationSystem.xml")).Descendants("LanguageItems")
+            .Select(items => items.Elements().Select(item => (string)item.Element("Key")).ToList()).ToList();
+        Assert.Equal(2, languages.Count);
+        Assert.Equal(languages[0].OrderBy(k => k), languages[1].OrderBy(k => k));
+        foreach (var language in new[] { LanguageType.ENGLISH, LanguageType.SPANISH })
+        {
+            manager.CurrentSelectLangauageType = language;
+            Assert.All(languages[0], key => Assert.NotEqual("", manager.GetCurrentTranslation(key)));
+        }
+    }
+
+    [Theory]
+    [InlineData(LanguageType.ENGLISH, "0", "Zero")]
+    [InlineData(LanguageType.ENGLISH, "7", "Seven")]
+    [InlineData(LanguageType.ENGLISH, "23", "Twenty Three")]
+    [InlineData(LanguageType.ENGLISH, "40", "Forty")]
+    [InlineData(LanguageType.SPANISH, "35", "Treinta Y Cinco")]
+    [InlineData(LanguageType.ENGLISH, "100", "One Hundred")]
+    [InlineData(LanguageType.SPANISH, "115", "Ciento Quince")]
+    [InlineData(LanguageType.SPANISH, "120", "Ciento Veinte")]
+    [InlineData(LanguageType.ENGLISH, "1000", "")]
+    public void NumbersAreSpelledByDigitCount(LanguageType language, string number, string words)
+    {
+        LoadedTable().CurrentSelectLangauageType = language;
+        Assert.Equal(words, NumberLocalizationManager.Instance.LocalizationNumber(number));
+    }
+
+    [Theory]
+    [InlineData("-", "Minus")]
+    [InlineData("×", "Times")]
+    [InlineData("%", "[unknown]")]
+    public void ProceduresAreSpelledOrMarkedUnknown(string procedure, string words)
+    {
+        LoadedTable();
+        Assert.Equal(words, NumberSpeller.ConvertProcedureToWords(procedure));
+    }
+
+    [Fact]
+    public void SubscribersInactiveDuringAChangeAreDroppedForGood()
+    {
+        LoadedTable();
+        var disabler = Scenes.Make("Engine", null, typeof(BehaviorDisablerQualitySubscriber)).GetComponent<BehaviorDisablerQualitySubscriber>();
+        disabler.behavior = disabler.gameObject.AddComponent<RuntimeGradientExample>();
+        disabler.disableForMed = true;
+        var hider = Scenes.Make("Planet", null, typeof(Image), typeof(ImageHiderQualitySubscriber));
+        Host.Step(1f / 60f);
+        Action<string> press = name => ReferenceManager.Instance.Find(name).GetComponent<Button>().onClick.Invoke();
+
+        press("MedQualityButton");
+        Assert.False(disabler.behavior.enabled);
+        press("LowQualityButton");
+        Assert.False(disabler.behavior.enabled);
+        hider.SetActive(false);
+        press("HighQualityButton");
+        Assert.True(disabler.behavior.enabled);
+        hider.SetActive(true);
+        Host.Step(1f / 60f);
+        press("LowQualityButton");
+        Assert.True(hider.GetComponent<Image>().enabled);
+        Assert.Empty(Host.Exceptions);
+    }
 }
