@@ -69,6 +69,7 @@ namespace UnityEngine
         {
             if (type == typeof(Transform) || type == typeof(RectTransform)) return transformValue;
             var c = (Component)Activator.CreateInstance(type, true);
+            JsonUtility.FillDefaults(c);
             c.Attach(this);
             components.Add(c);
             Host.ComponentAdded(c);

@@ -53,6 +53,25 @@ namespace UnityEngine
                 : RuntimeHelpers.GetUninitializedObject(type);
         }
 
+        /// <summary>What Unity's serializer gives a new component or asset: serialized strings "", arrays and
+        /// lists empty, [Serializable] objects made (seven levels deep at most).</summary>
+        internal static void FillDefaults(object target, int depth = 0)
+        {
+            if (depth > 7) return;
+            foreach (var f in Fields(target.GetType()))
+            {
+                if (f.GetValue(target) != null || f.FieldType.IsValueType) continue;
+                if (f.FieldType == typeof(string)) f.SetValue(target, "");
+                else if (f.FieldType.IsArray) f.SetValue(target, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                else
+                {
+                    var value = Create(f.FieldType);
+                    if (!f.FieldType.IsGenericType) FillDefaults(value, depth + 1);
+                    f.SetValue(target, value);
+                }
+            }
+        }
+
         static IEnumerable<FieldInfo> Fields(Type type)
         {
             var chain = new List<Type>();
@@ -73,7 +92,7 @@ namespace UnityEngine
             if (t.IsArray) return t.GetArrayRank() == 1 && Supported(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Supported(t.GetGenericArguments()[0]);
             if (typeof(Object).IsAssignableFrom(t)) return false;
-            if (t == typeof(DateTime) || t == typeof(decimal) || typeof(IDictionary).IsAssignableFrom(t)) return false;
+            if (t == typeof(DateTime) || t == typeof(decimal) || typeof(IDictionary).IsAssignableFrom(t) || typeof(Delegate).IsAssignableFrom(t)) return false;
             return t.IsSerializable && !t.IsAbstract && !t.IsInterface;
         }
 

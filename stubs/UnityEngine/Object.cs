@@ -115,6 +115,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            JsonUtility.FillDefaults(so);
             so.name = type.Name;
             Host.Send(so, "Awake");
             Host.Send(so, "OnEnable");
