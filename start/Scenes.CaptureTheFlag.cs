@@ -111,8 +111,20 @@ public static partial class Scenes
             goalBox.size = new Vector2(400f, 400f);
             goalBox.isTrigger = true;
             goal.AddComponent<PhotonView>().viewID = goalId++;
-            Make("GoalLabel", goal.transform, typeof(TextMeshPro));
-            goal.AddComponent<CaptureTheFlagGoalManager>().myTeam = team;
+            var g = goal.AddComponent<CaptureTheFlagGoalManager>();
+            g.myTeam = team;
+            g.baseTagText = Add<TextMeshProUGUI>("BaseTag", goal.transform);
+            g.baseTagObj = g.baseTagText.gameObject;
+            g.baseFloatingTagText = Add<TextMeshProUGUI>("BaseFloatingTag", goal.transform);
+            g.goalAnimationSystem = Add<ParticleSystem>("GoalAnimation", goal.transform);
+            g.baseColorImage = Add<ProceduralImage>("BaseColor", goal.transform);
+            g.SurfaceBaseMaterial = Resources.Load<Material>("Materials/CaptureTheFlagBase" + team);
+            g.baseLogo = Add<SpriteRenderer>("BaseLogo", goal.transform);
+            g.baseTitle = Add<TextMeshPro>("BaseTitle", goal.transform);
+            g.boosterSystems = new[] { Add<ParticleSystem>("BaseBooster", goal.transform) };
+            g.baseSystem = Add<ParticleSystem>("BaseSystem", goal.transform);
+            g.baseArrow = Add<SpriteRenderer>("BaseArrow", goal.transform);
+            g.teamColorPanel = Add<Image>("BaseColorPanel", goal.transform);
             Make("Team" + team + "BaseArrow", t);
             var spawn = Make("SpawnTeam" + team, t);
             spawn.transform.position = new Vector3(x, 240f, 0f);
@@ -125,8 +137,9 @@ public static partial class Scenes
         speedBox.radius = 100f;
         speedBox.isTrigger = true;
         speed.AddComponent<PhotonView>().viewID = 6;
-        Make("PowerupSprite", speed.transform, typeof(SpriteRenderer));
-        speed.AddComponent<CaptureTheFlagSpeedPowerupManager>();
+        var powerup = speed.AddComponent<CaptureTheFlagSpeedPowerupManager>();
+        powerup.spriteRenderer = Add<SpriteRenderer>("PowerupSprite", speed.transform);
+        powerup.effectsSystems = new[] { Add<ParticleSystem>("PowerupEffect", speed.transform) };
 
         var spawner = Make("CaptureTheFlagPowerupSpawner", t);
         spawner.AddComponent<PhotonView>().viewID = 7;
@@ -151,7 +164,11 @@ public static partial class Scenes
         var visuals = Make("ScoreVisuals", t).AddComponent<CaptureTheFlagScoreVisualManager>();
         visuals.teamANameText = Add<TextMeshProUGUI>("TeamAScoreLabel", visuals.transform);
         visuals.teamBNameText = Add<TextMeshProUGUI>("TeamBScoreLabel", visuals.transform);
-        Make("OnScreenIndicators", t, typeof(CaptureTheFlagOnScreenIndicatorController));
+        var indicators = Make("OnScreenIndicators", t).AddComponent<CaptureTheFlagOnScreenIndicatorController>();
+        indicators.leftIndicatorText = Add<TextMeshProUGUI>("LeftIndicator", indicators.transform);
+        indicators.rightIndicatorText = Add<TextMeshProUGUI>("RightIndicator", indicators.transform);
+        indicators.leftIndicatorObj = indicators.leftIndicatorText.gameObject;
+        indicators.rightIndicatorObj = indicators.rightIndicatorText.gameObject;
 
         var events = Make("EventController", t);
         events.tag = "EventController";
@@ -199,7 +216,11 @@ public static partial class Scenes
             "GameQuestionSecondOperandGlowMeshLine", "GameQuestionAnswerGlowMeshLine");
         foreach (var bar in new[] { "InfoHealthBar", "InfoEnergyBar" }) Make("Fill", Make(bar, h).transform);
         foreach (var control in new[] { "LeftVirtualControl", "RightVirtualControl", "DownVirtualControl", "UpVirtualControl" })
-            Make(control, h, typeof(DownStateButton), typeof(Image));
+        {
+            var button = Make(control, h);
+            Many(button.transform, new[] { typeof(Image) }, "FirstImage", "SecondImage");
+            button.AddComponent<DownStateButton>();
+        }
         for (int i = 0; i <= 9; i++) Make("Button" + i, h, typeof(Button));
         var ranking = Make("RankingPanel", h);
         for (int i = 1; i <= 16; i++)
@@ -246,7 +267,8 @@ public static partial class Scenes
         foot.size = new Vector2(80f, 20f);
         foot.offset = new Vector2(0f, -115f);
         foot.gameObject.AddComponent<CaptureTheFlagFootColliderDetector>();
-        Many(r, new[] { typeof(ParticleSystem) }, "SpeedPowerupSystem", "Explosion", "LowQualityExplosion", "JetSystem", "SmokeSystem");
+        Many(r, new[] { typeof(ParticleSystem) }, "SpeedPowerupSystem", "Explosion", "LowQualityExplosion", "JetSystem", "SmokeSystem",
+            "SpawnExplosion", "SpawnLowQualityExplosion");
         Make("Bubble", r);
         robot.AddComponent<PhotonView>();
         robot.AddComponent<Rigidbody2D>();
@@ -255,6 +277,18 @@ public static partial class Scenes
         foreach (var type in new[] { typeof(CaptureTheFlagPlayerManager), typeof(CaptureTheFlagPlayerMovement), typeof(CaptureTheFlagRobotVisualManager),
             typeof(CaptureTheFlagPlayerCollisionManager), typeof(CaptureTheFlagInputStateManager), typeof(CaptureTheFlagPowerupManager) })
             robot.AddComponent(type);
+        var manager = robot.GetComponent<CaptureTheFlagPlayerManager>();
+        manager.explosion = r.Find("Explosion").GetComponent<ParticleSystem>();
+        manager.lowQualityExplosion = r.Find("LowQualityExplosion").GetComponent<ParticleSystem>();
+        manager.spawnExplosion = r.Find("SpawnExplosion").GetComponent<ParticleSystem>();
+        manager.spawnLowQualityExplosion = r.Find("SpawnLowQualityExplosion").GetComponent<ParticleSystem>();
+        var clip = Resources.Load<AudioClip>("Audio/CaptureTheFlagRobot");
+        var movement = robot.GetComponent<CaptureTheFlagPlayerMovement>();
+        movement.jumpClips = new[] { clip };
+        movement.boostClip = clip;
+        var powerups = robot.GetComponent<CaptureTheFlagPowerupManager>();
+        powerups.explosionClips = new[] { clip };
+        powerups.jetClip = clip;
         Resources.Register("Prefabs/CaptureTheFlagPlayer", robot);
         robot.SetActive(true);
         return robot;

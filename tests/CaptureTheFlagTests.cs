@@ -28,14 +28,16 @@ public class CaptureTheFlagTests
         data.currentStatistics = Statistics.CreateFromJSON("{\"current_grade\":\"3\",\"school_location\":\"Brookside\"}");
         data.currentSprint = Sprint.CreateFromJSON("{\"id\":\"7\",\"type\":\"Sprint::Game\",\"level\":\"1\",\"procedure\":\"+\",\"problems\":[]}");
         data.currentGameType = GameType.CaptureTheFlag;
-        // The store as the login loads it: one category per kind, Ada wearing the same plain item in each.
+        // The store as the login loads it: one category per kind, Ada wearing the same item (its images on the server) in each.
         var kinds = new[] { "COLOR", "ICON", "ASTROPATTERN", "BOTPATTERN", "VISOR" };
         Resources.Load<AgentStoreUnlockableCategory>("ScriptableObjects/AgentStoreUnlockableCategories").PopulateData(
             kinds.Select((uid, i) => new UnlockableCategory { id = "" + i, uid = uid }).ToArray());
-        Resources.Load<AgentStoreUnlockables>("ScriptableObjects/AgentStoreUnlockables").PopulateData(
-            new[] { new Unlockable { id = "u", hex_color = "3C8CFF" } });
-        Resources.Load<AgentStoreUserEquipUnlockables>("ScriptableObjects/AgentStoreUseEquipUnlockables").PopulateData(
-            kinds.Select((uid, i) => new UserEquippedUnlockables { unlockable_id = "u", unlockable_category_id = "" + i }).ToArray());
+        var item = new Unlockable { id = "u", hex_color = "3C8CFF" };
+        foreach (var field in typeof(Unlockable).GetFields().Where(f => f.Name.EndsWith("_url")))
+            field.SetValue(item, server.Url + "/images/" + field.Name + ".png");
+        Resources.Load<AgentStoreUnlockables>("ScriptableObjects/AgentStoreUnlockables").PopulateData(new[] { item });
+        Resources.Load<AgentStoreUserEquipUnlockables>("ScriptableObjects/AgentStoreUseEquipUnlockables").userEquippedUnlockables =
+            kinds.Select((uid, i) => new UserEquippedUnlockables { unlockable_id = "u", unlockable_category_id = "" + i }).ToArray();
     }
 
     static void NoErrors()
