@@ -6,13 +6,13 @@ using UnityEngine.UI;
 using UnityEngine.UI.ProceduralImage;
 
 /// <summary>
-/// The Capture The Flag scenes: the lobby (CTFLobbyHUD with the team slots) and the arena, 8000 units
-/// wide on one ground strip: team A's base and flag on the left, team B's on the right, a speed power-up
-/// in the middle; the HUD, the scene views (fixed ids) and the robot prefab the network manager spawns.
+/// The Capture The Flag scenes: the lobby (CTFLobbyHUD with the team slots) and the arena, one ground
+/// strip: team A's base and flag on the left, team B's on the right, a speed power-up in the air between
+/// them (a jump reaches it); the HUD, the scene views (fixed ids) and the robot prefab the network manager spawns.
 /// </summary>
 public static partial class Scenes
 {
-    public const float CtfBaseX = 3500f;
+    public const float CtfBaseX = 1500f;
 
     static partial void RegisterCaptureTheFlag()
     {
@@ -132,12 +132,14 @@ public static partial class Scenes
         score.AddComponent<CaptureTheFlagScoreManager>();
 
         var speed = Make("SpeedPowerup", t);
-        speed.transform.position = new Vector3(0f, 150f, 0f);
+        speed.transform.position = new Vector3(0f, 1500f, 0f);
         var speedBox = speed.AddComponent<CircleCollider2D>();
         speedBox.radius = 100f;
         speedBox.isTrigger = true;
-        speed.AddComponent<PhotonView>().viewID = 6;
         var powerup = speed.AddComponent<CaptureTheFlagSpeedPowerupManager>();
+        powerup.photonView = speed.AddComponent<PhotonView>();
+        powerup.photonView.viewID = 6;
+        powerup.circleCollider = speedBox;
         powerup.spriteRenderer = Add<SpriteRenderer>("PowerupSprite", speed.transform);
         powerup.effectsSystems = new[] { Add<ParticleSystem>("PowerupEffect", speed.transform) };
 
@@ -231,6 +233,11 @@ public static partial class Scenes
             panel.AddComponent<CaptureTheFlagHUDAvatarPanel>();
         }
         ranking.AddComponent<CaptureTheFlagHUDAvatarPanelController>();
+        if (Resources.Load("Prefabs/PointsLabel") == null)
+        {
+            Resources.Register("Prefabs/PointsLabel", Make("PointsLabel", null, typeof(TextMeshProUGUI), typeof(Rigidbody2D), typeof(PointsLabelLifespan)));
+            Resources.Register("Prefabs/PointsLabelWorld", Make("PointsLabelWorld", null, typeof(TextMeshPro), typeof(Rigidbody2D), typeof(PointsLabelLifespan)));
+        }
         foreach (var type in new[] { typeof(PauseMenuController), typeof(PostGameMenuController), typeof(ProgressBarController),
             typeof(TimeController), typeof(FlashMessageController), typeof(StateController), typeof(QuestionDisplayController),
             typeof(ButtonInputController), typeof(InfoController), typeof(MathController), typeof(PointsLabelSpawner),
@@ -271,7 +278,7 @@ public static partial class Scenes
             "SpawnExplosion", "SpawnLowQualityExplosion");
         Make("Bubble", r);
         robot.AddComponent<PhotonView>();
-        robot.AddComponent<Rigidbody2D>();
+        robot.AddComponent<Rigidbody2D>().gravityScale = 350f;
         robot.AddComponent<PolygonCollider2D>().points = new[] { new Vector2(-60f, -120f), new Vector2(60f, -120f), new Vector2(60f, 60f), new Vector2(-60f, 60f) };
         robot.AddComponent<AudioSource>();
         foreach (var type in new[] { typeof(CaptureTheFlagPlayerManager), typeof(CaptureTheFlagPlayerMovement), typeof(CaptureTheFlagRobotVisualManager),

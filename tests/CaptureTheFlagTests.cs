@@ -40,16 +40,45 @@ public class CaptureTheFlagTests
             kinds.Select((uid, i) => new UserEquippedUnlockables { unlockable_id = "u", unlockable_category_id = "" + i }).ToArray();
     }
 
-    static void NoErrors()
+    static PhotonPlayer Peer()
     {
-        Assert.Empty(Host.Exceptions);
-    }
-
-    static PhotonPlayer Peer(string team, string state)
-    {
-        return PhotonHost.AddPeer(new Hashtable { { "name", "Ben" }, { "team", team }, { "state", state }, { "game_points", 0 },
+        return PhotonHost.AddPeer(new Hashtable { { "name", "Ben" }, { "team", "Z" }, { "state", "connected_to_lobby" }, { "game_points", 0 },
             { "has_flag", false }, { "is_ready_in_lobby", true }, { "student_id", "2" }, { "grade", "3" }, { "location", "Brookside" },
             { "color", "Blue" }, { "is_girl", "False" }, { "PrimaryColorId", "u" }, { "IconId", "u" }, { "PatternId", "u" }, { "BotPatternId", "u" }, { "VisorId", "u" } });
+    }
+
+    /// <summary>From the lobby (Ben ready, Ada clicks ready) to the arena, Ben's client arriving there on team B.</summary>
+    static PhotonPlayer ToArena(TestBackend server)
+    {
+        SignedIn(server);
+        SceneManager.LoadScene("CaptureTheFlagLobby");
+        Assert.True(Host.RunUntil(() => PhotonNetwork.room != null, 2f));
+        var peer = Peer();
+        Host.Run(0.2f);
+        ReferenceManager.Instance.Find("LobbyPlayerContainerCTF1").transform.Find("ReadyButton").GetComponent<Button>().onClick.Invoke();
+        Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "CaptureTheFlag", 3f));
+        Ctf.SetPlayerCustomString(peer, "team", "B");
+        Ctf.SetPlayerCustomBool(peer, "is_girl", false);
+        Ctf.SetPlayerCustomString(peer, "state", "waiting_to_start_game");
+        return peer;
+    }
+
+    /// <summary>The round running: robots spawned, countdown over, the round posted.</summary>
+    static PhotonPlayer Playing(TestBackend server)
+    {
+        var peer = ToArena(server);
+        Assert.True(Host.RunUntil(() => Robot(PhotonNetwork.player) != null && Robot(PhotonNetwork.player).GetComponent<CaptureTheFlagInputStateManager>().isEnabled, 15f));
+        return peer;
+    }
+
+    static GameObject Robot(PhotonPlayer player)
+    {
+        return GameObject.FindGameObjectsWithTag("Player").FirstOrDefault(r => r.GetComponent<PhotonView>().viewID == 500 + player.ID);
+    }
+
+    static string Label(string name)
+    {
+        return ReferenceManager.Instance.Find(name).GetComponent<TMPro.TextMeshProUGUI>().text;
     }
 
     [Fact]
@@ -57,28 +86,47 @@ public class CaptureTheFlagTests
     {
         using (var server = new TestBackend())
         {
-            SignedIn(server);
-            SceneManager.LoadScene("CaptureTheFlagLobby");
-            Host.RunUntil(() => PhotonNetwork.room != null, 2f);
-            NoErrors();
-            Assert.True(PhotonNetwork.room != null);
-            var peer = Peer("Z", "connected_to_lobby");
-            Host.Run(0.2f);
-            ReferenceManager.Instance.Find("LobbyPlayerContainerCTF1").transform.Find("ReadyButton").GetComponent<Button>().onClick.Invoke();
-            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "CaptureTheFlag", 3f));
+            var peer = ToArena(server);
             Assert.Equal("A", Ctf.GetPlayerCustomString(PhotonNetwork.player, "team"));
             Assert.True(Ctf.GetRoomCustomInt("game_start_time") > PhotonNetwork.ServerTimestamp);
-
-            // Ben's client arrives in the scene on team B.
-            Ctf.SetPlayerCustomString(peer, "team", "B");
-            Ctf.SetPlayerCustomString(peer, "state", "waiting_to_start_game");
             Assert.True(Host.RunUntil(() => Ctf.GetRoomCustomString("game_state") == "in_game", 6f));
             Assert.Equal(PhotonNetwork.player.ID, Ctf.GetRoomCustomInt("first_player_id"));
             Assert.True(Ctf.GetRoomCustomBool("room_is_ready_to_spawn_players"));
             var robots = GameObject.FindGameObjectsWithTag("Player").Select(r => r.GetComponent<PhotonView>().viewID).OrderBy(id => id);
             Assert.Equal(new[] { 501, 502 }, robots);
+            Assert.True(Robot(peer).transform.position.x > 0 && Robot(PhotonNetwork.player).transform.position.x < 0);
             Assert.True(Host.RunUntil(() => PhotonNetwork.room.CustomProperties["ctf_multiplayer_round_id"] is int, 3f));
-            NoErrors();
+            Assert.Empty(Host.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void CarryingTheEnemyFlagHomeScoresForTheTeam()
+    {
+        using (var server = new TestBackend())
+        {
+            var peer = Playing(server);
+            var robot = Robot(PhotonNetwork.player);
+            Input.PressKey(KeyCode.RightArrow);
+            Host.Run(1f);
+            Assert.True(PhotonHost.WritePass()[501][0] is Vector3 streamed && streamed.x > -Scenes.CtfBaseX + 500f);
+            Assert.True(Host.RunUntil(() => Ctf.GetPlayerCustomBool(PhotonNetwork.player, "has_flag"), 10f));
+            Assert.True(Ctf.GetRoomCustomBool("flag_B_picked_up"));
+            Assert.True(robot.transform.Find("RobotPlayer/FlagIcon").gameObject.activeSelf);
+            Input.ReleaseKey(KeyCode.RightArrow);
+            Input.PressKey(KeyCode.LeftArrow);
+            Assert.True(Host.RunUntil(() => Ctf.GetRoomCustomInt("game_points_team_A") == 1, 12f));
+            Input.ReleaseKey(KeyCode.LeftArrow);
+            Host.Run(0.5f);
+            Assert.False(Ctf.GetRoomCustomBool("flag_B_picked_up") || Ctf.GetPlayerCustomBool(PhotonNetwork.player, "has_flag"));
+            Assert.Equal(1, Ctf.GetPlayerCustomInt(PhotonNetwork.player, "game_points"));
+            // The pickup and the goal each credit the scorer 20 (no streak yet).
+            Assert.Equal(40, Data.Instance.CurrentCredits());
+            Assert.Contains("1", Label("TeamAScoreLabel"));
+            Assert.Equal("GOAL", ReferenceManager.Instance.Find("GoalManagerTeamA").GetComponent<CaptureTheFlagGoalManager>().baseTagText.text);
+            string team = Ctf.GetMyTeamName(PhotonNetwork.player).ToUpper();
+            Assert.Contains(Object.FindObjectsOfType<CaptureTheFlagAnnouncementBar>(), b => b.notificationText.text.ToUpper().Contains(team));
+            Assert.Empty(Host.Exceptions);
         }
     }
 }
