@@ -1,0 +1,141 @@
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.Json.Nodes;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The dashboard after login (stats, tour, missions, play, progress, leaderboard, pause menu)
+/// and the agent store, against the REST server stand-in.</summary>
+public class DashboardTests
+{
+    class Reply : IRequestDelegate
+    {
+        public bool done;
+        public string error;
+        public void RequestSuccess(string responseText = "") { done = true; }
+        public void RequestError(string e, int statusCode) { error = e; done = true; }
+    }
+
+    /// <summary>Signs in as RequestHandler does at login (store data, then the student), then opens the
+    /// dashboard through SceneLoader and waits for its statistics.</summary>
+    static void Open(TestBackend server, string login, string password, bool tourDone = true)
+    {
+        Host.Reset();
+        Scenes.Register();
+        // TEMP until the login part's Persistent() holds the quality section.
+        foreach (var n in new[] { "HighQualityButton", "MedQualityButton", "LowQualityButton", "QualityFPSLabel", "QualitySpeedLabel" })
+            Object.DontDestroyOnLoad(Scenes.Make(n, null, typeof(Button), typeof(UnityEngine.UI.ProceduralImage.ProceduralImage), typeof(TextMeshProUGUI)));
+        Scenes.Persistent();
+        Data.Instance.ResetComponent();
+        Host.Step(0.02f);
+        server.Use();
+        var reply = new Reply();
+        RequestHandler.Instance.del = reply;
+        RequestHandler.Instance.SignIn(login, password);
+        Assert.True(Host.RunUntil(() => reply.done));
+        Assert.Null(reply.error);
+        Data.Instance.currentStudent.finished_walkthrough = tourDone;
+        SceneLoader.Instance.NavigateToDashboard();
+        Assert.True(Host.RunUntil(() => Find("DashboardHud") != null && Text("DashboardProfileCreditsLabel") != ""), string.Join("\n", Host.Exceptions));
+        Host.Run(0.5f);
+    }
+
+    static GameObject Find(string name) { return ReferenceManager.Instance.Find(name); }
+
+    static string Text(string name) { return Find(name).GetComponent<TextMeshProUGUI>().text; }
+
+    static void Click(string name) { Find(name).GetComponent<Button>().onClick.Invoke(); }
+
+    static string Tr(string key) { return LocalizationManager.Instance.GetCurrentTranslation(key); }
+
+    /// <summary>A request to the server as the given student, for the test's own input and checks.</summary>
+    static JsonNode Call(TestBackend server, string method, string path, string login, string password, string body = null)
+    {
+        using (var client = new HttpClient())
+        {
+            var request = new HttpRequestMessage(new HttpMethod(method), server.Url + "/api/v5/" + path);
+            request.Headers.Add("email", login);
+            request.Headers.Add("password", password);
+            if (body != null) request.Content = new StringContent(body, Encoding.UTF8, "application/json");
+            return JsonNode.Parse(client.Send(request).Content.ReadAsStringAsync().Result);
+        }
+    }
+
+    static string Equipped(TestBackend server, string login, string password, string categoryId)
+    {
+        return Call(server, "GET", "user_equipped_unlockables.json", login, password)["user_equipped_unlockables"].AsArray()
+            .First(e => (string)e["unlockable_category_id"] == categoryId)["unlockable_id"].ToString();
+    }
+
+    static int Credits(TestBackend server, string login, string password)
+    {
+        return (int)Call(server, "GET", "users/school_stats.json", login, password)["credits"];
+    }
+
+    static AgentStoreUnlockableButtonBase[] Items()
+    {
+        return Find("AgentUnlockablesButtonsPanel").GetComponentsInChildren<AgentStoreUnlockableButtonBase>();
+    }
+
+    static AgentStoreUnlockableButtonBase Item(string name)
+    {
+        return Items().Single(b => b.unlockable.name == name);
+    }
+
+    static string Price(AgentStoreUnlockableButtonBase item)
+    {
+        return item.transform.Find("BG_Prize/Price").GetComponent<TextMeshProUGUI>().text;
+    }
+
+    [Fact]
+    public void DashboardStartFillsProfileMissionAndProgressFromTheServer()
+    {
+        using (var server = new TestBackend())
+        {
+            Open(server, "cleo", "nova5");
+
+            Assert.Equal("Cleo Diaz", Text("DashboardProfileNameLabel"));
+            Assert.Equal("300", Text("DashboardProfileCreditsLabel"));
+            Assert.Equal(Tr("Subtraction").ToUpper(), Text("DashboardProfileProcedureLabel"));
+            Assert.Equal(Tr("Level").ToUpper() + "2", Text("DashboardProfileLevelLabel"));
+            Assert.True(Find("MissionPanel").activeSelf);
+            Assert.False(Find("AgentPanel").activeSelf);
+            Assert.False(Find("MissionMultiplicationButton").GetComponent<Button>().interactable);
+            Assert.True(Find("MissionAdditionButton").GetComponent<Button>().interactable);
+            Assert.Equal(66, Find("ProgressHeatMapCardsPanel").transform.childCount);
+            Assert.Equal("offline", (string)Call(server, "PUT", "users/3/multiplayer_status.json", "cleo", "nova5", "{}")["status"]);
+            Assert.False(Find("RobotMessagePanel").activeSelf);
+            Assert.Empty(Host.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void NewStudentTourRunsAgentThenProgressTabAndSavesTheStudent()
+    {
+        using (var server = new TestBackend())
+        {
+            Open(server, "ben", "comet3", false);
+            Assert.True(Find("RobotMessagePanel").activeSelf);
+            Assert.Equal(Tr("Intro"), Text("RobotMessageText"));
+            Assert.True(Find("NavigationAgentWalkthroughIndicator").activeSelf);
+
+            Click("NavigationLeaderboardButton");
+            Assert.False(Find("LeaderboardPanel").activeSelf);
+            Click("RobotMessageOkButton");
+            Assert.Equal(Tr("WalkthroughMission"), Text("RobotMessageSmallText"));
+            Click("NavigationAgentButton");
+            Assert.True(Find("AgentPanel").activeSelf);
+            Assert.Equal(Tr("WalkthroughAgent"), Text("RobotMessageSmallText"));
+            Click("NavigationProgressButton");
+            Assert.Equal(Tr("WalkthroughProgress"), Text("RobotMessageSmallText"));
+            Assert.False((bool)Call(server, "POST", "sign_in.json", "ben", "comet3")["data"]["finished_walkthrough"]);
+
+            Click("NavigationMissionButton");
+            Assert.True(Host.RunUntil(() => (bool)Call(server, "POST", "sign_in.json", "ben", "comet3")["data"]["finished_walkthrough"]));
+            Assert.Empty(Host.Exceptions);
+        }
+    }
+}
