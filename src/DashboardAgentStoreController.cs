@@ -116,7 +116,7 @@ public class DashboardAgentStoreController : MonoBehaviour
     /// </summary>
     private string GetCategoryUid()
     {
-        if ( this.dashboardAgentStoreEventType == DashboardAgentStoreEventType.DashboardAgentColor )
+        if ( this.dashboardAgentStoreEventType == DashboardAgentStoreEventType.DashboardAgentColor || dashboardAgentStoreEventType == DashboardAgentStoreEventType.DashboardAgentPrimaryColor )
         {
             return "COLOR";
         }

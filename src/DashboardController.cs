@@ -357,6 +357,7 @@ public class DashboardController : MonoBehaviour , IRequestDelegate
 				Singleton<PersistentUIController>.Instance.StartIndicator();
 
 				requestType = RequestType.GetLeaderboard;
+				Singleton<RequestHandler>.Instance.del = this;
 				Singleton<RequestHandler>.Instance.GetLeaderboard();
 			}
 		}

@@ -138,4 +138,71 @@ public class DashboardTests
             Assert.Empty(Host.Exceptions);
         }
     }
+
+    [Fact]
+    public void StoreShowsCategoriesAndBuysAPaidItemThroughTheDialog()
+    {
+        using (var server = new TestBackend())
+        {
+            Open(server, "ada", "rocket7");
+            Click("NavigationAgentButton");
+            Host.Run(0.2f);
+            Assert.Equal(Tr("AstroPattern"), Text("DashBoardCategoryTitleTxt"));
+            Assert.Equal(new[] { "Plain", "Stripes" }, Items().Select(b => b.unlockable.name));
+            Assert.Equal(Tr("Equiped"), Price(Item("Plain")));
+            Assert.Equal("<sprite=0> 80", Price(Item("Stripes")));
+            Assert.True(Find("DashboardAstronautDisplay").activeSelf);
+
+            Item("Stripes").GetComponent<Button>().onClick.Invoke();
+            Assert.True(Find("DashbaordAgentStoreDialogBox").activeSelf);
+            Click("YesButton");
+            Assert.True(Host.RunUntil(() => !Find("DashbaordAgentStoreDialogBox").activeSelf));
+            Assert.Equal(40, Credits(server, "ada", "rocket7"));
+            Assert.Equal("13", Equipped(server, "ada", "rocket7", "4"));
+            Assert.Equal(40, Data.Instance.currentStatistics.credits);
+            Assert.Equal("40", Text("DashboardProfileCreditsLabel"));
+            Assert.Equal(Tr("Equiped"), Price(Item("Stripes")));
+            Assert.Equal(Tr("Purchased"), Price(Item("Plain")));
+
+            Item("Plain").GetComponent<Button>().onClick.Invoke();
+            Assert.True(Host.RunUntil(() => Price(Item("Plain")) == Tr("Equiped")));
+            Assert.Equal("12", Equipped(server, "ada", "rocket7", "4"));
+
+            Click("StoreCategoryCOLORButton");
+            Host.Run(0.2f);
+            Assert.Equal(Tr("Color"), Text("DashBoardCategoryTitleTxt"));
+            Assert.Equal(6, Items().Length);
+            Item("Blue").GetComponent<Button>().onClick.Invoke();
+            Assert.True(Host.RunUntil(() => Price(Item("Blue")) == Tr("Equiped")));
+            Assert.Equal("2", Equipped(server, "ada", "rocket7", "1"));
+            Assert.Equal(40, Credits(server, "ada", "rocket7"));
+            Assert.Equal(new Color32(0x55, 0xC2, 0xFF, 0xFF), (Color32)Find("AstronautColor").GetComponent<Image>().color);
+
+            Item("Mint").GetComponent<Button>().onClick.Invoke();
+            Assert.False(Find("YesButton").activeSelf);
+            Click("NoButton");
+            Assert.False(Find("DashbaordAgentStoreDialogBox").activeSelf);
+            Assert.Equal(40, Credits(server, "ada", "rocket7"));
+            Assert.Empty(Host.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void StoreClockReportsSessionsAndClosesTheStoreWhenTheDailyTimeIsUsed()
+    {
+        using (var server = new TestBackend())
+        {
+            Call(server, "POST", "student_agent_panel_sessions.json", "ben", "comet3", "{\"seconds\":\"165\"}");
+            Open(server, "ben", "comet3");
+            Click("NavigationAgentButton");
+            Host.Run(1f);
+            Assert.Equal("00:14", Find("clockText").GetComponent<Text>().text);
+            Host.Run(5f);
+            Assert.Equal("175", Data.Instance.currentStatistics.time_spent_on_agent_store_today);
+            Assert.True(Host.RunUntil(() => Find("MissionPanel").activeSelf, 15f));
+            Assert.False(Find("NavigationAgentButton").GetComponent<Button>().interactable);
+            Assert.Equal(Tr("YouOnlySpend3Mins"), Text("RobotMessageText"));
+            Assert.Equal("175", Call(server, "GET", "users/school_stats.json", "ben", "comet3")["time_spent_on_agent_store_today"].ToString());
+        }
+    }
 }
