@@ -202,6 +202,8 @@ public class SceneLoader : Singleton<SceneLoader>, IRequestDelegate
     IEnumerator LoadSceneRoutine(string sceneName, string message)
     {
         PersistentUIController.Instance.StartIndicator();
+        // Before the load: it drops the old scene's pause delegate, and the new scene sets its own.
+        PersistentUIController.Instance.LevelLoaded(sceneName);
         AsyncOperation load = SceneManager.LoadSceneAsync(sceneName);
         while (!load.isDone)
             yield return null;
@@ -209,7 +211,6 @@ public class SceneLoader : Singleton<SceneLoader>, IRequestDelegate
         // The dashboard hides the indicator itself once its statistics are in.
         if (sceneName != DashboardScene)
             PersistentUIController.Instance.StopIndicator();
-        PersistentUIController.Instance.LevelLoaded(sceneName);
         if (!string.IsNullOrEmpty(message))
             PersistentUIController.Instance.ShowError(message);
     }

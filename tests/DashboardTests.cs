@@ -205,4 +205,133 @@ public class DashboardTests
             Assert.Equal("175", Call(server, "GET", "users/school_stats.json", "ben", "comet3")["time_spent_on_agent_store_today"].ToString());
         }
     }
+
+    /// <summary>The student plays their next round on the server: attempts with the given weights
+    /// (correct when above 0) on its first problems, in the given game for the given seconds.</summary>
+    static void PlayRound(TestBackend server, string login, string password, string game, int seconds, params int[] weights)
+    {
+        JsonNode sprint = Call(server, "GET", "sprints/next.json", login, password);
+        var attempts = new JsonArray(weights.Select((w, i) => (JsonNode)new JsonObject
+        {
+            ["problem_id"] = sprint["problems"][i]["id"].ToString(), ["weight"] = w, ["correct"] = w > 0
+        }).ToArray());
+        var body = new JsonObject { ["sprint"] = new JsonObject { ["gametype"] = game, ["gameplay_seconds"] = seconds, ["attempts_attributes"] = attempts } };
+        Call(server, "PUT", "sprints/" + sprint["id"] + ".json", login, password, body.ToJsonString());
+    }
+
+    [Fact]
+    public void ProgressPanelShowsThePretestAndTheHeatMapOfTheLevel()
+    {
+        using (var server = new TestBackend())
+        {
+            PlayRound(server, "ada", "rocket7", "", 120, 7, 7, 9, 7, 4, 4, 3, 5, 6, 4);
+            Open(server, "ada", "rocket7");
+            Click("NavigationProgressButton");
+
+            Assert.True(Find("ProgressPanel").activeSelf);
+            Assert.Equal("41%", Text("ProgressPretestLabel"));
+            Assert.Equal(Tr("Incomplete"), Text("ProgressPosttestDateLabel"));
+            Assert.Equal("4/66", Text("ProgressHeatMapMasteredLabel"));
+            Assert.Equal("6/66", Text("ProgressHeatMapSemiMasteredLabel"));
+            var cards = Find("ProgressHeatMapCardsPanel").GetComponentsInChildren<MathCardScript>();
+            Assert.Equal(66, cards.Length);
+            Assert.Equal(4, cards.Count(c => c.GetComponent<Image>().color == SyneZa.BMColor.Green()));
+
+            Click("ProgressLevel2Button");
+            Assert.Equal("-", Text("ProgressPretestLabel"));
+            Assert.Equal("0/66", Text("ProgressHeatMapMasteredLabel"));
+            Assert.Empty(Host.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void MissionChoicesSetTheModeAndPlayLoadsTheArcadeRound()
+    {
+        using (var server = new TestBackend())
+        {
+            Open(server, "cleo", "nova5");
+            Click("MissionAdditionButton");
+            Assert.Equal("ARCADE", Text("DashboardProfileLevelLabel"));
+            Click("MissionSubtractionButton");
+            Assert.Equal(Tr("Level").ToUpper() + "2", Text("DashboardProfileLevelLabel"));
+            Click("MissionAdditionButton");
+            Click("MissionJetpackPartyButton");
+            Assert.Equal(GameType.JetpackParty, Data.Instance.currentGameType);
+            Assert.Equal(4, MultiplayerData.Instance.maxRoundPlayers);
+            Assert.EndsWith(".jpp", URLs.photonLobbyVersion);
+            Assert.Equal(Tr("JetpackpartyTitle"), Text("MissionTitle"));
+
+            Click("DashboardPlayButton");
+            Assert.False(Find("DashboardPlayButton").GetComponent<Button>().interactable);
+            Assert.True(Host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "JetpackPartyLobby"));
+            Assert.Equal("+", Data.Instance.currentSprint.procedure);
+            Assert.True(Data.Instance.currentSprint.arcade);
+            Assert.Empty(Host.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void LeaderboardListsClassmatesByTimePlayedWithTheirAvatars()
+    {
+        using (var server = new TestBackend())
+        {
+            PlayRound(server, "ben", "comet3", "Space Racer", 125);
+            PlayRound(server, "cleo", "nova5", "Space Racer", 200);
+            PlayRound(server, "dev", "orbit9", "Earth Defender", 60);
+            Open(server, "ada", "rocket7");
+            Click("NavigationLeaderboardButton");
+            Assert.True(Host.RunUntil(() => Text("LeaderboardClassTitle") == "Room 12"));
+            Click("LeaderboardRacerButton");
+
+            Transform first = Find("LeaderboardFirstPlace").transform, third = Find("LeaderboardThirdPlace").transform;
+            Assert.Equal("Cleo Diaz", first.Find("NameLabel").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("3:20", first.Find("SecondLabel").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("Ben Carter", Find("LeaderboardSecondPlace").transform.Find("NameLabel").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("", third.Find("NameLabel").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal(Tr("ClasstimeInfo") + " <color=white>" + Tr("SpaceRacerTitle"), Text("LeaderboardGameTitleLabel"));
+            Assert.True(first.Find("LeaderBoardAvatar/AvatarBase").GetComponent<Image>().enabled);
+            Assert.Equal(new Color32(0xEA, 0x43, 0x7B, 0xFF), (Color32)first.Find("LeaderBoardAvatar/Ring").GetComponent<Image>().color);
+            Assert.False(third.Find("LeaderBoardAvatar/AvatarBase").GetComponent<Image>().enabled);
+
+            Click("LeaderboardDefenderButton");
+            Assert.Equal("Dev Patel", first.Find("NameLabel").GetComponent<TextMeshProUGUI>().text);
+            Assert.True(Host.RunUntil(() => first.Find("LeaderBoardAvatar/AvatarPattern").GetComponent<Image>().sprite != Resources.Load<Sprite>("Images/100X100_blank_image")));
+            Assert.Empty(Host.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void PauseMenuSendsABugReportWithItsLevelAndLogsOut()
+    {
+        using (var server = new TestBackend())
+        {
+            Open(server, "ada", "rocket7");
+            Click("PersistentPauseButton");
+            Assert.True(Find("BugReportButton").activeSelf);
+            Click("BugReportButton");
+            Assert.True(Find("BugReportActivePanel").activeSelf);
+            var input = Find("BugReportActiveInput").GetComponent<InputField>();
+            input.text = "The ship vanished";
+            Click("BugReportActiveSendButton");
+            Assert.Equal(Color.red, Find("BugReportActiveDropdown").GetComponent<Image>().color);
+            Find("BugReportActiveDropdown").GetComponent<Dropdown>().value = 2;
+            input.text = "";
+            Click("BugReportActiveSendButton");
+            Assert.Equal(Color.red, Find("BugReportActiveInput").GetComponent<Image>().color);
+            input.text = "The ship vanished";
+            Click("BugReportActiveSendButton");
+            Assert.True(Host.RunUntil(() => Find("RobotMessagePanel").activeSelf));
+            Assert.Equal(Tr("RequestSubmitted"), Text("RobotMessageText"));
+            Assert.False(Find("BugReportActivePanel").activeSelf);
+
+            Click("NavigationLeaderboardButton");
+            Assert.True(Host.RunUntil(() => Text("LeaderboardClassTitle") == "Room 12"));
+
+            Click("PersistentPauseButton");
+            Click("LogoutButton");
+            Click("LogoutYesButton");
+            Assert.True(Host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == SceneLoader.LoginScene));
+            Assert.Empty(Host.Exceptions);
+        }
+    }
 }

@@ -13,6 +13,7 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction
     {
         volatile bool done;
+        readonly int frame = Time.frameCount;
 
         public WWW(string url)
         {
@@ -31,7 +32,8 @@ namespace UnityEngine
 
         public bool isDone { get { return done; } }
 
-        public override bool keepWaiting { get { return !done; } }
+        // As in Unity, a coroutine waiting on it resumes in a later frame, even when the file was read at once.
+        public override bool keepWaiting { get { return !done || Time.frameCount == frame; } }
 
         public void LoadImageIntoTexture(Texture2D texture)
         {
