@@ -94,9 +94,8 @@ public class DashboardAgentClockController : MonoBehaviour
             {
                 return false;
             }
-            // Locks only once more than 180 seconds are used; at exactly 180 the panel opens and
-            // expires at once.
-            if ( Singleton<Data>.Instance.currentStatistics.in_school_hours && int.Parse( Singleton<Data>.Instance.currentStatistics.time_spent_on_agent_store_today ) > 180 )
+            // Locks once 180 seconds are used.
+            if ( Singleton<Data>.Instance.currentStatistics.in_school_hours && int.Parse( Singleton<Data>.Instance.currentStatistics.time_spent_on_agent_store_today ) >= 180 )
             {
                 return true;
             }

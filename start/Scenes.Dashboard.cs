@@ -135,7 +135,10 @@ public static partial class Scenes
         Make("TurretPattern", turret, Img, typeof(DashboardTurretPatternListener));
         turret.gameObject.AddComponent<DashboardTurretController>();
         Make("DashboardIconDisplay", agent, Img, typeof(DashboardIconDisplayController));
-        Make("DashboardGenderSelectionPanel", agent);
+        var gender = Make("DashboardGenderSelectionPanel", agent).transform;
+        Make("BoyButton", gender, Btn);
+        Make("GirlButton", gender, Btn);
+        gender.gameObject.AddComponent<DashboardGenderSelectionController>();
         var dialog = Make("DashbaordAgentStoreDialogBox", agent).transform;
         Make("MessageLabel", dialog, Tmp);
         Make("YesButton", dialog, Btn);

@@ -207,15 +207,15 @@ public class DashboardTests
     }
 
     /// <summary>The student plays their next round on the server: attempts with the given weights
-    /// (correct when above 0) on its first problems, in the given game for the given seconds.</summary>
-    static void PlayRound(TestBackend server, string login, string password, string game, int seconds, params int[] weights)
+    /// (correct when above 0) on its first problems, in the given game for the given seconds and points.</summary>
+    static void PlayRound(TestBackend server, string login, string password, string game, int seconds, int points, params int[] weights)
     {
         JsonNode sprint = Call(server, "GET", "sprints/next.json", login, password);
         var attempts = new JsonArray(weights.Select((w, i) => (JsonNode)new JsonObject
         {
             ["problem_id"] = sprint["problems"][i]["id"].ToString(), ["weight"] = w, ["correct"] = w > 0
         }).ToArray());
-        var body = new JsonObject { ["sprint"] = new JsonObject { ["gametype"] = game, ["gameplay_seconds"] = seconds, ["attempts_attributes"] = attempts } };
+        var body = new JsonObject { ["sprint"] = new JsonObject { ["gametype"] = game, ["gameplay_seconds"] = seconds, ["points"] = points, ["attempts_attributes"] = attempts } };
         Call(server, "PUT", "sprints/" + sprint["id"] + ".json", login, password, body.ToJsonString());
     }
 
@@ -224,7 +224,7 @@ public class DashboardTests
     {
         using (var server = new TestBackend())
         {
-            PlayRound(server, "ada", "rocket7", "", 120, 7, 7, 9, 7, 4, 4, 3, 5, 6, 4);
+            PlayRound(server, "ada", "rocket7", "", 120, 0, 7, 7, 9, 7, 4, 4, 3, 5, 6, 4);
             Open(server, "ada", "rocket7");
             Click("NavigationProgressButton");
 
@@ -275,9 +275,9 @@ public class DashboardTests
     {
         using (var server = new TestBackend())
         {
-            PlayRound(server, "ben", "comet3", "Space Racer", 125);
-            PlayRound(server, "cleo", "nova5", "Space Racer", 200);
-            PlayRound(server, "dev", "orbit9", "Earth Defender", 60);
+            PlayRound(server, "ben", "comet3", "Space Racer", 125, 0);
+            PlayRound(server, "cleo", "nova5", "Space Racer", 200, 0);
+            PlayRound(server, "dev", "orbit9", "Earth Defender", 60, 0);
             Open(server, "ada", "rocket7");
             Click("NavigationLeaderboardButton");
             Assert.True(Host.RunUntil(() => Text("LeaderboardClassTitle") == "Room 12"));
@@ -331,6 +331,82 @@ public class DashboardTests
             Click("LogoutButton");
             Click("LogoutYesButton");
             Assert.True(Host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == SceneLoader.LoginScene));
+            Assert.Empty(Host.Exceptions);
+        }
+    }
+
+    static void OpenStore(string category)
+    {
+        Click("NavigationAgentButton");
+        Host.Run(0.2f);
+        Click("StoreCategory" + category + "Button");
+        Host.Run(0.2f);
+    }
+
+    [Fact]
+    public void StoreSellsAnItemCostingExactlyTheCreditsLeft()
+    {
+        using (var server = new TestBackend())
+        {
+            PlayRound(server, "dev", "orbit9", "", 60, 50);
+            Open(server, "dev", "orbit9");
+            OpenStore("COLOR");
+            Item("Red").GetComponent<Button>().onClick.Invoke();
+            Assert.True(Find("YesButton").activeSelf);
+            Click("YesButton");
+            Assert.True(Host.RunUntil(() => Price(Item("Red")) == Tr("Equiped")));
+            Assert.Equal(0, Credits(server, "dev", "orbit9"));
+            Assert.Equal("0", Text("DashboardProfileCreditsLabel"));
+            Assert.Empty(Host.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void StoreKeepsAnItemTheServerRefusesToSell()
+    {
+        using (var server = new TestBackend())
+        {
+            Open(server, "cleo", "nova5");
+            Call(server, "POST", "unlockable_purchases.json", "cleo", "nova5", "{\"unlockable_id\":\"9\"}");
+            Call(server, "POST", "unlockable_purchases.json", "cleo", "nova5", "{\"unlockable_id\":\"11\"}");
+            OpenStore("COLOR");
+            Item("Mint").GetComponent<Button>().onClick.Invoke();
+            Click("YesButton");
+            Assert.True(Host.RunUntil(() => !Find("YesButton").activeSelf));
+            Assert.Equal("Not enough credits", Text("MessageLabel"));
+            Assert.Equal("<sprite=0> 100", Price(Item("Mint")));
+            Assert.Equal(300, Data.Instance.currentStatistics.credits);
+            Assert.Equal("4", Equipped(server, "cleo", "nova5", "1"));
+        }
+    }
+
+    [Fact]
+    public void StoreIsClosedAtOnceWhenTheDailyTimeIsAllUsed()
+    {
+        using (var server = new TestBackend())
+        {
+            Call(server, "POST", "student_agent_panel_sessions.json", "ben", "comet3", "{\"seconds\":\"180\"}");
+            Open(server, "ben", "comet3");
+            Click("NavigationAgentButton");
+            Assert.True(Find("MissionPanel").activeSelf);
+            Assert.False(Find("NavigationAgentButton").GetComponent<Button>().interactable);
+            Assert.Equal(Tr("YouOnlySpend3Mins"), Text("RobotMessageText"));
+        }
+    }
+
+    [Fact]
+    public void GenderTabSetsTheGenderRedrawsTheAvatarAndSavesTheStudent()
+    {
+        using (var server = new TestBackend())
+        {
+            Open(server, "ben", "comet3");
+            OpenStore("GENDER");
+            Assert.True(Find("DashboardGenderSelectionPanel").activeSelf);
+            Assert.Empty(Items());
+            Click("GirlButton");
+            Assert.True(Data.Instance.currentStudent.is_girl);
+            Assert.Equal(Resources.Load<Sprite>("Images/Template Files/avatar-girl"), Find("DashboardAvatar").transform.Find("AvatarBase").GetComponent<Image>().sprite);
+            Assert.True(Host.RunUntil(() => (bool)Call(server, "POST", "sign_in.json", "ben", "comet3")["data"]["is_girl"]));
             Assert.Empty(Host.Exceptions);
         }
     }
