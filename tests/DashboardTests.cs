@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
@@ -11,6 +12,11 @@ using Xunit;
 /// and the agent store, against the REST server stand-in.</summary>
 public class DashboardTests
 {
+    static readonly Dictionary<string, string> Passwords = new Dictionary<string, string>
+    {
+        { "ada", "rocket7" }, { "ben", "comet3" }, { "cleo", "nova5" }, { "dev", "orbit9" }
+    };
+
     class Reply : IRequestDelegate
     {
         public bool done;
@@ -21,20 +27,17 @@ public class DashboardTests
 
     /// <summary>Signs in as RequestHandler does at login (store data, then the student), then opens the
     /// dashboard through SceneLoader and waits for its statistics.</summary>
-    static void Open(TestBackend server, string login, string password, bool tourDone = true)
+    static void Open(TestBackend server, string login, bool tourDone = true)
     {
         Host.Reset();
         Scenes.Register();
-        // TEMP until the login part's Persistent() holds the quality section.
-        foreach (var n in new[] { "HighQualityButton", "MedQualityButton", "LowQualityButton", "QualityFPSLabel", "QualitySpeedLabel" })
-            Object.DontDestroyOnLoad(Scenes.Make(n, null, typeof(Button), typeof(UnityEngine.UI.ProceduralImage.ProceduralImage), typeof(TextMeshProUGUI)));
         Scenes.Persistent();
         Data.Instance.ResetComponent();
         Host.Step(0.02f);
         server.Use();
         var reply = new Reply();
         RequestHandler.Instance.del = reply;
-        RequestHandler.Instance.SignIn(login, password);
+        RequestHandler.Instance.SignIn(login, Passwords[login]);
         Assert.True(Host.RunUntil(() => reply.done));
         Assert.Null(reply.error);
         Data.Instance.currentStudent.finished_walkthrough = tourDone;
@@ -52,27 +55,27 @@ public class DashboardTests
     static string Tr(string key) { return LocalizationManager.Instance.GetCurrentTranslation(key); }
 
     /// <summary>A request to the server as the given student, for the test's own input and checks.</summary>
-    static JsonNode Call(TestBackend server, string method, string path, string login, string password, string body = null)
+    static JsonNode Call(TestBackend server, string method, string path, string login, string body = null)
     {
         using (var client = new HttpClient())
         {
             var request = new HttpRequestMessage(new HttpMethod(method), server.Url + "/api/v5/" + path);
             request.Headers.Add("email", login);
-            request.Headers.Add("password", password);
+            request.Headers.Add("password", Passwords[login]);
             if (body != null) request.Content = new StringContent(body, Encoding.UTF8, "application/json");
             return JsonNode.Parse(client.Send(request).Content.ReadAsStringAsync().Result);
         }
     }
 
-    static string Equipped(TestBackend server, string login, string password, string categoryId)
+    static string Equipped(TestBackend server, string login, string categoryId)
     {
-        return Call(server, "GET", "user_equipped_unlockables.json", login, password)["user_equipped_unlockables"].AsArray()
+        return Call(server, "GET", "user_equipped_unlockables.json", login)["user_equipped_unlockables"].AsArray()
             .First(e => (string)e["unlockable_category_id"] == categoryId)["unlockable_id"].ToString();
     }
 
-    static int Credits(TestBackend server, string login, string password)
+    static int Credits(TestBackend server, string login)
     {
-        return (int)Call(server, "GET", "users/school_stats.json", login, password)["credits"];
+        return (int)Call(server, "GET", "users/school_stats.json", login)["credits"];
     }
 
     static AgentStoreUnlockableButtonBase[] Items()
@@ -95,7 +98,7 @@ public class DashboardTests
     {
         using (var server = new TestBackend())
         {
-            Open(server, "cleo", "nova5");
+            Open(server, "cleo");
 
             Assert.Equal("Cleo Diaz", Text("DashboardProfileNameLabel"));
             Assert.Equal("300", Text("DashboardProfileCreditsLabel"));
@@ -106,7 +109,7 @@ public class DashboardTests
             Assert.False(Find("MissionMultiplicationButton").GetComponent<Button>().interactable);
             Assert.True(Find("MissionAdditionButton").GetComponent<Button>().interactable);
             Assert.Equal(66, Find("ProgressHeatMapCardsPanel").transform.childCount);
-            Assert.Equal("offline", (string)Call(server, "PUT", "users/3/multiplayer_status.json", "cleo", "nova5", "{}")["status"]);
+            Assert.Equal("offline", (string)Call(server, "PUT", "users/3/multiplayer_status.json", "cleo", "{}")["status"]);
             Assert.False(Find("RobotMessagePanel").activeSelf);
             Assert.Empty(Host.Exceptions);
         }
@@ -117,7 +120,7 @@ public class DashboardTests
     {
         using (var server = new TestBackend())
         {
-            Open(server, "ben", "comet3", false);
+            Open(server, "ben", false);
             Assert.True(Find("RobotMessagePanel").activeSelf);
             Assert.Equal(Tr("Intro"), Text("RobotMessageText"));
             Assert.True(Find("NavigationAgentWalkthroughIndicator").activeSelf);
@@ -131,10 +134,10 @@ public class DashboardTests
             Assert.Equal(Tr("WalkthroughAgent"), Text("RobotMessageSmallText"));
             Click("NavigationProgressButton");
             Assert.Equal(Tr("WalkthroughProgress"), Text("RobotMessageSmallText"));
-            Assert.False((bool)Call(server, "POST", "sign_in.json", "ben", "comet3")["data"]["finished_walkthrough"]);
+            Assert.False((bool)Call(server, "POST", "sign_in.json", "ben")["data"]["finished_walkthrough"]);
 
             Click("NavigationMissionButton");
-            Assert.True(Host.RunUntil(() => (bool)Call(server, "POST", "sign_in.json", "ben", "comet3")["data"]["finished_walkthrough"]));
+            Assert.True(Host.RunUntil(() => (bool)Call(server, "POST", "sign_in.json", "ben")["data"]["finished_walkthrough"]));
             Assert.Empty(Host.Exceptions);
         }
     }
@@ -144,7 +147,7 @@ public class DashboardTests
     {
         using (var server = new TestBackend())
         {
-            Open(server, "ada", "rocket7");
+            Open(server, "ada");
             Click("NavigationAgentButton");
             Host.Run(0.2f);
             Assert.Equal(Tr("AstroPattern"), Text("DashBoardCategoryTitleTxt"));
@@ -152,13 +155,14 @@ public class DashboardTests
             Assert.Equal(Tr("Equiped"), Price(Item("Plain")));
             Assert.Equal("<sprite=0> 80", Price(Item("Stripes")));
             Assert.True(Find("DashboardAstronautDisplay").activeSelf);
+            Assert.True(Host.RunUntil(() => Find("AstronautPattern").GetComponent<Image>().sprite != null));
 
             Item("Stripes").GetComponent<Button>().onClick.Invoke();
             Assert.True(Find("DashbaordAgentStoreDialogBox").activeSelf);
             Click("YesButton");
             Assert.True(Host.RunUntil(() => !Find("DashbaordAgentStoreDialogBox").activeSelf));
-            Assert.Equal(40, Credits(server, "ada", "rocket7"));
-            Assert.Equal("13", Equipped(server, "ada", "rocket7", "4"));
+            Assert.Equal(40, Credits(server, "ada"));
+            Assert.Equal("13", Equipped(server, "ada", "4"));
             Assert.Equal(40, Data.Instance.currentStatistics.credits);
             Assert.Equal("40", Text("DashboardProfileCreditsLabel"));
             Assert.Equal(Tr("Equiped"), Price(Item("Stripes")));
@@ -166,7 +170,7 @@ public class DashboardTests
 
             Item("Plain").GetComponent<Button>().onClick.Invoke();
             Assert.True(Host.RunUntil(() => Price(Item("Plain")) == Tr("Equiped")));
-            Assert.Equal("12", Equipped(server, "ada", "rocket7", "4"));
+            Assert.Equal("12", Equipped(server, "ada", "4"));
 
             Click("StoreCategoryCOLORButton");
             Host.Run(0.2f);
@@ -174,15 +178,15 @@ public class DashboardTests
             Assert.Equal(6, Items().Length);
             Item("Blue").GetComponent<Button>().onClick.Invoke();
             Assert.True(Host.RunUntil(() => Price(Item("Blue")) == Tr("Equiped")));
-            Assert.Equal("2", Equipped(server, "ada", "rocket7", "1"));
-            Assert.Equal(40, Credits(server, "ada", "rocket7"));
+            Assert.Equal("2", Equipped(server, "ada", "1"));
+            Assert.Equal(40, Credits(server, "ada"));
             Assert.Equal(new Color32(0x55, 0xC2, 0xFF, 0xFF), (Color32)Find("AstronautColor").GetComponent<Image>().color);
 
             Item("Mint").GetComponent<Button>().onClick.Invoke();
             Assert.False(Find("YesButton").activeSelf);
             Click("NoButton");
             Assert.False(Find("DashbaordAgentStoreDialogBox").activeSelf);
-            Assert.Equal(40, Credits(server, "ada", "rocket7"));
+            Assert.Equal(40, Credits(server, "ada"));
             Assert.Empty(Host.Exceptions);
         }
     }
@@ -192,8 +196,8 @@ public class DashboardTests
     {
         using (var server = new TestBackend())
         {
-            Call(server, "POST", "student_agent_panel_sessions.json", "ben", "comet3", "{\"seconds\":\"165\"}");
-            Open(server, "ben", "comet3");
+            Call(server, "POST", "student_agent_panel_sessions.json", "ben", "{\"seconds\":\"165\"}");
+            Open(server, "ben");
             Click("NavigationAgentButton");
             Host.Run(1f);
             Assert.Equal("00:14", Find("clockText").GetComponent<Text>().text);
@@ -202,21 +206,21 @@ public class DashboardTests
             Assert.True(Host.RunUntil(() => Find("MissionPanel").activeSelf, 15f));
             Assert.False(Find("NavigationAgentButton").GetComponent<Button>().interactable);
             Assert.Equal(Tr("YouOnlySpend3Mins"), Text("RobotMessageText"));
-            Assert.Equal("175", Call(server, "GET", "users/school_stats.json", "ben", "comet3")["time_spent_on_agent_store_today"].ToString());
+            Assert.Equal("175", Call(server, "GET", "users/school_stats.json", "ben")["time_spent_on_agent_store_today"].ToString());
         }
     }
 
     /// <summary>The student plays their next round on the server: attempts with the given weights
     /// (correct when above 0) on its first problems, in the given game for the given seconds and points.</summary>
-    static void PlayRound(TestBackend server, string login, string password, string game, int seconds, int points, params int[] weights)
+    static void PlayRound(TestBackend server, string login, string game, int seconds, int points, params int[] weights)
     {
-        JsonNode sprint = Call(server, "GET", "sprints/next.json", login, password);
+        JsonNode sprint = Call(server, "GET", "sprints/next.json", login);
         var attempts = new JsonArray(weights.Select((w, i) => (JsonNode)new JsonObject
         {
             ["problem_id"] = sprint["problems"][i]["id"].ToString(), ["weight"] = w, ["correct"] = w > 0
         }).ToArray());
         var body = new JsonObject { ["sprint"] = new JsonObject { ["gametype"] = game, ["gameplay_seconds"] = seconds, ["points"] = points, ["attempts_attributes"] = attempts } };
-        Call(server, "PUT", "sprints/" + sprint["id"] + ".json", login, password, body.ToJsonString());
+        Call(server, "PUT", "sprints/" + sprint["id"] + ".json", login, body.ToJsonString());
     }
 
     [Fact]
@@ -224,8 +228,8 @@ public class DashboardTests
     {
         using (var server = new TestBackend())
         {
-            PlayRound(server, "ada", "rocket7", "", 120, 0, 7, 7, 9, 7, 4, 4, 3, 5, 6, 4);
-            Open(server, "ada", "rocket7");
+            PlayRound(server, "ada", "", 120, 0, 7, 7, 9, 7, 4, 4, 3, 5, 6, 4);
+            Open(server, "ada");
             Click("NavigationProgressButton");
 
             Assert.True(Find("ProgressPanel").activeSelf);
@@ -249,7 +253,7 @@ public class DashboardTests
     {
         using (var server = new TestBackend())
         {
-            Open(server, "cleo", "nova5");
+            Open(server, "cleo");
             Click("MissionAdditionButton");
             Assert.Equal("ARCADE", Text("DashboardProfileLevelLabel"));
             Click("MissionSubtractionButton");
@@ -275,10 +279,10 @@ public class DashboardTests
     {
         using (var server = new TestBackend())
         {
-            PlayRound(server, "ben", "comet3", "Space Racer", 125, 0);
-            PlayRound(server, "cleo", "nova5", "Space Racer", 200, 0);
-            PlayRound(server, "dev", "orbit9", "Earth Defender", 60, 0);
-            Open(server, "ada", "rocket7");
+            PlayRound(server, "ben", "Space Racer", 125, 0);
+            PlayRound(server, "cleo", "Space Racer", 200, 0);
+            PlayRound(server, "dev", "Earth Defender", 60, 0);
+            Open(server, "ada");
             Click("NavigationLeaderboardButton");
             Assert.True(Host.RunUntil(() => Text("LeaderboardClassTitle") == "Room 12"));
             Click("LeaderboardRacerButton");
@@ -305,7 +309,7 @@ public class DashboardTests
     {
         using (var server = new TestBackend())
         {
-            Open(server, "ada", "rocket7");
+            Open(server, "ada");
             Click("PersistentPauseButton");
             Assert.True(Find("BugReportButton").activeSelf);
             Click("BugReportButton");
@@ -348,14 +352,14 @@ public class DashboardTests
     {
         using (var server = new TestBackend())
         {
-            PlayRound(server, "dev", "orbit9", "", 60, 50);
-            Open(server, "dev", "orbit9");
+            PlayRound(server, "dev", "", 60, 50);
+            Open(server, "dev");
             OpenStore("COLOR");
             Item("Red").GetComponent<Button>().onClick.Invoke();
             Assert.True(Find("YesButton").activeSelf);
             Click("YesButton");
             Assert.True(Host.RunUntil(() => Price(Item("Red")) == Tr("Equiped")));
-            Assert.Equal(0, Credits(server, "dev", "orbit9"));
+            Assert.Equal(0, Credits(server, "dev"));
             Assert.Equal("0", Text("DashboardProfileCreditsLabel"));
             Assert.Empty(Host.Exceptions);
         }
@@ -366,9 +370,9 @@ public class DashboardTests
     {
         using (var server = new TestBackend())
         {
-            Open(server, "cleo", "nova5");
-            Call(server, "POST", "unlockable_purchases.json", "cleo", "nova5", "{\"unlockable_id\":\"9\"}");
-            Call(server, "POST", "unlockable_purchases.json", "cleo", "nova5", "{\"unlockable_id\":\"11\"}");
+            Open(server, "cleo");
+            Call(server, "POST", "unlockable_purchases.json", "cleo", "{\"unlockable_id\":\"9\"}");
+            Call(server, "POST", "unlockable_purchases.json", "cleo", "{\"unlockable_id\":\"11\"}");
             OpenStore("COLOR");
             Item("Mint").GetComponent<Button>().onClick.Invoke();
             Click("YesButton");
@@ -376,7 +380,7 @@ public class DashboardTests
             Assert.Equal("Not enough credits", Text("MessageLabel"));
             Assert.Equal("<sprite=0> 100", Price(Item("Mint")));
             Assert.Equal(300, Data.Instance.currentStatistics.credits);
-            Assert.Equal("4", Equipped(server, "cleo", "nova5", "1"));
+            Assert.Equal("4", Equipped(server, "cleo", "1"));
         }
     }
 
@@ -385,8 +389,8 @@ public class DashboardTests
     {
         using (var server = new TestBackend())
         {
-            Call(server, "POST", "student_agent_panel_sessions.json", "ben", "comet3", "{\"seconds\":\"180\"}");
-            Open(server, "ben", "comet3");
+            Call(server, "POST", "student_agent_panel_sessions.json", "ben", "{\"seconds\":\"180\"}");
+            Open(server, "ben");
             Click("NavigationAgentButton");
             Assert.True(Find("MissionPanel").activeSelf);
             Assert.False(Find("NavigationAgentButton").GetComponent<Button>().interactable);
@@ -399,14 +403,14 @@ public class DashboardTests
     {
         using (var server = new TestBackend())
         {
-            Open(server, "ben", "comet3");
+            Open(server, "ben");
             OpenStore("GENDER");
             Assert.True(Find("DashboardGenderSelectionPanel").activeSelf);
             Assert.Empty(Items());
             Click("GirlButton");
             Assert.True(Data.Instance.currentStudent.is_girl);
             Assert.Equal(Resources.Load<Sprite>("Images/Template Files/avatar-girl"), Find("DashboardAvatar").transform.Find("AvatarBase").GetComponent<Image>().sprite);
-            Assert.True(Host.RunUntil(() => (bool)Call(server, "POST", "sign_in.json", "ben", "comet3")["data"]["is_girl"]));
+            Assert.True(Host.RunUntil(() => (bool)Call(server, "POST", "sign_in.json", "ben")["data"]["is_girl"]));
             Assert.Empty(Host.Exceptions);
         }
     }
