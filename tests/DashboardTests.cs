@@ -98,6 +98,7 @@ public class DashboardTests
     {
         using (var server = new TestBackend())
         {
+            Call(server, "PUT", "users/3/multiplayer_status.json", "cleo", "{\"status\":\"lobby\"}");
             Open(server, "cleo");
 
             Assert.Equal("Cleo Diaz", Text("DashboardProfileNameLabel"));
@@ -109,8 +110,9 @@ public class DashboardTests
             Assert.False(Find("MissionMultiplicationButton").GetComponent<Button>().interactable);
             Assert.True(Find("MissionAdditionButton").GetComponent<Button>().interactable);
             Assert.Equal(66, Find("ProgressHeatMapCardsPanel").transform.childCount);
-            Assert.Equal("offline", (string)Call(server, "PUT", "users/3/multiplayer_status.json", "cleo", "{}")["status"]);
-            Assert.False(Find("RobotMessagePanel").activeSelf);
+            Assert.Equal(0, (int)Call(server, "GET", "users/3/players_online.json", "cleo")["class_players_online"]);
+            Assert.True(Find("RobotMessagePanel").activeSelf);
+            Assert.Equal(Copy.SubtractionLevel2Welcome(), Text("RobotMessageText"));
             Assert.Empty(Host.Exceptions);
         }
     }

@@ -407,7 +407,11 @@ public static class Db
     {
         JsonObject c = Classes[s.classId];
         JsonNode d = School["schoolday"];
-        string pool = s.procedure + s.level;
+        string pool = s.procedure + s.level, name = Name(s.procedure);
+        // A student new to a level after the first (no pretest there yet) is welcomed to it, one who finished
+        // everything hears so; the keys are the dashboard's. Anyone else gets the class message.
+        string message = s.done ? "GameCompleted" : (s.procedure != "+" || s.level > 1) && Stat(s, name + "_level" + s.level + "_pretest_date") == null
+            ? char.ToUpper(name[0]) + name.Substring(1) + "Level" + s.level + "Welcome" : S(c["message"]);
         return new JsonObject
         {
             ["school_name"] = S(School["name"]), ["school_id"] = S(School["id"]), ["school_location"] = S(School["location"]),
@@ -418,7 +422,7 @@ public static class Db
             ["schoolday_timezone_offset"] = I(d["timezone_offset"]), ["in_school_hours"] = InSchoolHours(),
             ["current_level"] = s.level, ["current_procedure"] = s.procedure,
             ["mastered_problems_count"] = s.Count(pool, 7, int.MaxValue), ["semi_mastered_problems_count"] = s.Count(pool, 3, 6),
-            ["total_problems_count"] = Pools[pool].Count, ["message_for_student_on_dashboard"] = S(c["message"]),
+            ["total_problems_count"] = Pools[pool].Count, ["message_for_student_on_dashboard"] = message,
             ["time_spent_on_agent_store_today"] = StoreSecondsToday(s).ToString()
         };
     }
