@@ -118,7 +118,7 @@ public class DashboardTests
     }
 
     [Fact]
-    public void NewStudentTourRunsAgentThenProgressTabAndSavesTheStudent()
+    public void NewStudentTourRunsAgentThenProgressTabThenPlaySavesTheStudentAndLoadsTheNextRound()
     {
         using (var server = new TestBackend())
         {
@@ -138,8 +138,10 @@ public class DashboardTests
             Assert.Equal(Tr("WalkthroughProgress"), Text("RobotMessageSmallText"));
             Assert.False((bool)Call(server, "POST", "sign_in.json", "ben")["data"]["finished_walkthrough"]);
 
-            Click("NavigationMissionButton");
-            Assert.True(Host.RunUntil(() => (bool)Call(server, "POST", "sign_in.json", "ben")["data"]["finished_walkthrough"]));
+            Click("DashboardPlayButton");
+            Assert.True(Host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Test"));
+            Assert.True((bool)Call(server, "POST", "sign_in.json", "ben")["data"]["finished_walkthrough"]);
+            Assert.Equal("Sprint::Pretest", Data.Instance.currentSprint.type);
             Assert.Empty(Host.Exceptions);
         }
     }
@@ -284,6 +286,9 @@ public class DashboardTests
             PlayRound(server, "ben", "Space Racer", 125, 0);
             PlayRound(server, "cleo", "Space Racer", 200, 0);
             PlayRound(server, "dev", "Earth Defender", 60, 0);
+            string round = Call(server, "POST", "multiplayer_rounds.json", "ben", "{}").ToString();
+            Call(server, "PUT", "multiplayer_rounds/" + round + ".json", "ben",
+                "{\"student_1_id\":\"2\",\"student_1_score\":10,\"student_2_id\":\"3\",\"student_2_score\":5,\"finished\":true}");
             Open(server, "ada");
             Click("NavigationLeaderboardButton");
             Assert.True(Host.RunUntil(() => Text("LeaderboardClassTitle") == "Room 12"));
@@ -298,6 +303,11 @@ public class DashboardTests
             Assert.True(first.Find("LeaderBoardAvatar/AvatarBase").GetComponent<Image>().enabled);
             Assert.Equal(new Color32(0xEA, 0x43, 0x7B, 0xFF), (Color32)first.Find("LeaderBoardAvatar/Ring").GetComponent<Image>().color);
             Assert.False(third.Find("LeaderBoardAvatar/AvatarBase").GetComponent<Image>().enabled);
+
+            Click("LeaderboardJetpackPartyButton");
+            Assert.Equal("Ben Carter", first.Find("NameLabel").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal(Tr("Wins") + " 1", first.Find("SecondLabel").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal(Tr("Losses") + " 1", Find("LeaderboardSecondPlace").transform.Find("ThirdLabel").GetComponent<TextMeshProUGUI>().text);
 
             Click("LeaderboardDefenderButton");
             Assert.Equal("Dev Patel", first.Find("NameLabel").GetComponent<TextMeshProUGUI>().text);
