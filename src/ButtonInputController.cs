@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// <summary>
 /// The HUD's input, sent to the scene's IEventController: the keypad "NumberButton0".."NumberButton9"
 /// and the keyboard's digit keys, the "PauseButton" (or Escape, which resumes when the pause menu is
-/// open) and the pause menu's "PausedResumeButton", and the learning-card "LearningCardNextButton"
+/// open) and the pause menu's "PausedResumeButton", "PausedMainMenuButton" and "PausedLogoutButton", and the learning-card "LearningCardNextButton"
 /// and "LearningCardBackButton". Buttons a HUD lacks are skipped.
 /// </summary>
 public class ButtonInputController : MonoBehaviour
@@ -30,6 +30,8 @@ public class ButtonInputController : MonoBehaviour
         }
         FindButton("PauseButton", () => eventController.Pause());
         FindButton("PausedResumeButton", () => eventController.UnPause());
+        FindButton("PausedMainMenuButton", () => eventController.MainMenuPressed());
+        FindButton("PausedLogoutButton", () => eventController.LogoutPressed());
         learningNextButton = FindButton("LearningCardNextButton", () => LearningNavigationPressed(learningNextButton, true));
         learningBackButton = FindButton("LearningCardBackButton", () => LearningNavigationPressed(learningBackButton, false));
         pauseMenu = ReferenceManager.Instance.Find("PauseMenuBlur");

@@ -27,6 +27,8 @@ public interface IEventController
     void NumberEntered(int number);
     void Pause();
     void UnPause();
+    void MainMenuPressed();
+    void LogoutPressed();
     void LearningNextTouched();
     void LearningBackTouched();
     void PrepareToChangeScenes();
