@@ -228,13 +228,13 @@ public class PostTestMenuController : MonoBehaviour, IRequestDelegate
 			if (numberCorrect != numberTotal)
 			{
 				postTestMasteredFractionLabel.text = num + "/66";
-				postTestNewlyMasteredLabel.text = "-" + num;
+				postTestNewlyMasteredLabel.text = "-" + (Singleton<Data>.Instance.currentSprint.MasteredAtLoad() - num);
 				postTestLearningCardsLabel.text = "+2";
 			}
 			else
 			{
 				postTestMasteredFractionLabel.text = ((num == 66) ? "42/66" : (num + "/66"));
-				postTestNewlyMasteredLabel.text = ((num == 66) ? "-24" : ("-" + num));
+				postTestNewlyMasteredLabel.text = ((num == 66) ? "-24" : ("-" + (Singleton<Data>.Instance.currentSprint.MasteredAtLoad() - num)));
 				postTestLearningCardsLabel.text = "-";
 			}
 

@@ -109,7 +109,6 @@ public class TestEventController : MonoBehaviour, IEventController {
 			Problem problem = mathController.GetNextProblem();
 			stateController.QuestionStarted();
 			questionDisplayController.QuestionStarted(problem);
-			timeController.StartMathCountdown();
 			stateController.inMathProblem = true;
 		} else {
 			// An empty queue ends the test.

@@ -216,7 +216,7 @@ public class TimeController : MonoBehaviour
 
     public void UnPause()
     {
-        if (isInMathCountDownMode == false)
+        if (isInMathCountDownMode == false && gamePaused)
         {
             Time.timeScale = cachedTimescale;
             var elapsed = DateTime.UtcNow - pauseElapsedStartTime;

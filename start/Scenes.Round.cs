@@ -116,11 +116,12 @@ public static partial class Scenes
         Make("PostGameNextRoundButton", postGame, typeof(Button));
         Make("PostGameMainMenuButton", postGame, typeof(Button));
 
-        // The points label prefabs, kept under an inactive holder so that only their clones run.
-        var prefabs = Make("Prefabs", t);
-        prefabs.SetActive(false);
-        Resources.Register("Prefabs/PointsLabel", Make("PointsLabel", prefabs.transform, typeof(TextMeshProUGUI), typeof(Rigidbody2D), typeof(PointsLabelLifespan)));
-        Resources.Register("Prefabs/PointsLabelWorld", Make("PointsLabelWorld", prefabs.transform, typeof(TextMeshPro), typeof(Rigidbody2D), typeof(PointsLabelLifespan)));
+        // The points label prefabs (assets once registered, kept across loads).
+        if (Resources.Load("Prefabs/PointsLabel") == null)
+        {
+            Resources.Register("Prefabs/PointsLabel", Make("PointsLabel", null, typeof(TextMeshProUGUI), typeof(Rigidbody2D), typeof(PointsLabelLifespan)));
+            Resources.Register("Prefabs/PointsLabelWorld", Make("PointsLabelWorld", null, typeof(TextMeshPro), typeof(Rigidbody2D), typeof(PointsLabelLifespan)));
+        }
 
         foreach (var type in new[] { typeof(MathController), typeof(StateController), typeof(TimeController), typeof(InfoController),
             typeof(QuestionDisplayController), typeof(ButtonInputController), typeof(FlashMessageController), typeof(PauseMenuController),
