@@ -188,4 +188,148 @@ public class MathRoundTests
             Assert.Empty(Host.Exceptions);
         }
     }
+    /// <summary>
+    /// A game scene's HUD. The game's own event controller belongs to the game parts; a resting
+    /// (disabled) one holds its place for the HUD here.
+    /// </summary>
+    static void GameHud()
+    {
+        var root = Scenes.SceneRoot();
+        Scenes.Hud(root.transform);
+        Scenes.EventController(root.transform, typeof(TestEventController)).GetComponent<TestEventController>().enabled = false;
+        root.SetActive(true);
+        Host.Step(0.02f);
+    }
+
+    [Fact]
+    public void PostGameSummaryShowsTheRoundSubmitsItAndGoesToTheNextRound()
+    {
+        using (var server = Session("ben", "comet3"))
+        {
+            PlayRoundDirectly(false, 0);
+            Request(() => RequestHandler.Instance.GetNextSprint());
+            GameHud();
+            Data.Instance.StartRound();
+            var fresh = Data.Instance.currentSprint.unmastered_problems;
+            for (int i = 0; i < 3; i++)
+                foreach (var p in fresh) Data.Instance.AddAttempt(new Attempt(p) { correct = true, weight = p == fresh[2] ? 1 : 3 });
+            Data.Instance.AddCredits(60);
+            Data.Instance.EndRound(95);
+            Hud<PostGameMenuController>().ShowPostGameMenu();
+
+            int total = Data.Instance.currentStatistics.total_problems_count;
+            Assert.Equal("<sprite=0> 60", Text("PostGameCreditsEarnedLabel"));
+            Assert.Equal("1:35", Text("PostGameGamePlayTimeLabel"));
+            Assert.Equal("1:35", Text("PostGamePlayTimeLabel2"));
+            Assert.EndsWith("Level1", Text("PostGameLevelLabel"));
+            Assert.Equal("2/" + total, Text("PostGameMasteredFractionLabel"));
+            Assert.Equal("1/" + total, Text("PostGameSemiMasteredFractionLabel"));
+            Assert.Equal("2", Text("PostGameNewlyMasteredLabel"));
+            Assert.Equal("3", Text("PostGameNewlySemiMasteredLabel"));
+            Assert.Equal("+2", Text("PostGameLearningCardsLabel"));
+
+            Press("PostGameNextRoundButton");
+            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "LearningCards", 20f));
+            Assert.Equal(2, Data.Instance.CurrentProblems().Length);
+            Assert.Empty(Host.Exceptions);
+        }
+    }
+    [Fact]
+    public void PointsLabelsFloatOverAnsweredProblemsAndCollectedObjects()
+    {
+        using (var server = Session("dev", "orbit9"))
+        {
+            PlayRoundDirectly(false, 0);
+            Request(() => RequestHandler.Instance.GetNextSprint());
+            GameHud();
+            var problem = Data.Instance.currentSprint.unmastered_problems[0];
+            Attempt attempt = null;
+            for (int i = 0; i < 3; i++) Data.Instance.AddAttempt(attempt = new Attempt(problem) { correct = true, weight = 3 });
+            var spawner = Hud<PointsLabelSpawner>();
+            var canvas = Hud<Canvas>();
+            spawner.SpawnMathProblemLabels(new Vector3(5, 5, 0), canvas, 20, attempt);
+
+            var label = canvas.GetComponentInChildren<PointsLabelLifespan>();
+            var text = label.GetComponent<TextMeshProUGUI>();
+            var seen = new System.Collections.Generic.List<string>();
+            while (label.gameObject.activeSelf && seen.Count < 10)
+            {
+                if (text.text != "" && (seen.Count == 0 || seen[seen.Count - 1] != text.text)) seen.Add(text.text);
+                Host.Step(0.02f);
+            }
+            var stats = Data.Instance.currentStatistics;
+            Assert.Equal(new[] { "<sprite=0> 20", "SuperFast", "<sprite=1>Mastered", "+2 LearningCards",
+                (stats.total_problems_count - 1) + " ProblemsLeftUntil " + stats.NextLevelSpelledOut() }, seen);
+            Assert.Equal(-5f, label.GetComponent<Rigidbody2D>().gravityScale);
+
+            // A wrong answer shows nothing; a collected object reuses the pooled label.
+            spawner.SpawnMathProblemLabels(Vector3.zero, canvas, 0, new Attempt(problem) { correct = false });
+            Assert.False(label.gameObject.activeSelf);
+            spawner.SpawnLittleLabelOnObject(Find("VirtualControls"), canvas, 5);
+            Host.Step(0.02f);
+            Assert.True(label.gameObject.activeSelf);
+            Assert.Equal("<sprite=0> 5", text.text);
+            Assert.Single(canvas.GetComponentsInChildren<PointsLabelLifespan>(true));
+            Assert.Empty(Host.Exceptions);
+        }
+    }
+    static bool ProblemOpen() { return Hud<StateController>().inMathProblem; }
+
+    [Fact]
+    public void PauseIsDeniedWhileAProblemIsOpenAndStopsTheRoundBetweenProblems()
+    {
+        using (var server = Session("ada", "rocket7"))
+        {
+            LoadNextRound("Test");
+            Assert.True(Host.RunUntil(ProblemOpen, 6f));
+            Press("PauseButton");
+            Assert.True(Find("PauseMenuBlur").activeSelf);
+            Assert.True(Find("PauseDeniedLabel").activeSelf);
+            Assert.Equal(1f, Time.timeScale);
+
+            // Resumed after the answer, when no pause had stopped the clock: the round goes on.
+            Type(Blank());
+            Assert.False(ProblemOpen());
+            Press("PausedResumeButton");
+            Assert.False(Find("PauseMenuBlur").activeSelf);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(Host.RunUntil(ProblemOpen, 2f));
+            Host.Run(3.5f);
+            Assert.False(Find("PauseDeniedLabel").activeSelf);
+
+            Answer(true);
+            Press("PauseButton");
+            Assert.Equal(0f, Time.timeScale);
+            Host.Run(2f);
+            Assert.False(ProblemOpen());
+            Input.PressKey(KeyCode.Escape);
+            Host.Step(0.02f);
+            Input.ReleaseKey(KeyCode.Escape);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(Find("PauseMenuBlur").activeSelf);
+            Assert.True(Host.RunUntil(ProblemOpen, 2f));
+
+            Press("PauseButton");
+            Press("PausedMainMenuButton");
+            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneLoader.DashboardScene));
+            Assert.Empty(Host.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void PauseMenuLogoutSignsOutToTheLogin()
+    {
+        using (var server = Session("ada", "rocket7"))
+        {
+            LoadNextRound("Test");
+            Press("PauseButton");
+            Press("PausedLogoutButton");
+            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneLoader.LoginScene, 20f));
+            var reply = new Reply();
+            RequestHandler.Instance.del = reply;
+            RequestHandler.Instance.GetStats();
+            Assert.True(Host.RunUntil(() => reply.done, 20f));
+            Assert.False(reply.ok);
+        }
+    }
 }
