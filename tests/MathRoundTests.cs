@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -189,16 +190,48 @@ public class MathRoundTests
         }
     }
     /// <summary>
-    /// A game scene's HUD. The game's own event controller belongs to the game parts; a resting
-    /// (disabled) one holds its place for the HUD here.
+    /// Stands in for a game's event controller (those belong to the game parts): records what the
+    /// HUD's pieces tell it.
     /// </summary>
-    static void GameHud()
+    class Recorder : MonoBehaviour, IEventController
+    {
+        public readonly List<string> calls = new List<string>();
+        public void UpdateCountdownDisplay(string text) { }
+        public void InitialCountdownOver() { }
+        public void TimeUpdated(string formattedTime) { calls.Add(formattedTime); }
+        public bool CanChangeTime() { return true; }
+        public void QuestionStarted() { }
+        public void QuestionRight() { calls.Add("right"); }
+        public void QuestionWrong() { calls.Add("wrong"); }
+        public void DisplayMathProblemResults(int points, Attempt attempt) { calls.Add(points + " w" + attempt.weight); }
+        public void TotalCreditsUpdated(int points) { calls.Add("credits " + points); }
+        public void EarnCreditsFromObject(GameObject obj, int weight) { }
+        public void StreakSet() { }
+        public void LittleObjectBeatPlayer() { }
+        public void BigObjectBeatPlayer() { }
+        public void GameEnding() { calls.Add("ending"); }
+        public void GameOver() { calls.Add("over"); }
+        public bool IsGameOver() { return false; }
+        public void NextRoundPressed() { }
+        public void NumberEntered(int number) { }
+        public void Pause() { }
+        public void UnPause() { }
+        public void MainMenuPressed() { }
+        public void LogoutPressed() { }
+        public void LearningNextTouched() { }
+        public void LearningBackTouched() { }
+        public void PrepareToChangeScenes() { }
+    }
+
+    /// <summary>A game scene's HUD, with a Recorder as its event controller.</summary>
+    static Recorder GameHud()
     {
         var root = Scenes.SceneRoot();
         Scenes.Hud(root.transform);
-        Scenes.EventController(root.transform, typeof(TestEventController)).GetComponent<TestEventController>().enabled = false;
+        var recorder = Scenes.EventController(root.transform, typeof(Recorder)).GetComponent<Recorder>();
         root.SetActive(true);
         Host.Step(0.02f);
+        return recorder;
     }
 
     [Fact]
@@ -251,7 +284,7 @@ public class MathRoundTests
 
             var label = canvas.GetComponentInChildren<PointsLabelLifespan>();
             var text = label.GetComponent<TextMeshProUGUI>();
-            var seen = new System.Collections.Generic.List<string>();
+            var seen = new List<string>();
             while (label.gameObject.activeSelf && seen.Count < 10)
             {
                 if (text.text != "" && (seen.Count == 0 || seen[seen.Count - 1] != text.text)) seen.Add(text.text);
@@ -331,5 +364,112 @@ public class MathRoundTests
             Assert.True(Host.RunUntil(() => reply.done, 20f));
             Assert.False(reply.ok);
         }
+    }
+    // ---- the rules the rounds rest on ------------------------------------------------------------
+
+    static string P(string id, int a, string op, int b, int c, int blank)
+    {
+        return "{\"id\":\"" + id + "\",\"first_operand\":" + a + ",\"procedure\":\"" + op + "\",\"second_operand\":" + b
+            + ",\"answer\":" + c + ",\"blank_position\":" + blank + ",\"level\":1}";
+    }
+
+    /// <summary>A HUD without server, for a round made from JSON the way RequestHandler makes it.</summary>
+    static Recorder RulesHud(string type, string problems, string more = "", Statistics stats = null)
+    {
+        Host.Reset();
+        Scenes.Register();
+        Scenes.Persistent();
+        Host.Run(0.1f);
+        Data.Instance.currentSprint = Sprint.CreateFromJSON("{\"id\":\"9\",\"type\":\"" + type + "\",\"level\":\"1\",\"procedure\":\"+\",\"problems\":[" + problems + "]" + more + "}");
+        if (stats != null) Data.Instance.currentSprint.SetCurrentStats(Data.Instance.currentStatistics = stats);
+        return GameHud();
+    }
+
+    static string Enter(Recorder recorder, MathController mc, int value)
+    {
+        recorder.calls.Clear();
+        foreach (char c in value.ToString()) mc.NumberEntered(c - '0');
+        return string.Join(",", recorder.calls);
+    }
+
+    static Attempt Last() { return Data.Instance.currentSprint.attempts.Last(); }
+
+    [Fact]
+    public void TypedDigitsAreCheckedAgainstTheBlankOrTheWholeProblemPart()
+    {
+        var rec = RulesHud("Sprint::Pretest", P("1", 7, "+", 5, 12, 3) + "," + P("2", 7, "+", 5, 12, 2) + "," + P("3", 3, "*", 4, 12, 1));
+        var mc = Hud<MathController>();
+        mc.testProblemsQueue = new Queue<Problem>(Data.Instance.CurrentProblems());
+
+        mc.GetNextProblem();
+        Assert.Equal("", Enter(rec, mc, 1));
+        Assert.Equal("right", Enter(rec, mc, 2));
+        mc.SubmitAttempt();
+        Assert.True(Last().correct);
+        Assert.Equal(12, Last().attempted_answer);
+        mc.ResetAnswer();
+        mc.GetNextProblem();
+        Assert.Equal("wrong", Enter(rec, mc, 1));
+        mc.SubmitAttempt();
+        Assert.False(Last().correct);
+        Assert.Equal(1, Last().attempted_answer);
+        mc.ResetAnswer();
+        mc.GetNextProblem();
+        Assert.Equal("right", Enter(rec, mc, 3));
+
+        mc.StartTypeWholeProblemMode(1);
+        Assert.Equal("right", Enter(rec, mc, 3));
+        mc.StartTypeWholeProblemMode(2);
+        Assert.Equal("right", Enter(rec, mc, 4));
+        mc.StartTypeWholeProblemMode(3);
+        Assert.Equal("wrong", Enter(rec, mc, 13));
+        Assert.Equal(3, Data.Instance.currentSprint.high_streak);
+        mc.ResetAnswer();
+        mc.SubmitAttempt();
+        Assert.Equal(-1, Last().attempted_answer);
+    }
+
+    [Fact]
+    public void OneMissOfTwentyFourIsRetriedOncePerTestRound()
+    {
+        var rec = RulesHud("Sprint::Pretest", string.Join(",", Enumerable.Range(1, 24).Select(i => P("" + i, i, "+", 1, i + 1, 3))));
+        var mc = Hud<MathController>();
+        mc.testProblemsQueue = new Queue<Problem>(Data.Instance.CurrentProblems());
+        for (int i = 1; i <= 25; i++)
+        {
+            Problem p = mc.GetNextProblem();
+            Enter(rec, mc, p.id == "5" ? 9 : p.answer);
+            mc.SubmitAttempt();
+            mc.ResetAnswer();
+            if (i == 24)
+            {
+                Assert.Equal(23, Data.Instance.NumberOfAttempts());
+                Assert.Equal("5", mc.testProblemsQueue.Single().id);
+            }
+        }
+        Assert.False(mc.HasMoreProblems());
+        Assert.Equal(24, Data.Instance.NumberOfAttempts());
+        Assert.Equal(23, Data.Instance.NumberOfCorrectAttempts());
+    }
+
+    [Fact]
+    public void GameAnswersScoreAndWeighByTheirTime()
+    {
+        var rec = RulesHud("Sprint::Game", P("u", 2, "+", 2, 4, 3), ",\"unmastered_problems\":[" + P("u", 2, "+", 2, 4, 3) + "]");
+        var mc = Hud<MathController>();
+        mc.gameMode = GameMode.Game;
+        var results = new List<string>();
+        foreach (var (right, seconds, multiplier) in new[] { (true, 1.0, 1), (true, 2.0, 3), (true, 4.0, 0), (false, 1.0, 2) })
+        {
+            Assert.Equal("u", mc.GetNextProblem().id);
+            Enter(rec, mc, right ? 4 : 5);
+            mc.SubmitAttempt();
+            Last()._startedAt = Last()._endedAt.AddSeconds(-seconds);
+            rec.calls.Clear();
+            mc.CalculateScore(multiplier);
+            results.AddRange(rec.calls);
+            mc.ResetAnswer();
+        }
+        Assert.Equal(new[] { "20 w3", "credits 20", "30 w2", "credits 50", "6 w1", "credits 56", "0 w0", "credits 56" }, results);
     }
 }
