@@ -472,4 +472,57 @@ public class MathRoundTests
         }
         Assert.Equal(new[] { "20 w3", "credits 20", "30 w2", "credits 50", "6 w1", "credits 56", "0 w0", "credits 56" }, results);
     }
+    [Fact]
+    public void TheClockCountsUpOrDownWithoutPausesAndEndsTheRound()
+    {
+        var rec = RulesHud("Sprint::Game", P("u", 2, "+", 2, 4, 3));
+        var tc = Hud<TimeController>();
+        tc.countDirectionIsDown = false;
+        tc.StartClock(DateTime.UtcNow.AddSeconds(-75.5));
+        tc.secondsPaused = 10;
+        Host.Step(0.02f);
+        Assert.Equal("1:05", rec.calls.Last());
+
+        // Counting down a 180 s round: GameEnding once in the last 10 s, GameOver at 0.
+        tc.countDirectionIsDown = true;
+        tc.secondsPaused = 0;
+        tc.StartClock(DateTime.UtcNow.AddSeconds(-175.5));
+        rec.calls.Clear();
+        Host.Step(0.02f);
+        Host.Step(0.02f);
+        Assert.Equal(new[] { "ending", "0:04", "0:04" }, rec.calls);
+
+        // A problem's own 10 s countdown shows "ss:cc", holds off pauses, and the round still ends under it.
+        tc.StartMathCountdown();
+        tc.Pause();
+        Assert.Equal(1f, Time.timeScale);
+        rec.calls.Clear();
+        Host.Step(0.02f);
+        Assert.Matches("^09:[0-9]{2}$", rec.calls.Single());
+        tc.CorrectClockTime(181);
+        rec.calls.Clear();
+        Host.Step(0.02f);
+        Host.Step(0.02f);
+        Assert.Equal("over", rec.calls[1]);
+        Assert.False(tc.isEnabled);
+    }
+
+    [Fact]
+    public void PosttestSummaryCountsTheMasteredProblemsLostByMisses()
+    {
+        var stats = RoundTests.LoadStatistics("{\"total_problems_count\":66}", new Dictionary<string, string>
+        {
+            { "addition_level1", "{\"1+1=?\":8,\"1+2=?\":9,\"1+3=?\":7,\"1+4=?\":2}" },
+        });
+        RulesHud("Sprint::Posttest", P("a", 1, "+", 1, 2, 3) + "," + P("b", 1, "+", 2, 3, 3) + "," + P("c", 1, "+", 4, 5, 3), "", stats);
+        var problems = Data.Instance.CurrentProblems();
+        Data.Instance.AddAttempt(new Attempt(problems[0]) { correct = false });
+        Data.Instance.AddAttempt(new Attempt(problems[1]) { correct = false });
+        Data.Instance.AddAttempt(new Attempt(problems[2]) { correct = false });
+        Hud<PostTestMenuController>().SetScore(0, 3, 4.5f);
+        Assert.Equal("1/66", Text("PostTestMasteredFractionLabel"));
+        Assert.Equal("-2", Text("PostTestNewlyMasteredLabel"));
+        Assert.Equal("4:30", Text("PostTestTimeLabel"));
+        Assert.Equal("0%", Text("PostTestScorePercentLabel"));
+    }
 }
