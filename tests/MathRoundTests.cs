@@ -70,6 +70,8 @@ public class MathRoundTests
 
     static void Press(string name) { Find(name).GetComponent<Button>().onClick.Invoke(); }
 
+    static string Tr(string key) { return LocalizationManager.Instance.GetCurrentTranslation(key); }
+
     static T Hud<T>() { return GameObject.FindGameObjectWithTag("HUD").GetComponent<T>(); }
 
     /// <summary>Types a number on the HUD keypad.</summary>
@@ -109,7 +111,7 @@ public class MathRoundTests
             LoadNextRound("Test");
             Assert.Equal("Sprint::Pretest", Data.Instance.currentSprint.type);
             Assert.Equal("3", Text("InfoCountdownLabel"));
-            Assert.Equal("Pretest", Text("InfoReasonLabel"));
+            Assert.Equal(Tr("Pretest"), Text("InfoReasonLabel"));
             Assert.True(Host.RunUntil(() => Hud<StateController>().roundStarted, 6f));
             Assert.Equal("", Text("InfoCountdownLabel"));
 
@@ -120,7 +122,7 @@ public class MathRoundTests
             }
             Assert.Matches("^0:0[0-9]$", Text("InfoClockLabel"));
             Assert.True(Host.RunUntil(() => Find("PostTestMenuBlur").activeSelf));
-            Assert.Equal("PretestSummary", Text("PostTestTitle"));
+            Assert.Equal(Tr("PretestSummary"), Text("PostTestTitle"));
             Assert.Equal("22/24", Text("PostTestFractionLabel"));
             Assert.Equal("91%", Text("PostTestScorePercentLabel"));
             Assert.Equal("18", Text("PostTestLongestStreakLabel"));
@@ -151,7 +153,7 @@ public class MathRoundTests
             PlayRoundDirectly(false, 0);
             PlayRoundDirectly(true, 7);
             LoadNextRound("LearningCards");
-            Assert.Equal("LearningCardWelcome", Text("LearningInstructionLabel"));
+            Assert.Equal(Tr("LearningCardWelcome"), Text("LearningInstructionLabel"));
             Press("LearningCardGoButton");
             var cards = Data.Instance.CurrentProblems();
             Assert.Equal(2, cards.Length);
@@ -162,7 +164,7 @@ public class MathRoundTests
                 Assert.Equal((k + 1) + "/2", Text("LearningPageLabel"));
                 Assert.Equal(card.first_operand.ToString(), Text("LearningFirstOperandLabel"));
                 Assert.Equal("learningcards-bigcells-" + Math.Min(10, card.answer), Find("LearningAB1").GetComponent<Image>().sprite.name);
-                Prompt("TypeIt", 2f);
+                Prompt(Tr("TypeIt"), 2f);
                 Type(card.first_operand);
                 if (k == 0)
                 {
@@ -172,9 +174,9 @@ public class MathRoundTests
                 }
                 Type(card.second_operand);
                 Type(card.answer);
-                Prompt("SolveIt", 2.5f);
+                Prompt(Tr("SolveIt"), 2.5f);
                 Type(card.answer);
-                Assert.Equal(k == 0 ? "GoodJob" : "", Text("LearningInstructionLabel"));
+                Assert.Equal(k == 0 ? Tr("GoodJob") : "", Text("LearningInstructionLabel"));
                 Assert.Equal(k == 0, Interactable("LearningCardNextButton"));
                 Assert.Equal(k == 1, Interactable("LearningCardBackButton"));
                 if (k == 0) Press("LearningCardNextButton");
@@ -291,8 +293,8 @@ public class MathRoundTests
                 Host.Step(0.02f);
             }
             var stats = Data.Instance.currentStatistics;
-            Assert.Equal(new[] { "<sprite=0> 20", "SuperFast", "<sprite=1>Mastered", "+2 LearningCards",
-                (stats.total_problems_count - 1) + " ProblemsLeftUntil " + stats.NextLevelSpelledOut() }, seen);
+            Assert.Equal(new[] { "<sprite=0> 20", Tr("SuperFast"), "<sprite=1>" + Tr("Mastered"), "+2 " + Tr("LearningCards"),
+                (stats.total_problems_count - 1) + " " + Tr("ProblemsLeftUntil") + " " + stats.NextLevelSpelledOut() }, seen);
             Assert.Equal(-5f, label.GetComponent<Rigidbody2D>().gravityScale);
 
             // A wrong answer shows nothing; a collected object reuses the pooled label.
