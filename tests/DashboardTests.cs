@@ -397,12 +397,19 @@ public class DashboardTests
     }
 
     [Fact]
-    public void StoreIsClosedAtOnceWhenTheDailyTimeIsAllUsed()
+    public void StoreHasNoClockOutsideSchoolHoursAndIsClosedAtOnceWhenTheDailyTimeIsAllUsed()
     {
         using (var server = new TestBackend())
         {
             Call(server, "POST", "student_agent_panel_sessions.json", "ben", "{\"seconds\":\"180\"}");
             Open(server, "ben");
+            Data.Instance.currentStatistics.in_school_hours = false;
+            OpenStore("ASTRO_PATTERN");
+            Assert.False(Find("clockText").activeSelf);
+            Assert.Equal(2, Items().Length);
+
+            Data.Instance.currentStatistics.in_school_hours = true;
+            Click("NavigationMissionButton");
             Click("NavigationAgentButton");
             Assert.True(Find("MissionPanel").activeSelf);
             Assert.False(Find("NavigationAgentButton").GetComponent<Button>().interactable);
