@@ -74,10 +74,20 @@ public class MathRoundTests
 
     static T Hud<T>() { return GameObject.FindGameObjectWithTag("HUD").GetComponent<T>(); }
 
-    /// <summary>Types a number on the HUD keypad.</summary>
-    static void Type(int value)
+    /// <summary>Types a number on the HUD keypad, or on the keyboard's digit keys.</summary>
+    static void Type(int value, bool keys = false)
     {
-        foreach (char c in value.ToString()) Press("NumberButton" + c);
+        foreach (char c in value.ToString())
+        {
+            if (!keys)
+            {
+                Press("NumberButton" + c);
+                continue;
+            }
+            Input.ReleaseKey(KeyCode.Alpha0 + (c - '0'));
+            Input.PressKey(KeyCode.Alpha0 + (c - '0'));
+            Host.Step(0.02f);
+        }
     }
 
     /// <summary>The value of the empty slot of the game question panel, worked out from the others.</summary>
@@ -95,12 +105,12 @@ public class MathRoundTests
     }
 
     /// <summary>Answers the open test problem, right or with a wrong first digit.</summary>
-    static void Answer(bool right)
+    static void Answer(bool right, bool keys = false)
     {
         Assert.True(Host.RunUntil(() => Hud<StateController>().inMathProblem && !Hud<StateController>().inMathProblemAnswered));
         int answer = Blank();
-        if (right) Type(answer);
-        else Type((answer.ToString()[0] - '0' + 1) % 10);
+        if (right) Type(answer, keys);
+        else Type((answer.ToString()[0] - '0' + 1) % 10, keys);
     }
 
     [Fact]
@@ -112,15 +122,18 @@ public class MathRoundTests
             Assert.Equal("Sprint::Pretest", Data.Instance.currentSprint.type);
             Assert.Equal("3", Text("InfoCountdownLabel"));
             Assert.Equal(Tr("Pretest"), Text("InfoReasonLabel"));
+            Assert.Equal(Copy.PreTestWelcome("24"), Text("FlashMessageLabel"));
             Assert.True(Host.RunUntil(() => Hud<StateController>().roundStarted, 6f));
             Assert.Equal("", Text("InfoCountdownLabel"));
 
             for (int i = 0; i < 24; i++)
             {
-                Answer(i != 2 && i != 5);
+                Answer(i != 2 && i != 5, i > 20);
                 if (i == 1) Assert.Equal(51, Hud<StateController>().streakPercent);
             }
             Assert.Matches("^0:0[0-9]$", Text("InfoClockLabel"));
+            Assert.True(Find("Streak3LParticles").GetComponent<ParticleSystem>().isPlaying);
+            Assert.False(Find("Streak4RParticles").GetComponent<ParticleSystem>().isPlaying);
             Assert.True(Host.RunUntil(() => Find("PostTestMenuBlur").activeSelf));
             Assert.Equal(Tr("PretestSummary"), Text("PostTestTitle"));
             Assert.Equal("22/24", Text("PostTestFractionLabel"));
@@ -130,7 +143,9 @@ public class MathRoundTests
             Assert.Equal("+2", Text("PostTestLearningCardsLabel"));
             Assert.False(Find("InfoTopPanel").activeSelf);
 
-            Host.Run(1f);
+            Press("PostTestNextRoundButton");
+            Assert.True(Host.RunUntil(() => Data.Instance.currentSprint.type == "Sprint::Game", 20f));
+            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneLoader.SceneName(Data.Instance.currentGameType)));
             Request(() => RequestHandler.Instance.GetStats());
             Assert.Equal(91, Data.Instance.currentStatistics.addition_level1_pretest_percent);
             Assert.Empty(Host.Exceptions);
