@@ -197,6 +197,10 @@ public class MathRoundTests
                 if (k == 0) Press("LearningCardNextButton");
             }
             Assert.Equal(2, Data.Instance.NumberOfAttempts());
+            Press("LearningCardBackButton");
+            Assert.Equal("1/2", Text("LearningPageLabel"));
+            Assert.Equal(cards[0].answer.ToString(), Text("LearningAnswerLabel"));
+            Assert.False(Interactable("LearningCardBackButton"));
 
             Press("LearningNextRoundButton");
             string next = SceneLoader.SceneName(Data.Instance.currentGameType);
