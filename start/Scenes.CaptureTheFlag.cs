@@ -185,64 +185,36 @@ public static partial class Scenes
         root.SetActive(true);
     }
 
-    /// <summary>The in-game HUD the event controller and its helpers look up.</summary>
+    /// <summary>The shared in-game HUD with the Capture The Flag parts: the team ranking, the question
+    /// (battery) button, the arrow keys and the post-game team menu.</summary>
     static void CtfHud(Transform parent)
     {
-        var hud = Make("CTFHUD", parent);
-        hud.tag = "HUD";
+        var hud = Hud(parent);
+        hud.name = "CTFHUD";
         var h = hud.transform;
-        Many(h, Label, "PausedLabel", "PausedResumeButtonLabel", "PausedMainMenuButtonLabel", "PausedLogoutButtonLabel",
-            "PostGameCreditsEarnedLabel", "PostGameGamePlayTimeLabel", "PostGamePlayTimeLabel2", "PostGameLearningCardsLabel",
-            "PostGameNewlyMasteredLabel", "PostGameMasteredFractionLabel", "PostGameSemiMasteredFractionLabel",
-            "PostGameNewlySemiMasteredLabel", "PostGameLevelLabel", "GameQuestionFirstOperandLabel", "GameQuestionSecondOperandLabel",
-            "GameQuestionProcedureLabel", "GameQuestionAnswerLabel", "GameQuestionCorrectLabel", "LearningFirstOperandLabel",
-            "LearningSecondOperandLabel", "LearningProcedureLabel", "LearningEqualsLabel", "LearningAnswerLabel",
-            "LearningFirstOperandPlainTextLabel", "LearningSecondOperandPlainTextLabel", "LearningProcedurePlainTextLabel",
-            "LearningEqualsPlainTextLabel", "LearningAnswerPlainTextLabel", "LearningPageLabel", "LearningInstructionLabel",
-            "InfoClockLabel", "InfoCountdownLabel", "InfoReasonLabel", "InfoSubReasonLabel", "InfoCreditsLabel",
-            "InfoMasteredFractionLabel", "GoalScoreLabel", "PostMultiCreditsEarnedLabel", "TeamLabel1", "TeamLabel2",
-            "TeamSubText1", "TeamSubText2", "PostMultiLearningCardsLabel", "PostMultiNewlyMasteredLabel",
-            "PostMultiMasteredFractionLabel", "PostMultiSemiMasteredFractionLabel", "PostMultiNewlySemiMasteredLabel",
-            "PostMultiLevelLabel");
-        Many(h, new Type[0], "PauseMenuBlur", "PauseDeniedLabel", "PostGameMenuBlur", "LearningQuestionPanel", "LearningInfoPanel",
-            "InfoTopPanel", "PostMultMenuBlur", "PostMultiCrown");
-        Make("FlashMessageLabel", Make("FlashMessage", h).transform, typeof(TextMeshProUGUI));
-        Many(h, new[] { typeof(Button) }, "PostGameNextRoundButton", "PostGameMainMenuButton", "LearningNextRoundButton",
-            "PostMultiNextRoundButton", "PostMultiMainMenuButton", "QuestionButton");
-        Many(h, new[] { typeof(Image) }, "Streak1L", "Streak2L", "Streak3L", "Streak4L", "Streak1R", "Streak2R", "Streak3R",
-            "Streak4R", "BackgroundTeam1", "BackgroundTeam2", "TeamAColorPanel", "TeamBColorPanel");
-        Many(h, new[] { typeof(ParticleSystem) }, "Streak1LParticles", "Streak2LParticles", "Streak3LParticles", "Streak4LParticles",
-            "Streak1RParticles", "Streak2RParticles", "Streak3RParticles", "Streak4RParticles");
-        var question = Make("GameQuestionPanel", h);
-        Many(question.transform, new[] { typeof(UIMeshLine) }, "GameQuestionCorrectMeshLine", "GameQuestionFirstOperandGlowMeshLine",
-            "GameQuestionSecondOperandGlowMeshLine", "GameQuestionAnswerGlowMeshLine");
-        foreach (var bar in new[] { "InfoHealthBar", "InfoEnergyBar" }) Make("Fill", Make(bar, h).transform);
+        Many(h, Label, "GoalScoreLabel", "PostMultiCreditsEarnedLabel", "TeamLabel1", "TeamLabel2", "TeamSubText1", "TeamSubText2",
+            "PostMultiLearningCardsLabel", "PostMultiNewlyMasteredLabel", "PostMultiMasteredFractionLabel",
+            "PostMultiSemiMasteredFractionLabel", "PostMultiNewlySemiMasteredLabel", "PostMultiLevelLabel");
+        Many(h, new Type[0], "PostMultMenuBlur", "PostMultiCrown");
+        Many(h, new[] { typeof(Button) }, "PostMultiNextRoundButton", "PostMultiMainMenuButton", "QuestionButton");
+        Many(h, new[] { typeof(Image) }, "BackgroundTeam1", "BackgroundTeam2", "TeamAColorPanel", "TeamBColorPanel");
         foreach (var control in new[] { "LeftVirtualControl", "RightVirtualControl", "DownVirtualControl", "UpVirtualControl" })
         {
             var button = Make(control, h);
             Many(button.transform, new[] { typeof(Image) }, "FirstImage", "SecondImage");
             button.AddComponent<DownStateButton>();
         }
-        for (int i = 0; i <= 9; i++) Make("Button" + i, h, typeof(Button));
-        var ranking = Make("RankingPanel", h);
+        var ranking = h.Find("RankingPanel");
         for (int i = 1; i <= 16; i++)
         {
-            var panel = Make(i <= 8 ? "PlayerAvatar" + i : "PostMultiTeamPanel" + ((i - 9) / 4 + 1) + "Avatar" + ((i - 9) % 4 + 1), i <= 8 ? ranking.transform : h);
+            var panel = Make(i <= 8 ? "PlayerAvatar" + i : "PostMultiTeamPanel" + ((i - 9) / 4 + 1) + "Avatar" + ((i - 9) % 4 + 1), i <= 8 ? ranking : h);
             Make("NameLabel", panel.transform, typeof(TextMeshProUGUI));
             Avatar(panel.transform, typeof(RankingAvatarController));
             panel.AddComponent<CaptureTheFlagHUDAvatarPanel>();
         }
-        ranking.AddComponent<CaptureTheFlagHUDAvatarPanelController>();
-        if (Resources.Load("Prefabs/PointsLabel") == null)
-        {
-            Resources.Register("Prefabs/PointsLabel", Make("PointsLabel", null, typeof(TextMeshProUGUI), typeof(Rigidbody2D), typeof(PointsLabelLifespan)));
-            Resources.Register("Prefabs/PointsLabelWorld", Make("PointsLabelWorld", null, typeof(TextMeshPro), typeof(Rigidbody2D), typeof(PointsLabelLifespan)));
-        }
-        foreach (var type in new[] { typeof(PauseMenuController), typeof(PostGameMenuController), typeof(ProgressBarController),
-            typeof(TimeController), typeof(FlashMessageController), typeof(StateController), typeof(QuestionDisplayController),
-            typeof(ButtonInputController), typeof(InfoController), typeof(MathController), typeof(PointsLabelSpawner),
-            typeof(CaptureTheFlagPostMultiGameMenuController), typeof(CaptureTheFlagQuestionButtonController) })
-            hud.AddComponent(type);
+        ranking.gameObject.AddComponent<CaptureTheFlagHUDAvatarPanelController>();
+        hud.AddComponent<CaptureTheFlagPostMultiGameMenuController>();
+        hud.AddComponent<CaptureTheFlagQuestionButtonController>();
     }
 
     /// <summary>The robot prefab (tag Player), an asset: built inactive so that it never wakes.</summary>
