@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -25,8 +26,13 @@ public class CaptureTheFlagTests
                 .SetValue(RequestHandler.Instance, field == "username" ? "ada" : "rocket7");
         var data = Data.Instance;
         data.currentStudent = Student.CreateFromJSON("{\"id\":\"1\",\"name\":\"Ada Brooks\",\"is_girl\":true,\"color\":\"Green\"}");
-        data.currentStatistics = Statistics.CreateFromJSON("{\"current_grade\":\"3\",\"school_location\":\"Brookside\"}");
-        data.currentSprint = Sprint.CreateFromJSON("{\"id\":\"7\",\"type\":\"Sprint::Game\",\"level\":\"1\",\"procedure\":\"+\",\"problems\":[]}");
+        data.currentStatistics = RoundTests.LoadStatistics("{\"current_grade\":\"3\",\"school_location\":\"Brookside\"}", new Dictionary<string, string>());
+        // Every problem reads 2 + 3 = _ (answer 5).
+        var problems = Enumerable.Range(1, 6).Select(i => "{\"id\":\"" + i + "\",\"first_operand\":2,\"procedure\":\"+\",\"second_operand\":3,"
+            + "\"answer\":5,\"blank_position\":3,\"level\":1}");
+        data.currentSprint = Sprint.CreateFromJSON("{\"id\":\"7\",\"type\":\"Sprint::Game\",\"level\":\"1\",\"procedure\":\"+\",\"problems\":["
+            + string.Join(",", problems) + "]}");
+        data.currentSprint.SetCurrentStats(data.currentStatistics);
         data.currentGameType = GameType.CaptureTheFlag;
         // The store as the login loads it: one category per kind, Ada wearing the same item (its images on the server) in each.
         var kinds = new[] { "COLOR", "ICON", "ASTROPATTERN", "BOTPATTERN", "VISOR" };
@@ -126,6 +132,49 @@ public class CaptureTheFlagTests
             Assert.Equal("GOAL", ReferenceManager.Instance.Find("GoalManagerTeamA").GetComponent<CaptureTheFlagGoalManager>().baseTagText.text);
             string team = Ctf.GetMyTeamName(PhotonNetwork.player).ToUpper();
             Assert.Contains(Object.FindObjectsOfType<CaptureTheFlagAnnouncementBar>(), b => b.notificationText.text.ToUpper().Contains(team));
+            Assert.Empty(Host.Exceptions);
+        }
+    }
+
+    static void Press(string name)
+    {
+        ReferenceManager.Instance.Find(name).GetComponent<Button>().onClick.Invoke();
+    }
+
+    [Fact]
+    public void BatteryQuestionsLockMovementUntilAnsweredRight()
+    {
+        using (var server = new TestBackend())
+        {
+            Playing(server);
+            var movement = Robot(PhotonNetwork.player).GetComponent<CaptureTheFlagPlayerMovement>();
+            Press("QuestionButton");
+            Host.Run(1f);
+            Assert.True(movement.IsDisabled());
+            Assert.Contains(PhotonHost.Sent, s => s.method == "DisableMovementRPC" && Equals(s.target, PhotonTargets.Others));
+            Assert.Equal("2", Label("GameQuestionFirstOperandLabel"));
+            Press("NumberButton4");
+            Host.Run(4f);
+            Assert.True(movement.IsDisabled());
+
+            // Still locked, the next question comes when the battery (15 s) runs down.
+            var state = GameObject.FindGameObjectWithTag("HUD").GetComponent<StateController>();
+            Assert.False(state.inMathProblem);
+            Assert.True(Host.RunUntil(() => state.inMathProblem, 12f));
+            Host.Run(1f);
+            Assert.True(movement.IsDisabled());
+            int credits = Data.Instance.CurrentCredits();
+            Press("NumberButton5");
+            Host.Run(1f);
+            Assert.False(movement.IsDisabled());
+            Assert.True(Data.Instance.CurrentCredits() > credits);
+            Assert.Equal(2, Data.Instance.NumberOfAttempts());
+
+            // A right answer recharges the battery for 15 s.
+            Host.Run(13f);
+            Assert.False(movement.IsDisabled());
+            Host.Run(2f);
+            Assert.True(movement.IsDisabled());
             Assert.Empty(Host.Exceptions);
         }
     }
