@@ -151,12 +151,13 @@ public static partial class Scenes
 
         var world = Make("WorldDisplay", t, typeof(Canvas));
         var announcements = Make("Announcements", world.transform, typeof(VerticalLayoutGroup));
-        var bar = Make("AnnouncementBar", announcements.transform);
+        var bar = new GameObject("AnnouncementBar");
+        bar.SetActive(false);
         var barScript = bar.AddComponent<CaptureTheFlagAnnouncementBar>();
         barScript.notificationText = Add<TextMeshProUGUI>("AnnouncementText", bar.transform);
         barScript.background = Add<ProceduralImage>("AnnouncementBackground", bar.transform);
         barScript.border = Add<ProceduralImage>("AnnouncementBorder", bar.transform);
-        bar.SetActive(false);
+        Resources.Register("Prefabs/CaptureTheFlagAnnouncementBar", bar);
         var announcer = Make("CaptureTheFlagAnnouncementManager", t);
         announcer.AddComponent<PhotonView>().viewID = 2;
         var manager = announcer.AddComponent<CaptureTheFlagAnnouncementManager>();
@@ -210,7 +211,9 @@ public static partial class Scenes
             var panel = Make(i <= 8 ? "PlayerAvatar" + i : "PostMultiTeamPanel" + ((i - 9) / 4 + 1) + "Avatar" + ((i - 9) % 4 + 1), i <= 8 ? ranking : h);
             Make("NameLabel", panel.transform, typeof(TextMeshProUGUI));
             Avatar(panel.transform, typeof(RankingAvatarController));
-            panel.AddComponent<CaptureTheFlagHUDAvatarPanel>();
+            var slot = panel.AddComponent<CaptureTheFlagHUDAvatarPanel>();
+            slot.playerTeam = (i - 1) % 8 < 4 ? "A" : "B";
+            slot.playerIndex = (i - 1) % 4;
         }
         ranking.gameObject.AddComponent<CaptureTheFlagHUDAvatarPanelController>();
         hud.AddComponent<CaptureTheFlagPostMultiGameMenuController>();

@@ -63,7 +63,10 @@ public class CaptureTheFlagTests
         Host.Run(0.2f);
         ReferenceManager.Instance.Find("LobbyPlayerContainerCTF1").transform.Find("ReadyButton").GetComponent<Button>().onClick.Invoke();
         Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "CaptureTheFlag", 3f));
+        // Ben's client did what SetMyTeam does there: team B.
         Ctf.SetPlayerCustomString(peer, "team", "B");
+        Ctf.SetPlayerCustomString(peer, "myTeamName", Ctf.GetRoomCustomString("team_B_name"));
+        Ctf.SetPlayerCustomString(peer, "opponentTeamName", Ctf.GetRoomCustomString("team_A_name"));
         Ctf.SetPlayerCustomBool(peer, "is_girl", false);
         Ctf.SetPlayerCustomString(peer, "state", "waiting_to_start_game");
         return peer;
@@ -175,6 +178,49 @@ public class CaptureTheFlagTests
             Assert.False(movement.IsDisabled());
             Host.Run(2f);
             Assert.True(movement.IsDisabled());
+            Assert.Empty(Host.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void SpeedPowerupAnnouncementQueueAndRanking()
+    {
+        using (var server = new TestBackend())
+        {
+            var peer = Playing(server);
+            var names = Enumerable.Range(1, 8).Select(i => ReferenceManager.Instance.Find("PlayerAvatar" + i).transform.Find("NameLabel")
+                .GetComponent<TMPro.TextMeshProUGUI>().text).ToList();
+            Assert.Contains("Ada", names[0]);
+            Assert.Contains("Ben", names[4]);
+
+            // Jumping at the power-up in the air: faster for 3 s, 20 credits, back after 10 s.
+            var robot = Robot(PhotonNetwork.player);
+            var powerup = Object.FindObjectOfType<CaptureTheFlagSpeedPowerupManager>();
+            Input.PressKey(KeyCode.RightArrow);
+            Assert.True(Host.RunUntil(() => robot.transform.position.x > -300f, 3f));
+            Input.PressKey(KeyCode.UpArrow);
+            Assert.True(Host.RunUntil(() => !powerup.spriteRenderer.enabled, 2f));
+            Input.ReleaseKey(KeyCode.UpArrow);
+            Assert.Equal(20, Data.Instance.CurrentCredits());
+            var boost = robot.transform.Find("SpeedPowerupSystem").GetComponent<ParticleSystem>();
+            Host.Run(0.5f);
+            Assert.True(boost.isPlaying && robot.GetComponent<Rigidbody2D>().velocity.x > 1000f);
+            Host.Run(3f);
+            Assert.False(boost.isPlaying);
+            Host.Run(6f);
+            Assert.False(powerup.spriteRenderer.enabled);
+            Assert.True(Host.RunUntil(() => powerup.spriteRenderer.enabled, 2f));
+            Input.ReleaseKey(KeyCode.RightArrow);
+
+            // Ben's announcements: three bars at most, the fourth waits for the first to fade.
+            var manager = Object.FindObjectOfType<CaptureTheFlagAnnouncementManager>();
+            foreach (var key in new[] { "NotificationFlagPick", "NotificationFlagReturn", "NotificationGoalScore", "NotificationFlagPick" })
+                PhotonHost.PeerRPC(peer, 2, "DisplayAnnouncementRPC", key, Ctf.GetMyTeamNameKey(peer), Ctf.GetOpponentTeamNameKey(peer), 3f, peer.ID);
+            Assert.Equal(3, manager.announcementPool.Count(b => b.activeSelf));
+            Assert.Single(manager.waitingAnnouncements);
+            Host.Run(6.5f);
+            Assert.Empty(manager.waitingAnnouncements);
+            Assert.Single(manager.announcementPool, b => b.activeSelf);
             Assert.Empty(Host.Exceptions);
         }
     }
