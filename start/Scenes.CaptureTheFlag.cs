@@ -197,6 +197,7 @@ public static partial class Scenes
             "PostMultiLearningCardsLabel", "PostMultiNewlyMasteredLabel", "PostMultiMasteredFractionLabel",
             "PostMultiSemiMasteredFractionLabel", "PostMultiNewlySemiMasteredLabel", "PostMultiLevelLabel");
         Many(h, new Type[0], "PostMultMenuBlur", "PostMultiCrown");
+        h.Find("PostMultMenuBlur").gameObject.SetActive(false);
         Many(h, new[] { typeof(Button) }, "PostMultiNextRoundButton", "PostMultiMainMenuButton", "QuestionButton");
         Many(h, new[] { typeof(Image) }, "BackgroundTeam1", "BackgroundTeam2", "TeamAColorPanel", "TeamBColorPanel");
         foreach (var control in new[] { "LeftVirtualControl", "RightVirtualControl", "DownVirtualControl", "UpVirtualControl" })

@@ -12,9 +12,16 @@ public class CaptureTheFlagTests
 {
     static CTFMultiplayerData Ctf { get { return CTFMultiplayerData.Instance; } }
 
+    class Reply : IRequestDelegate
+    {
+        public bool done;
+        public void RequestSuccess(string responseText = "") { done = true; }
+        public void RequestError(string error, int statusCode) { Assert.Fail(error); }
+    }
+
     /// <summary>The session as the login leaves it: Ada's credentials, student, statistics and store
     /// categories (nothing equipped), a game sprint, Capture The Flag chosen.</summary>
-    static void SignedIn(TestBackend server)
+    static void SignedIn(TestBackend server, bool serverSprint)
     {
         Host.Reset();
         Scenes.Register();
@@ -33,6 +40,13 @@ public class CaptureTheFlagTests
         data.currentSprint = Sprint.CreateFromJSON("{\"id\":\"7\",\"type\":\"Sprint::Game\",\"level\":\"1\",\"procedure\":\"+\",\"problems\":["
             + string.Join(",", problems) + "]}");
         data.currentSprint.SetCurrentStats(data.currentStatistics);
+        if (serverSprint)
+        {
+            var reply = new Reply();
+            RequestHandler.Instance.del = reply;
+            RequestHandler.Instance.GetAdditionSprint();
+            Assert.True(Host.RunUntil(() => reply.done, 5f));
+        }
         data.currentGameType = GameType.CaptureTheFlag;
         // The store as the login loads it: one category per kind, Ada wearing the same item (its images on the server) in each.
         var kinds = new[] { "COLOR", "ICON", "ASTROPATTERN", "BOTPATTERN", "VISOR" };
@@ -49,14 +63,14 @@ public class CaptureTheFlagTests
     static PhotonPlayer Peer()
     {
         return PhotonHost.AddPeer(new Hashtable { { "name", "Ben" }, { "team", "Z" }, { "state", "connected_to_lobby" }, { "game_points", 0 },
-            { "has_flag", false }, { "is_ready_in_lobby", true }, { "student_id", "2" }, { "grade", "3" }, { "location", "Brookside" },
+            { "has_flag", false }, { "is_ready_in_lobby", true }, { "student_id", "2" }, { "sprint_id", "9" }, { "grade", "3" }, { "location", "Brookside" },
             { "color", "Blue" }, { "is_girl", "False" }, { "PrimaryColorId", "u" }, { "IconId", "u" }, { "PatternId", "u" }, { "BotPatternId", "u" }, { "VisorId", "u" } });
     }
 
     /// <summary>From the lobby (Ben ready, Ada clicks ready) to the arena, Ben's client arriving there on team B.</summary>
-    static PhotonPlayer ToArena(TestBackend server)
+    static PhotonPlayer ToArena(TestBackend server, bool serverSprint = false)
     {
-        SignedIn(server);
+        SignedIn(server, serverSprint);
         SceneManager.LoadScene("CaptureTheFlagLobby");
         Assert.True(Host.RunUntil(() => PhotonNetwork.room != null, 2f));
         var peer = Peer();
@@ -73,9 +87,9 @@ public class CaptureTheFlagTests
     }
 
     /// <summary>The round running: robots spawned, countdown over, the round posted.</summary>
-    static PhotonPlayer Playing(TestBackend server)
+    static PhotonPlayer Playing(TestBackend server, bool serverSprint = false)
     {
-        var peer = ToArena(server);
+        var peer = ToArena(server, serverSprint);
         Assert.True(Host.RunUntil(() => Robot(PhotonNetwork.player) != null && Robot(PhotonNetwork.player).GetComponent<CaptureTheFlagInputStateManager>().isEnabled, 15f));
         return peer;
     }
@@ -221,6 +235,58 @@ public class CaptureTheFlagTests
             Host.Run(6.5f);
             Assert.Empty(manager.waitingAnnouncements);
             Assert.Single(manager.announcementPool, b => b.activeSelf);
+            Assert.Empty(Host.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void GameOverSubmitsTheRoundAndTeamsThenMainMenu()
+    {
+        using (var server = new TestBackend())
+        {
+            ToArena(server, true);
+            // The round clock counts on the wall clock from the shared start time (30 s after the
+            // lobby's start), which the simulated frames outrun: this round ends 4 wall seconds from now.
+            CaptureTheFlagGlobalVariables.Instance.roundLengthSeconds = 4 - Ctf.SecondsUntilStart();
+            var menu = ReferenceManager.Instance.Find("PostMultMenuBlur");
+            Assert.True(Host.RunUntil(() => menu.activeSelf, 40f));
+            Host.Run(1f);
+            Assert.False(ReferenceManager.Instance.Find("EventController").activeSelf);
+            Assert.Contains("DRAW", Label("TeamSubText1").ToUpper());
+            var team1 = Ctf.ctfMultiplayerRoundTeam1;
+            Assert.Equal(Ctf.GetRoomCustomInt("ctf_multiplayer_team1_id").ToString(), team1.id);
+            Press("PostMultiMainMenuButton");
+            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneLoader.DashboardScene, 10f));
+            Assert.False(PhotonNetwork.connected);
+            Assert.Empty(Host.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void MasterHandsOverOnPauseAndAnEmptiedTeamEndsTheRound()
+    {
+        using (var server = new TestBackend())
+        {
+            var peer = Playing(server);
+            var robot = Robot(PhotonNetwork.player);
+            Host.Send(ReferenceManager.Instance.Find("EventController").GetComponent<CaptureTheFlagNetworkManager>(), "OnApplicationPause", true);
+            Host.Run(0.1f);
+            Assert.Equal(peer, PhotonNetwork.masterClient);
+
+            // Ben's client now runs the physics: here the robot only follows what it streams.
+            Input.PressKey(KeyCode.RightArrow);
+            Host.Run(1f);
+            Assert.Contains(PhotonHost.Sent, s => s.method == "TransmitInputStateRPC" && Equals(s.target, PhotonTargets.MasterClient));
+            var at = robot.transform.position;
+            PhotonHost.ReadView(501, peer, at + new Vector3(5000f, 0f, 0f), new Vector3(40f, 40f, 0f), new Vector2(1000f, 0f), true, 350f, true);
+            Host.Run(0.2f);
+            Assert.True(robot.transform.position.x > at.x + 4000f);
+            Input.ReleaseKey(KeyCode.RightArrow);
+
+            PhotonHost.RemovePeer(peer);
+            Assert.True(PhotonNetwork.isMasterClient);
+            Assert.Contains("QUIT", ReferenceManager.Instance.Find("PlayerAvatar5").transform.Find("NameLabel").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneLoader.DashboardScene, 5f));
             Assert.Empty(Host.Exceptions);
         }
     }
