@@ -290,4 +290,96 @@ public class CaptureTheFlagTests
             Assert.Empty(Host.Exceptions);
         }
     }
+
+    [Fact]
+    public void MasterDecidesStompsReturnsAndCreditsTheScorer()
+    {
+        using (var server = new TestBackend())
+        {
+            var peer = Playing(server);
+            var ada = Robot(PhotonNetwork.player);
+            var ben = Robot(peer);
+            Input.PressKey(KeyCode.RightArrow);
+            Assert.True(Host.RunUntil(() => Ctf.GetPlayerCustomBool(PhotonNetwork.player, "has_flag"), 5f));
+            Input.ReleaseKey(KeyCode.RightArrow);
+            Host.Run(1f);
+
+            // Ben drops onto Ada's head: she loses the flag where she stands, Ben earns 50 on his client.
+            ben.transform.position = ada.transform.position + new Vector3(0f, 700f, 0f);
+            float x = 0f;
+            Assert.True(Host.RunUntil(() => { x = ada.transform.position.x; return !Ctf.GetPlayerCustomBool(PhotonNetwork.player, "has_flag"); }, 2f));
+            Assert.False(Ctf.GetRoomCustomBool("flag_B_picked_up"));
+            Assert.Contains(PhotonHost.Sent, m => m.method == "PlayerScoredPointsRPC" && m.target == peer && (int)m.args[0] == 50);
+            Assert.False(ada.transform.Find("RobotPlayer").gameObject.activeSelf);
+
+            // Ben stands on his dropped flag and takes it home; Ada comes back at her base.
+            var flagB = ReferenceManager.Instance.Find("CaptureTheFlagFlagB");
+            Assert.InRange(flagB.transform.position.x, x - 50f, x + 50f);
+            Assert.True(Host.RunUntil(() => flagB.GetComponent<CaptureTheFlagFlagManager>().onBase, 2f));
+            Assert.Equal(Scenes.CtfBaseX, flagB.transform.position.x);
+            Host.Run(3f);
+            Assert.True(ada.transform.Find("RobotPlayer").gameObject.activeSelf && ada.transform.position.x < 0f);
+
+            // Ben takes Ada's flag to his base: the goal, its credits and its announcement are Ben's.
+            PhotonHost.Sent.Clear();
+            ben.transform.position = ReferenceManager.Instance.Find("CaptureTheFlagFlagA").transform.position + new Vector3(0f, 100f, 0f);
+            Assert.True(Host.RunUntil(() => Ctf.GetPlayerCustomBool(peer, "has_flag"), 2f));
+            ben.transform.position = new Vector3(Scenes.CtfBaseX, 240f, 0f);
+            Assert.True(Host.RunUntil(() => Ctf.GetRoomCustomInt("game_points_team_B") == 1, 2f));
+            Assert.Contains(PhotonHost.Sent, m => m.method == "PlayerScoredPointsRPC" && m.target == peer && (int)m.args[0] == 800);
+            Assert.Contains(PhotonHost.Sent, m => m.method == "DisplayAnnouncementRPC" && (string)m.args[0] == "NotificationGoalScore"
+                && (string)m.args[1] == Ctf.GetMyTeamNameKey(peer));
+            Assert.Equal(20, Data.Instance.CurrentCredits());
+            Assert.Empty(Host.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void RoomRulesTeamsStartReadinessAndTheReport()
+    {
+        Host.Reset();
+        Scenes.Register();
+        Scenes.Persistent();
+        PhotonHost.JoinRoom();
+        Ctf.SetDefaultRoomCustomProperties();
+        Ctf.SetPlayerCustomString(PhotonNetwork.player, "team", "Z");
+        var ben = Peer();
+        Assert.False(Ctf.ShouldStartGame());
+        Ctf.SetPlayerCustomBool(PhotonNetwork.player, "is_ready_in_lobby", true);
+        Assert.True(Ctf.ShouldStartGame());
+        var cleo = Peer();
+        Assert.False(Ctf.ShouldStartGame());
+        var dev = Peer();
+        Ctf.SetPlayerCustomBool(dev, "is_ready_in_lobby", false);
+        Assert.True(Ctf.ShouldStartGame());
+        Ctf.SetPlayerCustomBool(ben, "is_ready_in_lobby", false);
+        Assert.False(Ctf.ShouldStartGame());
+
+        // Teams alternate along the actor numbers; a leaver stays in the report once.
+        Ctf.SetMyTeam();
+        Assert.Equal("A", Ctf.GetPlayerCustomString(PhotonNetwork.player, "team"));
+        foreach (var (p, team, points) in new[] { (ben, "B", 2), (cleo, "A", 1), (dev, "B", 0) })
+        {
+            Ctf.SetPlayerCustomString(p, "team", team);
+            Ctf.SetPlayerCustomBool(p, "is_girl", false);
+            Ctf.SetPlayerCustomInt(p, "game_points", points);
+        }
+        Ctf.SetPlayerCustomString(PhotonNetwork.player, "student_id", "1");
+        Ctf.SetPlayerCustomString(PhotonNetwork.player, "sprint_id", "8");
+        Ctf.SetPlayerCustomInt(PhotonNetwork.player, "game_points", 0);
+        Ctf.SavePlayerData(ben);
+        PhotonHost.RemovePeer(ben);
+        Assert.Equal(new[] { ben.ID, dev.ID }, Ctf.AllOnlineAndOfflineOrderedPlayersForTeam("B").Select(p => p.ID));
+        Assert.True(Ctf.CheckIfPlayerQuit(ben.ID));
+        Ctf.SetRoomCustomInt("game_points_team_A", 1);
+        Ctf.SetRoomCustomInt("game_points_team_B", 2);
+        Ctf.SetRoomCustomInt("ctf_multiplayer_team1_id", 11);
+        Ctf.SetRoomCustomInt("ctf_multiplayer_team2_id", 12);
+        Ctf.CreateCtfMultiplayerRoundTeams();
+        var a = Ctf.ctfMultiplayerRoundTeam1;
+        var b = Ctf.ctfMultiplayerRoundTeam2;
+        Assert.Equal(("11", 1, 8, 1, 2, -1, false), (a.id, a.student_1_id, a.student_1_sprint_id, a.student_2_score, a.student_2_id, a.student_3_id, a.won_game));
+        Assert.Equal(("12", 2, 2, 9, true), (b.id, b.student_1_score, b.student_1_id, b.student_1_sprint_id, b.won_game));
+        Assert.Empty(Host.Exceptions);
+    }
 }
