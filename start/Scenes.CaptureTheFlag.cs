@@ -21,23 +21,23 @@ public static partial class Scenes
     }
 
     /// <summary>Named children, each with the components given.</summary>
-    static void Many(Transform parent, Type[] components, params string[] names)
+    static void CtfMany(Transform parent, Type[] components, params string[] names)
     {
         foreach (var name in names) Make(name, parent, components);
     }
 
-    static T Add<T>(string name, Transform parent) where T : Component
+    static T CtfAdd<T>(string name, Transform parent) where T : Component
     {
         return Make(name, parent, typeof(T)).GetComponent<T>();
     }
 
-    static readonly Type[] Label = { typeof(TextMeshProUGUI) };
+    static readonly Type[] CtfLabel = { typeof(TextMeshProUGUI) };
 
     /// <summary>An avatar as the avatar controllers look for it.</summary>
-    static void Avatar(Transform parent, Type controller)
+    static void CtfAvatar(Transform parent, Type controller)
     {
         var avatar = Make("Avatar", parent);
-        Many(avatar.transform, new[] { typeof(Image) }, "AvatarBase", "AvatarVisor", "AvatarIcon", "AvatarPattern");
+        CtfMany(avatar.transform, new[] { typeof(Image) }, "AvatarBase", "AvatarVisor", "AvatarIcon", "AvatarPattern");
         Make("Ring", avatar.transform, typeof(ProceduralImage));
         avatar.AddComponent(controller);
     }
@@ -51,19 +51,19 @@ public static partial class Scenes
         Make("WaitingPanel", t);
         Make("PlayerPanelContainer", t);
         var panel = Make("PlayerPanelContainerCTF", t).transform;
-        Many(t, new[] { typeof(Button) }, "ChooseClassButton", "ChoosePublicButton");
-        Many(t, Label, "JetpackPartySubTitleLabel", "SchoolPlayerCountLabel", "WorldPlayerCountLabel", "NameTeamA", "NameTeamB");
-        Many(t, new[] { typeof(Image) }, "NameGradientA", "NameGradientB", "GameTypeLogo");
+        CtfMany(t, new[] { typeof(Button) }, "ChooseClassButton", "ChoosePublicButton");
+        CtfMany(t, CtfLabel, "JetpackPartySubTitleLabel", "SchoolPlayerCountLabel", "WorldPlayerCountLabel", "NameTeamA", "NameTeamB");
+        CtfMany(t, new[] { typeof(Image) }, "NameGradientA", "NameGradientB", "GameTypeLogo");
         var waiting = Make("WaitingLobbyPlayerContainerCTF", t);
-        Avatar(waiting.transform, typeof(LobbyAvatarController));
+        CtfAvatar(waiting.transform, typeof(LobbyAvatarController));
         waiting.AddComponent<PhotonLobbyPlayerContainer>();
         for (int i = 1; i <= 8; i++)
         {
             var slot = Make("LobbyPlayerContainerCTF" + i, panel).transform;
-            Many(slot, Label, "NameLabel", "SchoolLabel", "StatusLabel");
+            CtfMany(slot, CtfLabel, "NameLabel", "SchoolLabel", "StatusLabel");
             Make("StatusImage", Make("StatusContainer", slot).transform, typeof(Image));
             Make("ReadyButtonLabel", Make("ReadyButton", slot, typeof(Button)).transform, typeof(TextMeshProUGUI));
-            Avatar(slot, typeof(LobbyAvatarController));
+            CtfAvatar(slot, typeof(LobbyAvatarController));
             slot.gameObject.AddComponent<PhotonLobbyPlayerContainer>();
         }
         Make("CTFLobbyHUD", t, typeof(PhotonLobbyHUDController), typeof(CaptureTheFlagPhotonLobby));
@@ -81,11 +81,11 @@ public static partial class Scenes
         cam.GetComponent<Camera>().orthographic = true;
 
         // The level: ground, both bases (goal triggers under the score manager) and both flags.
-        var ground = Add<BoxCollider2D>("Ground", t);
+        var ground = CtfAdd<BoxCollider2D>("Ground", t);
         ground.gameObject.layer = LayerMask.NameToLayer("Ground");
         ground.size = new Vector2(10000f, 1000f);
         ground.transform.position = new Vector3(0f, -500f, 0f);
-        var bounds = Add<BoxCollider2D>("LevelBounds", t);
+        var bounds = CtfAdd<BoxCollider2D>("LevelBounds", t);
         bounds.size = new Vector2(8000f, 4000f);
         bounds.isTrigger = true;
         bounds.transform.position = new Vector3(0f, 2000f, 0f);
@@ -113,18 +113,18 @@ public static partial class Scenes
             goal.AddComponent<PhotonView>().viewID = goalId++;
             var g = goal.AddComponent<CaptureTheFlagGoalManager>();
             g.myTeam = team;
-            g.baseTagText = Add<TextMeshProUGUI>("BaseTag", goal.transform);
+            g.baseTagText = CtfAdd<TextMeshProUGUI>("BaseTag", goal.transform);
             g.baseTagObj = g.baseTagText.gameObject;
-            g.baseFloatingTagText = Add<TextMeshProUGUI>("BaseFloatingTag", goal.transform);
-            g.goalAnimationSystem = Add<ParticleSystem>("GoalAnimation", goal.transform);
-            g.baseColorImage = Add<ProceduralImage>("BaseColor", goal.transform);
+            g.baseFloatingTagText = CtfAdd<TextMeshProUGUI>("BaseFloatingTag", goal.transform);
+            g.goalAnimationSystem = CtfAdd<ParticleSystem>("GoalAnimation", goal.transform);
+            g.baseColorImage = CtfAdd<ProceduralImage>("BaseColor", goal.transform);
             g.SurfaceBaseMaterial = Resources.Load<Material>("Materials/CaptureTheFlagBase" + team);
-            g.baseLogo = Add<SpriteRenderer>("BaseLogo", goal.transform);
-            g.baseTitle = Add<TextMeshPro>("BaseTitle", goal.transform);
-            g.boosterSystems = new[] { Add<ParticleSystem>("BaseBooster", goal.transform) };
-            g.baseSystem = Add<ParticleSystem>("BaseSystem", goal.transform);
-            g.baseArrow = Add<SpriteRenderer>("BaseArrow", goal.transform);
-            g.teamColorPanel = Add<Image>("BaseColorPanel", goal.transform);
+            g.baseLogo = CtfAdd<SpriteRenderer>("BaseLogo", goal.transform);
+            g.baseTitle = CtfAdd<TextMeshPro>("BaseTitle", goal.transform);
+            g.boosterSystems = new[] { CtfAdd<ParticleSystem>("BaseBooster", goal.transform) };
+            g.baseSystem = CtfAdd<ParticleSystem>("BaseSystem", goal.transform);
+            g.baseArrow = CtfAdd<SpriteRenderer>("BaseArrow", goal.transform);
+            g.teamColorPanel = CtfAdd<Image>("BaseColorPanel", goal.transform);
             Make("Team" + team + "BaseArrow", t);
             var spawn = Make("SpawnTeam" + team, t);
             spawn.transform.position = new Vector3(x, 240f, 0f);
@@ -140,8 +140,8 @@ public static partial class Scenes
         powerup.photonView = speed.AddComponent<PhotonView>();
         powerup.photonView.viewID = 6;
         powerup.circleCollider = speedBox;
-        powerup.spriteRenderer = Add<SpriteRenderer>("PowerupSprite", speed.transform);
-        powerup.effectsSystems = new[] { Add<ParticleSystem>("PowerupEffect", speed.transform) };
+        powerup.spriteRenderer = CtfAdd<SpriteRenderer>("PowerupSprite", speed.transform);
+        powerup.effectsSystems = new[] { CtfAdd<ParticleSystem>("PowerupEffect", speed.transform) };
 
         var spawner = Make("CaptureTheFlagPowerupSpawner", t);
         spawner.AddComponent<PhotonView>().viewID = 7;
@@ -154,9 +154,9 @@ public static partial class Scenes
         var bar = new GameObject("AnnouncementBar");
         bar.SetActive(false);
         var barScript = bar.AddComponent<CaptureTheFlagAnnouncementBar>();
-        barScript.notificationText = Add<TextMeshProUGUI>("AnnouncementText", bar.transform);
-        barScript.background = Add<ProceduralImage>("AnnouncementBackground", bar.transform);
-        barScript.border = Add<ProceduralImage>("AnnouncementBorder", bar.transform);
+        barScript.notificationText = CtfAdd<TextMeshProUGUI>("AnnouncementText", bar.transform);
+        barScript.background = CtfAdd<ProceduralImage>("AnnouncementBackground", bar.transform);
+        barScript.border = CtfAdd<ProceduralImage>("AnnouncementBorder", bar.transform);
         Resources.Register("Prefabs/CaptureTheFlagAnnouncementBar", bar);
         var announcer = Make("CaptureTheFlagAnnouncementManager", t);
         announcer.AddComponent<PhotonView>().viewID = 2;
@@ -165,11 +165,11 @@ public static partial class Scenes
         manager.announcementObj = bar;
         manager.maxAnnouncements = 3;
         var visuals = Make("ScoreVisuals", t).AddComponent<CaptureTheFlagScoreVisualManager>();
-        visuals.teamANameText = Add<TextMeshProUGUI>("TeamAScoreLabel", visuals.transform);
-        visuals.teamBNameText = Add<TextMeshProUGUI>("TeamBScoreLabel", visuals.transform);
+        visuals.teamANameText = CtfAdd<TextMeshProUGUI>("TeamAScoreLabel", visuals.transform);
+        visuals.teamBNameText = CtfAdd<TextMeshProUGUI>("TeamBScoreLabel", visuals.transform);
         var indicators = Make("OnScreenIndicators", t).AddComponent<CaptureTheFlagOnScreenIndicatorController>();
-        indicators.leftIndicatorText = Add<TextMeshProUGUI>("LeftIndicator", indicators.transform);
-        indicators.rightIndicatorText = Add<TextMeshProUGUI>("RightIndicator", indicators.transform);
+        indicators.leftIndicatorText = CtfAdd<TextMeshProUGUI>("LeftIndicator", indicators.transform);
+        indicators.rightIndicatorText = CtfAdd<TextMeshProUGUI>("RightIndicator", indicators.transform);
         indicators.leftIndicatorObj = indicators.leftIndicatorText.gameObject;
         indicators.rightIndicatorObj = indicators.rightIndicatorText.gameObject;
 
@@ -193,17 +193,17 @@ public static partial class Scenes
         var hud = Hud(parent);
         hud.name = "CTFHUD";
         var h = hud.transform;
-        Many(h, Label, "GoalScoreLabel", "PostMultiCreditsEarnedLabel", "TeamLabel1", "TeamLabel2", "TeamSubText1", "TeamSubText2",
+        CtfMany(h, CtfLabel, "GoalScoreLabel", "PostMultiCreditsEarnedLabel", "TeamLabel1", "TeamLabel2", "TeamSubText1", "TeamSubText2",
             "PostMultiLearningCardsLabel", "PostMultiNewlyMasteredLabel", "PostMultiMasteredFractionLabel",
             "PostMultiSemiMasteredFractionLabel", "PostMultiNewlySemiMasteredLabel", "PostMultiLevelLabel");
-        Many(h, new Type[0], "PostMultMenuBlur", "PostMultiCrown");
+        CtfMany(h, new Type[0], "PostMultMenuBlur", "PostMultiCrown");
         h.Find("PostMultMenuBlur").gameObject.SetActive(false);
-        Many(h, new[] { typeof(Button) }, "PostMultiNextRoundButton", "PostMultiMainMenuButton", "QuestionButton");
-        Many(h, new[] { typeof(Image) }, "BackgroundTeam1", "BackgroundTeam2", "TeamAColorPanel", "TeamBColorPanel");
+        CtfMany(h, new[] { typeof(Button) }, "PostMultiNextRoundButton", "PostMultiMainMenuButton", "QuestionButton");
+        CtfMany(h, new[] { typeof(Image) }, "BackgroundTeam1", "BackgroundTeam2", "TeamAColorPanel", "TeamBColorPanel");
         foreach (var control in new[] { "LeftVirtualControl", "RightVirtualControl", "DownVirtualControl", "UpVirtualControl" })
         {
             var button = Make(control, h);
-            Many(button.transform, new[] { typeof(Image) }, "FirstImage", "SecondImage");
+            CtfMany(button.transform, new[] { typeof(Image) }, "FirstImage", "SecondImage");
             button.AddComponent<DownStateButton>();
         }
         var ranking = h.Find("RankingPanel");
@@ -211,7 +211,7 @@ public static partial class Scenes
         {
             var panel = Make(i <= 8 ? "PlayerAvatar" + i : "PostMultiTeamPanel" + ((i - 9) / 4 + 1) + "Avatar" + ((i - 9) % 4 + 1), i <= 8 ? ranking : h);
             Make("NameLabel", panel.transform, typeof(TextMeshProUGUI));
-            Avatar(panel.transform, typeof(RankingAvatarController));
+            CtfAvatar(panel.transform, typeof(RankingAvatarController));
             var slot = panel.AddComponent<CaptureTheFlagHUDAvatarPanel>();
             slot.playerTeam = (i - 1) % 8 < 4 ? "A" : "B";
             slot.playerIndex = (i - 1) % 4;
@@ -230,8 +230,8 @@ public static partial class Scenes
         var r = robot.transform;
         var body = Make("RobotPlayer", r).transform;
         Make("flag", Make("FlagIcon", body).transform, typeof(SpriteRenderer));
-        Many(body, new[] { typeof(ParticleSystem) }, "Booster", "JumpSystem");
-        Many(body, new[] { typeof(SpriteRenderer) }, "shadow", "pattern", "Visor", "Icon", "RobotBase");
+        CtfMany(body, new[] { typeof(ParticleSystem) }, "Booster", "JumpSystem");
+        CtfMany(body, new[] { typeof(SpriteRenderer) }, "shadow", "pattern", "Visor", "Icon", "RobotBase");
         var tag = Make("QuestionTag", r).transform;
         Make("QuestionTagText", tag, typeof(TextMesh));
         Make("QuestionTagSprite1", tag, typeof(SpriteRenderer));
@@ -240,17 +240,17 @@ public static partial class Scenes
         Make("NameText", name, typeof(TextMeshPro));
         Make("PlayerIDLabel", r, typeof(TextMeshPro));
         // Robot boxes in local units (the robot is scaled 2): 240 wide, 480 high, pivot 240 above its feet.
-        var head = Add<CapsuleCollider2D>("Head", r);
+        var head = CtfAdd<CapsuleCollider2D>("Head", r);
         head.tag = "PlayerHead";
         head.isTrigger = true;
         head.size = new Vector2(80f, 20f);
         head.offset = new Vector2(0f, 55f);
-        var foot = Add<CapsuleCollider2D>("Foot", r);
+        var foot = CtfAdd<CapsuleCollider2D>("Foot", r);
         foot.isTrigger = true;
         foot.size = new Vector2(80f, 20f);
         foot.offset = new Vector2(0f, -115f);
         foot.gameObject.AddComponent<CaptureTheFlagFootColliderDetector>();
-        Many(r, new[] { typeof(ParticleSystem) }, "SpeedPowerupSystem", "Explosion", "LowQualityExplosion", "JetSystem", "SmokeSystem",
+        CtfMany(r, new[] { typeof(ParticleSystem) }, "SpeedPowerupSystem", "Explosion", "LowQualityExplosion", "JetSystem", "SmokeSystem",
             "SpawnExplosion", "SpawnLowQualityExplosion");
         Make("Bubble", r);
         robot.AddComponent<PhotonView>();
