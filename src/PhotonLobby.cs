@@ -18,6 +18,7 @@ public class PhotonLobby : MonoBehaviour, IRequestDelegate
     private string scope;
     private bool connectedToPhoton;
     private bool startingGame;
+    private bool statusSent;
 
     private void Start()
     {
@@ -69,6 +70,7 @@ public class PhotonLobby : MonoBehaviour, IRequestDelegate
         scope = roomScope;
         hud.SetSubtitle("Searching for players...");
         RequestHandler.Instance.del = this;
+        statusSent = true;
         RequestHandler.Instance.UpdateMultiplayerStatus("online", statusScope);
         JoinRoom();
     }
@@ -84,14 +86,22 @@ public class PhotonLobby : MonoBehaviour, IRequestDelegate
         RefreshRoom();
     }
 
-    // Players online, then the multiplayer status: both only refresh the counts. Without counts the
-    // scope buttons are still offered.
+    // Players online refresh the counts; once this player's status is online they are asked again,
+    // now counting this player. Without counts the scope buttons are still offered.
     public void RequestSuccess(string responseText = "")
     {
-        if (!startingGame)
+        if (startingGame)
         {
-            hud.RefreshPlayerCounts();
+            return;
         }
+        if (statusSent)
+        {
+            statusSent = false;
+            RequestHandler.Instance.del = this;
+            RequestHandler.Instance.GetPlayersOnline();
+            return;
+        }
+        hud.RefreshPlayerCounts();
     }
 
     public void RequestError(string error, int statusCode)

@@ -1,4 +1,4 @@
-// Stand-in for easy.JSON: JSON text to Hashtable (objects), ArrayList (arrays), string, double, bool and null,
+// Stand-in for easy.JSON: JSON text to Hashtable (objects), ArrayList (arrays), string, int, double, bool and null,
 // and back. Decoding reads the first value, ignores any text after it and gives null for malformed input;
 // encoding writes compact JSON with non-ASCII characters as \uXXXX and gives null for a value it cannot write.
 using System;
@@ -82,7 +82,10 @@ namespace easy
             }
             int start = i;
             while (i < s.Length && "+-0123456789.eE".IndexOf(s[i]) >= 0) i++;
-            return double.Parse(s.Substring(start, i - start), NumberStyles.Float, CultureInfo.InvariantCulture);
+            string number = s.Substring(start, i - start);
+            // Whole numbers come back as int (the scripts cast them so), others as double.
+            if (int.TryParse(number, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out int whole)) return whole;
+            return double.Parse(number, NumberStyles.Float, CultureInfo.InvariantCulture);
         }
 
         static string ParseString(string s, ref int i)
