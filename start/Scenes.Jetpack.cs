@@ -51,7 +51,12 @@ public static partial class Scenes
             camera.tag = "MainCamera";
             var hud = Hud(t);
             foreach (var side in new[] { "Left", "Right", "Up", "Down" })
-                Make("FirstImage", Make(side + "VirtualControl", hud.transform, typeof(DownStateButton)).transform, typeof(Image));
+            {
+                var control = Make(side + "VirtualControl", hud.transform);
+                Make("FirstImage", control.transform, typeof(Image));
+                Make("SecondImage", control.transform, typeof(Image));
+                control.AddComponent<DownStateButton>();
+            }
             RankingRows(hud.transform.Find("RankingPanel"), typeof(RankingAvatarController));
             var post = Make("PostMultMenuBlur", hud.transform).transform;
             Labels(post, "PostMultiCreditsEarnedLabel", "PostMultiPlaceLabel", "PostMultiLearningCardsLabel", "PostMultiNewlyMasteredLabel",
@@ -79,6 +84,8 @@ public static partial class Scenes
                 var pickup = Make("JetpackParty" + pool, prefabs.transform, typeof(PhotonView), typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Rigidbody2D),
                     typeof(AudioSource), typeof(DeathScript), typeof(PhotonNetworkPoolMember), typeof(PhotonDestroyOffscreen));
                 pickup.tag = pool;
+                pickup.GetComponent<BoxCollider2D>().size = new Vector2(40f, 40f);
+                pickup.GetComponent<Rigidbody2D>().gravityScale = 0f;
                 pickup.layer = pool == "Asteroid" ? 0 : 24;
                 pickup.GetComponent<PhotonNetworkPoolMember>().poolname = pool;
                 var death = pickup.GetComponent<DeathScript>();
@@ -98,6 +105,8 @@ public static partial class Scenes
     {
         var player = Make("JetpackPartyPlayer", parent, typeof(PhotonView), typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(AudioSource));
         player.tag = "Player";
+        player.GetComponent<BoxCollider2D>().size = new Vector2(100f, 100f);
+        player.GetComponent<Rigidbody2D>().gravityScale = 0f;
         var t = player.transform;
         Make("Bubble", t, typeof(SpriteRenderer));
         foreach (var system in new[] { "Explosion", "LowQualityExplosion", "JetSystem", "SmokeSystem", "RadiationPowerupSystem", "MagnetPowerupSystem" })
@@ -110,6 +119,8 @@ public static partial class Scenes
             typeof(JetpackPartyPlayerVisualController), typeof(JetpackPartyPlayerCollisionManager), typeof(JetpackPartyPlayerMonitor) })
             player.AddComponent(type);
         player.GetComponent<JetpackPartyPowerupManager>().explosionClips = new[] { new AudioClip() };
+        // The arrow keys stay on screen (as on a touch screen): a later player's InputState looks them up.
+        player.GetComponent<InputState>().showArrowKeys = true;
         Resources.Register(player.name, player);
         return player;
     }

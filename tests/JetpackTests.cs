@@ -95,4 +95,87 @@ public class JetpackTests
             Assert.Empty(Host.Exceptions);
         }
     }
+
+    static JetpackPartyNetworkManager Network() { return GameObject.FindGameObjectWithTag("EventController").GetComponent<JetpackPartyNetworkManager>(); }
+
+    static string Row(string panel, int i) { return ReferenceManager.Instance.Find(panel).transform.Find("Row" + i + "/NameLabel").GetComponent<TextMeshProUGUI>().text; }
+
+    /// <summary>Ada and Ben get ready in a class lobby and arrive in the game; the round starts.</summary>
+    static PhotonPlayer StartRound(TestBackend server, int roundSeconds)
+    {
+        EnterLobby(server);
+        MultiplayerData.Instance.roundTimeSeconds = roundSeconds;
+        Click("ChooseClassButton");
+        Assert.True(Host.RunUntil(() => PhotonNetwork.room != null));
+        var ben = PhotonHost.AddPeer(Props("2", "Ben"));
+        ben.SetCustomProperties(new Hashtable { { "is_ready_in_lobby", true } });
+        ReferenceManager.Instance.Find("LobbyPlayerContainer1").GetComponent<PhotonLobbyPlayerContainer>().ReadyButtonClicked();
+        Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "JetpackParty"));
+        Host.Run(0.5f);
+        PhotonHost.PeerRPC(ben, Scenes.JetpackEventView, "SomePlayerIsInGameSceneRPC", ben);
+        PhotonHost.PeerInstantiate(ben, "JetpackPartyPlayer", new Vector3(600, 0, 0), Quaternion.identity);
+        Assert.True(Host.RunUntil(() => Network().multiplayerGameState == MultiplayerGameState.GameInProgress));
+        return ben;
+    }
+
+    static void TypeAnswer(int? answer = null)
+    {
+        var problem = (Problem)typeof(MathController).GetField("currentProblem", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .GetValue(GameObject.FindGameObjectWithTag("HUD").GetComponent<MathController>());
+        int value = answer ?? (problem.blank_position == 1 ? problem.first_operand : problem.blank_position == 2 ? problem.second_operand : problem.answer);
+        foreach (char digit in value.ToString())
+        {
+            Input.PressKey(KeyCode.Alpha0 + (digit - '0'));
+            Host.Step(1f / 60f);
+            Input.ReleaseKey(KeyCode.Alpha0 + (digit - '0'));
+            Host.Step(1f / 60f);
+        }
+    }
+
+    [Fact]
+    public void RoundWithAPeerSpawnsScoresShieldsAndEndsWhenThePeerLeaves()
+    {
+        using (var server = new TestBackend())
+        {
+            var ben = StartRound(server, 180);
+            Assert.True(Host.Exceptions.Count == 0, "AFTERSTART " + string.Join("\n", Host.Exceptions));
+            var data = MultiplayerData.Instance;
+            Assert.True(Host.RunUntil(() => !string.IsNullOrEmpty(data.multiplayerRound.id)));
+            Assert.Contains(PhotonHost.Sent, s => s.method == "MasterSubmitedMultiplayerRoundRPC" && (string)s.args[0] == data.multiplayerRound.id);
+            Assert.Equal(new[] { 2, 1 }, new[] { data.multiplayerRound.student_1_id, data.multiplayerRound.student_2_id });
+            var players = GameObject.FindGameObjectsWithTag("Player");
+            Assert.Equal(2, players.Length);
+            var me = players.Single(p => p.GetComponent<PhotonView>().isLocal);
+
+            // The master's spawner sends pickups in; Ada flies into a diamond, Ben reports seven.
+            Assert.True(Host.RunUntil(() => GameObject.FindGameObjectsWithTag("Diamond").Length > 0, 30f));
+            var diamond = GameObject.FindGameObjectsWithTag("Diamond")[0];
+            diamond.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+            diamond.transform.position = me.transform.position;
+            Host.Run(0.2f);
+            Assert.Equal(1, data.GetMyPhotonPlayer().gamePoints);
+            PhotonHost.PeerRPC(ben, Scenes.JetpackEventView, "SomePlayerUpdatedDiamondsRPC", ben, 7);
+            Host.Step(1f / 60f);
+            Assert.StartsWith("Ben: <b><color=#A6E9FF>7", Row("RankingPanel", 1));
+            Assert.StartsWith("Ada", Row("RankingPanel", 2));
+
+            // A solar flare: the right answer raises the shield, so the eruption takes nothing.
+            var state = GameObject.FindGameObjectWithTag("HUD").GetComponent<StateController>();
+            Assert.True(Host.RunUntil(() => state.inMathProblem && GameObject.FindGameObjectWithTag("HUD").GetComponent<ButtonInputController>() != null, 30f));
+            Host.Run(1f);
+            TypeAnswer();
+            Assert.True(me.transform.Find("Bubble").gameObject.activeSelf);
+            Host.Run(12f);
+            Assert.Equal(1, data.GetMyPhotonPlayer().gamePoints);
+
+            // Ben leaves: he quits the ranking and, alone, Ada's round is over.
+            PhotonHost.RemovePeer(ben);
+            Host.Step(1f / 60f);
+            Assert.Contains("QUIT", Row("RankingPanel", 2));
+            Assert.True(Host.RunUntil(() => ReferenceManager.Instance.Find("PostMultMenuBlur").activeSelf, 30f));
+            Assert.False(PhotonNetwork.connected);
+            Assert.Equal("1<size=-10>st", Text("PostMultiPlaceLabel"));
+            Assert.True(Host.Exceptions.Count == 0, string.Join("\n", Host.Exceptions));
+        }
+    }
 }
