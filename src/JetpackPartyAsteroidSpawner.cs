@@ -76,6 +76,10 @@ public class JetpackPartyAsteroidSpawner : MonoBehaviour, IMasterChangeSubscribe
         // Only the host spawns. Other clients just finish the wait and rely on the RPCs and
         // network instantiation.
         isMasterClient = PhotonNetwork.isMasterClient;
+        if (prefabGeneratorCoroutine != null)
+        {
+            StopCoroutine(prefabGeneratorCoroutine);
+        }
         if (isMasterClient)
         {
             // Starting the generator before the screen bounds are set is fine. It waits 0.7 s

@@ -307,7 +307,7 @@ public class JetpackPartyNetworkManager : Photon.PunBehaviour, PersistentPauseDe
                 JavaScriptCommunicator.Instance.CacheStep("spawned!");
             }
 
-            if (PhotonNetwork.isMasterClient) {
+            if (PhotonNetwork.isMasterClient && multiplayerGameState < MultiplayerGameState.GameInProgress) {
                 // If eveyone is here, start the game
                 photonView.RPC("StartGameRPC", PhotonTargets.All, new object [] { MultiplayerData.Instance.roundTimeSeconds} );
                 CreateAndSaveMultiplayerRound();

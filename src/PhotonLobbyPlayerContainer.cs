@@ -31,11 +31,9 @@ public class PhotonLobbyPlayerContainer : MonoBehaviour {
             readyButton.gameObject.transform.Find("ReadyButtonLabel").GetComponent<TextMeshProUGUI>().text = Singleton<LocalizationManager>.Instance.GetCurrentTranslation("Start").ToUpper();
             readyButton.onClick.AddListener(() => { ReadyButtonClicked(); });
         }
-        // Both branches test Jetpack Party, so only photonLobby is ever assigned and
-        // captureTheFlagPhotonLobby stays null.
         if (Data.Instance.currentGameType == GameType.JetpackParty) {
             photonLobby = ReferenceManager.Instance.Find("PhotonLobbyHUD").GetComponent<PhotonLobby>();
-        } else if (Data.Instance.currentGameType == GameType.JetpackParty) {
+        } else if (Data.Instance.currentGameType == GameType.CaptureTheFlag) {
             captureTheFlagPhotonLobby = ReferenceManager.Instance.Find("CTFLobbyHUD").GetComponent<CaptureTheFlagPhotonLobby>();
         }
         avatarControllerBase = transform.Find("Avatar").GetComponent<AvatarControllerBase>();
@@ -86,15 +84,10 @@ public class PhotonLobbyPlayerContainer : MonoBehaviour {
         avatarControllerBase.Clear();
     }
 
-    /// <summary>
-    /// photonLobby.PlayerReady is called before the game-type check, and again inside the Jetpack
-    /// Party branch.
-    /// </summary>
     public void ReadyButtonClicked() {
-        photonLobby.PlayerReady();
         if (Data.Instance.currentGameType == GameType.JetpackParty) {
             photonLobby.PlayerReady();
-        } else if (Data.Instance.currentGameType == GameType.JetpackParty) {
+        } else if (Data.Instance.currentGameType == GameType.CaptureTheFlag) {
             captureTheFlagPhotonLobby.PlayerReady();
         }
     }

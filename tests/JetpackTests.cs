@@ -100,23 +100,47 @@ public class JetpackTests
 
     static string Row(string panel, int i) { return ReferenceManager.Instance.Find(panel).transform.Find("Row" + i + "/NameLabel").GetComponent<TextMeshProUGUI>().text; }
 
-    /// <summary>Ada and Ben get ready in a class lobby and arrive in the game; the round starts.</summary>
-    static PhotonPlayer StartRound(TestBackend server, int roundSeconds)
+    /// <summary>Ada opens a class room and the classmates named join it.</summary>
+    static PhotonPlayer[] Lobby(TestBackend server, int roundSeconds, params string[] names)
     {
         EnterLobby(server);
         MultiplayerData.Instance.roundTimeSeconds = roundSeconds;
         Click("ChooseClassButton");
         Assert.True(Host.RunUntil(() => PhotonNetwork.room != null));
-        var ben = PhotonHost.AddPeer(Props("2", "Ben"));
-        ben.SetCustomProperties(new Hashtable { { "is_ready_in_lobby", true } });
+        return names.Select((name, i) => PhotonHost.AddPeer(Props((i + 2).ToString(), name))).ToArray();
+    }
+
+    /// <summary>Everyone gets ready; the countdown leader sends them all to the game scene.</summary>
+    static void ToGame(params PhotonPlayer[] peers)
+    {
+        foreach (var peer in peers) peer.SetCustomProperties(new Hashtable { { "is_ready_in_lobby", true } });
         ReferenceManager.Instance.Find("LobbyPlayerContainer1").GetComponent<PhotonLobbyPlayerContainer>().ReadyButtonClicked();
+        if (!PhotonNetwork.isMasterClient) PhotonNetwork.masterClient.SetCustomProperties(new Hashtable { { "countdown_leader", true } });
         Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "JetpackParty"));
         Host.Run(0.5f);
-        PhotonHost.PeerRPC(ben, Scenes.JetpackEventView, "SomePlayerIsInGameSceneRPC", ben);
-        PhotonHost.PeerInstantiate(ben, "JetpackPartyPlayer", new Vector3(600, 0, 0), Quaternion.identity);
+    }
+
+    /// <summary>The peers arrive in the game scene and fly in their astronauts.</summary>
+    static void Arrive(params PhotonPlayer[] peers)
+    {
+        foreach (var peer in peers)
+        {
+            PhotonHost.PeerRPC(peer, Scenes.JetpackEventView, "SomePlayerIsInGameSceneRPC", peer);
+            PhotonHost.PeerInstantiate(peer, "JetpackPartyPlayer", new Vector3(300 * peer.ID, 0, 0), Quaternion.identity);
+        }
+    }
+
+    /// <summary>Ada and Ben get ready in a class lobby and arrive in the game; Ada, the master, starts the round.</summary>
+    static PhotonPlayer StartRound(TestBackend server, int roundSeconds)
+    {
+        var ben = Lobby(server, roundSeconds, "Ben")[0];
+        ToGame(ben);
+        Arrive(ben);
         Assert.True(Host.RunUntil(() => Network().multiplayerGameState == MultiplayerGameState.GameInProgress));
         return ben;
     }
+
+    static int Sent(string method) { return PhotonHost.Sent.Count(s => s.method == method); }
 
     static void TypeAnswer(int? answer = null)
     {
@@ -176,6 +200,86 @@ public class JetpackTests
             Assert.False(PhotonNetwork.connected);
             Assert.Equal("1<size=-10>st", Text("PostMultiPlaceLabel"));
             Assert.True(Host.Exceptions.Count == 0, string.Join("\n", Host.Exceptions));
+        }
+    }
+
+    [Fact]
+    public void SummaryAfterTheClockPlacesTheScoresSubmitsAllAndGoesToTheMainMenu()
+    {
+        using (var server = new TestBackend())
+        {
+            var ben = StartRound(server, 1);
+            PhotonHost.PeerRPC(ben, Scenes.JetpackEventView, "SomePlayerUpdatedDiamondsRPC", ben, 3);
+            Assert.True(Host.RunUntil(() => ReferenceManager.Instance.Find("PostMultMenuBlur").activeSelf, 40f));
+            Assert.Equal(1, Sent("NewGameOverRPC"));
+            Assert.Equal("2<size=-10>nd", Text("PostMultiPlaceLabel"));
+            Assert.Equal("<sprite=0> " + Data.Instance.currentSprint.points, Text("PostMultiCreditsEarnedLabel"));
+            Assert.StartsWith("Ben: <b><color=#A6E9FF>3", Row("PostMultiRankingPanel", 1));
+            var round = MultiplayerData.Instance.multiplayerRound;
+            Assert.Equal(new[] { 3, 0, -1, -1 }, new[] { round.student_1_score, round.student_2_score, round.student_3_score, round.student_4_score });
+
+            // Main menu waits for the sprint, the master's round update and the stats (an error would go to the login).
+            Host.Run(1f);
+            Click("PostMultiMainMenuButton");
+            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name != "JetpackParty", 20f));
+            Assert.Equal("Dashboard", SceneManager.GetActiveScene().name);
+            Assert.True(Host.Exceptions.Count == 0, string.Join("\n", Host.Exceptions));
+        }
+    }
+
+    [Fact]
+    public void WhenTheMasterLeavesAdaTakesOverTheSpawnerOnceHoweverManyLeave()
+    {
+        using (var server = new TestBackend())
+        {
+            var peers = Lobby(server, 180, "Ben", "Cleo", "Dev");
+            PhotonNetwork.SetMasterClient(peers[0]);
+            Host.Step(1f / 60f);
+            ToGame(peers);
+            Arrive(peers);
+            Assert.True(Host.RunUntil(() => GameObject.FindGameObjectsWithTag("Player").Length == 4));
+            PhotonHost.PeerRPC(peers[0], Scenes.JetpackEventView, "StartGameRPC", 180);
+            PhotonHost.PeerRPC(peers[0], Scenes.JetpackEventView, "MasterSubmitedMultiplayerRoundRPC", "77");
+            Host.Run(1f);
+            Assert.Equal("77", MultiplayerData.Instance.multiplayerRound.id);
+            Assert.Equal(0, Resources.FindObjectsOfTypeAll<PhotonNetworkPoolMember>().Length);
+
+            PhotonHost.RemovePeer(peers[0]);
+            PhotonHost.RemovePeer(peers[2]);
+            Assert.True(PhotonNetwork.isMasterClient);
+            Host.Run(7f);
+            int spawned = Resources.FindObjectsOfTypeAll<PhotonNetworkPoolMember>().Length + PhotonHost.Sent.Count(s => s.method.StartsWith("Unhide"));
+            Assert.InRange(spawned, 8, 11);
+            Assert.Equal(MultiplayerGameState.GameInProgress, Network().multiplayerGameState);
+            Assert.True(Host.Exceptions.Count == 0, string.Join("\n", Host.Exceptions));
+        }
+    }
+
+    [Fact]
+    public void NoShowsAreKickedAndTheRoundStartsOnceOrEveryoneGoesBackToTheDashboard()
+    {
+        using (var server = new TestBackend())
+        {
+            var peers = Lobby(server, 180, "Ben", "Cleo");
+            ToGame(peers);
+            PhotonHost.PeerRPC(peers[0], Scenes.JetpackEventView, "SomePlayerIsInGameSceneRPC", peers[0]);
+            Host.Run(21f);
+            Assert.Equal(2, PhotonNetwork.playerList.Length);
+            Assert.True(MultiplayerData.Instance.GetPhotonPlayerWrapper(3).didQuit);
+            PhotonHost.PeerRPC(peers[0], Scenes.JetpackEventView, "SomePlayerIsInGameSceneRPC", peers[0]);
+            Host.Run(3f);
+            Assert.Equal(1, Sent("StartGameRPC"));
+            Assert.True(Host.RunUntil(() => Sent("MasterSubmitedMultiplayerRoundRPC") == 1));
+            Host.Run(1f);
+            Assert.Equal(1, Sent("MasterSubmitedMultiplayerRoundRPC"));
+        }
+        using (var server = new TestBackend())
+        {
+            ToGame(Lobby(server, 180, "Ben"));
+            Host.Run(21f);
+            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "Dashboard"));
+            Assert.Equal("There were connection difficulties starting your round", Text("PersistentErrorLabel"));
+            Assert.Equal(0, Sent("StartGameRPC"));
         }
     }
 }
