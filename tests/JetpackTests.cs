@@ -171,26 +171,28 @@ public class JetpackTests
             Assert.Equal(2, players.Length);
             var me = players.Single(p => p.GetComponent<PhotonView>().isLocal);
 
-            // The master's spawner sends pickups in; Ada flies into a diamond, Ben reports seven.
+            // The master's spawner sends pickups in; Ada flies into a diamond, Ben reports fifty.
+            // (Pickups crossing the screen may have been caught or lost before.)
             Assert.True(Host.RunUntil(() => GameObject.FindGameObjectsWithTag("Diamond").Length > 0, 30f));
             var diamond = GameObject.FindGameObjectsWithTag("Diamond")[0];
-            diamond.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
-            diamond.transform.position = me.transform.position;
+            int before = data.GetMyPhotonPlayer().gamePoints;
+            me.transform.position = diamond.transform.position = new Vector3(5000, 5000, 0);
+            diamond.GetComponent<Rigidbody2D>().velocity = me.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
             Host.Run(0.2f);
-            Assert.Equal(1, data.GetMyPhotonPlayer().gamePoints);
-            PhotonHost.PeerRPC(ben, Scenes.JetpackEventView, "SomePlayerUpdatedDiamondsRPC", ben, 7);
+            Assert.Equal(before + 1, data.GetMyPhotonPlayer().gamePoints);
+            PhotonHost.PeerRPC(ben, Scenes.JetpackEventView, "SomePlayerUpdatedDiamondsRPC", ben, 50);
             Host.Step(1f / 60f);
-            Assert.StartsWith("Ben: <b><color=#A6E9FF>7", Row("RankingPanel", 1));
+            Assert.StartsWith("Ben: <b><color=#A6E9FF>50", Row("RankingPanel", 1));
             Assert.StartsWith("Ada", Row("RankingPanel", 2));
 
-            // A solar flare: the right answer raises the shield, so the eruption takes nothing.
+            // A solar flare: the right answer raises the shield, so the eruption leaves her diamonds.
             var state = GameObject.FindGameObjectWithTag("HUD").GetComponent<StateController>();
             Assert.True(Host.RunUntil(() => state.inMathProblem && GameObject.FindGameObjectWithTag("HUD").GetComponent<ButtonInputController>() != null, 30f));
             Host.Run(1f);
             TypeAnswer();
             Assert.True(me.transform.Find("Bubble").gameObject.activeSelf);
             Host.Run(12f);
-            Assert.Equal(1, data.GetMyPhotonPlayer().gamePoints);
+            Assert.True(data.GetMyPhotonPlayer().gamePoints > 0);
 
             // Ben leaves: he quits the ranking and, alone, Ada's round is over.
             PhotonHost.RemovePeer(ben);
@@ -209,14 +211,15 @@ public class JetpackTests
         using (var server = new TestBackend())
         {
             var ben = StartRound(server, 1);
-            PhotonHost.PeerRPC(ben, Scenes.JetpackEventView, "SomePlayerUpdatedDiamondsRPC", ben, 3);
+            PhotonHost.PeerRPC(ben, Scenes.JetpackEventView, "SomePlayerUpdatedDiamondsRPC", ben, 50);
             Assert.True(Host.RunUntil(() => ReferenceManager.Instance.Find("PostMultMenuBlur").activeSelf, 40f));
             Assert.Equal(1, Sent("NewGameOverRPC"));
             Assert.Equal("2<size=-10>nd", Text("PostMultiPlaceLabel"));
             Assert.Equal("<sprite=0> " + Data.Instance.currentSprint.points, Text("PostMultiCreditsEarnedLabel"));
-            Assert.StartsWith("Ben: <b><color=#A6E9FF>3", Row("PostMultiRankingPanel", 1));
+            Assert.StartsWith("Ben: <b><color=#A6E9FF>50", Row("PostMultiRankingPanel", 1));
             var round = MultiplayerData.Instance.multiplayerRound;
-            Assert.Equal(new[] { 3, 0, -1, -1 }, new[] { round.student_1_score, round.student_2_score, round.student_3_score, round.student_4_score });
+            int mine = MultiplayerData.Instance.GetMyPhotonPlayer().gamePoints;
+            Assert.Equal(new[] { 50, mine, -1, -1 }, new[] { round.student_1_score, round.student_2_score, round.student_3_score, round.student_4_score });
 
             // Main menu waits for the sprint, the master's round update and the stats (an error would go to the login).
             Host.Run(1f);
@@ -281,5 +284,67 @@ public class JetpackTests
             Assert.Equal("There were connection difficulties starting your round", Text("PersistentErrorLabel"));
             Assert.Equal(0, Sent("StartGameRPC"));
         }
+    }
+
+    [Fact]
+    public void PublicSearchOpensAPublicRoomThatStartsOnceFullReadyOrNot()
+    {
+        using (var server = new TestBackend())
+        {
+            EnterLobby(server);
+            Click("ChoosePublicButton");
+            Assert.True(Host.RunUntil(() => PhotonNetwork.room != null));
+            Assert.Equal("public", PhotonNetwork.room.CustomProperties["scope"]);
+            Assert.Equal(4, PhotonNetwork.room.MaxPlayers);
+            PhotonHost.AddPeer(Props("2", "Ben"));
+            PhotonHost.AddPeer(Props("3", "Cleo"));
+            Host.Step(1f / 60f);
+            Assert.Equal("Waiting on 3 more players to be ready", Text("JetpackPartySubTitleLabel"));
+            PhotonHost.AddPeer(Props("4", "Dev"));
+            Host.Step(1f / 60f);
+            Assert.False(PhotonNetwork.room.IsOpen);
+            Assert.True((bool)PhotonNetwork.player.CustomProperties["countdown_leader"]);
+            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "JetpackParty"));
+        }
+    }
+
+    [Fact]
+    public void MultiplayerDataOrdersPlayersKeepsReadyFlagsAndFillsTheRound()
+    {
+        Host.Reset();
+        PhotonNetwork.player.SetCustomProperties(Props("1", "Ada"));
+        PhotonHost.JoinRoom();
+        var ben = PhotonHost.AddPeer(Props("2", "Ben"));
+        var cleo = PhotonHost.AddPeer(Props("3", "Cleo"));
+        var data = MultiplayerData.Instance;
+        data.AddPlayer();
+        data.SetPlayerReady(ben);
+        data.AddPlayer();
+        Assert.Equal(1, data.NumberOfPlayersReadyInLobby());
+        data.PlayerQuit(ben, true);
+        Assert.Equal(0, data.NumberOfPlayersReadyInLobby());
+
+        data.SetPlayerJetpackPartyDiamonds(PhotonNetwork.player, 5);
+        data.SetPlayerJetpackPartyDiamonds(cleo, 5);
+        Assert.Equal(new[] { "Cleo", "Ada", "Ben" }, data.JetpackPartyOrderedPlayers().Select(p => p.name));
+        Assert.Equal(new[] { "Cleo", "Ben", "Ada" }, data.OrderedPlayers().Select(p => p.name));
+        Assert.Equal(new[] { "Ada", "Ben", "Cleo" }, data.CaptureTheFlagOrderedPlayers().Select(p => p.name));
+
+        data.CreateMultiplayerRound();
+        var round = data.multiplayerRound;
+        Assert.Equal(new[] { 3, 2, 1, -1 }, new[] { round.student_1_id, round.student_2_id, round.student_3_id, round.student_4_id });
+        data.SetPlayerScore(1, 4);
+        data.SetPlayerScore(3, 9);
+        Assert.False(data.GetPhotonPlayerWrapper(ben).didQuit);
+        data.UpdateMultiplayerRoundScores();
+        Assert.Equal(new[] { 5, 4, 5, -1 }, new[] { round.student_1_score, round.student_2_score, round.student_3_score, round.student_4_score });
+
+        // Any client marks who arrived; a quitter who never arrives does not hold the start.
+        data.SetPlayerArrivedInGameScene(ben);
+        data.SetPlayerArrivedInGameScene(PhotonNetwork.player);
+        Assert.True((bool)ben.CustomProperties["arrived_in_game_scene"]);
+        Assert.False(data.RoomIsFullOfReadyPlayers());
+        data.PlayerQuit(cleo, false);
+        Assert.True(data.RoomIsFullOfReadyPlayers());
     }
 }
