@@ -142,11 +142,11 @@ public class JetpackTests
 
     static int Sent(string method) { return PhotonHost.Sent.Count(s => s.method == method); }
 
-    static void TypeAnswer(int? answer = null)
+    static void TypeAnswer(bool right)
     {
-        var problem = (Problem)typeof(MathController).GetField("currentProblem", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .GetValue(GameObject.FindGameObjectWithTag("HUD").GetComponent<MathController>());
-        int value = answer ?? (problem.blank_position == 1 ? problem.first_operand : problem.blank_position == 2 ? problem.second_operand : problem.answer);
+        var problem = GameObject.FindGameObjectWithTag("HUD").GetComponent<QuestionDisplayController>().currentProblem;
+        int value = problem.blank_position == 1 ? problem.first_operand : problem.blank_position == 2 ? problem.second_operand : problem.answer;
+        if (!right) value += value % 10 == 9 ? -1 : 1;
         foreach (char digit in value.ToString())
         {
             Input.PressKey(KeyCode.Alpha0 + (digit - '0'));
@@ -187,12 +187,18 @@ public class JetpackTests
 
             // A solar flare: the right answer raises the shield, so the eruption leaves her diamonds.
             var state = GameObject.FindGameObjectWithTag("HUD").GetComponent<StateController>();
-            Assert.True(Host.RunUntil(() => state.inMathProblem && GameObject.FindGameObjectWithTag("HUD").GetComponent<ButtonInputController>() != null, 30f));
+            Assert.True(Host.RunUntil(() => state.inMathProblem, 30f));
             Host.Run(1f);
-            TypeAnswer();
+            TypeAnswer(true);
             Assert.True(me.transform.Find("Bubble").gameObject.activeSelf);
             Host.Run(12f);
             Assert.True(data.GetMyPhotonPlayer().gamePoints > 0);
+            // The next flare: a wrong answer leaves her unshielded and the eruption takes every diamond.
+            Assert.True(Host.RunUntil(() => state.inMathProblem, 30f));
+            Host.Run(1f);
+            TypeAnswer(false);
+            Assert.False(me.transform.Find("Bubble").gameObject.activeSelf);
+            Assert.True(Host.RunUntil(() => data.GetMyPhotonPlayer().gamePoints == 0, 12f));
 
             // Ben leaves: he quits the ranking and, alone, Ada's round is over.
             PhotonHost.RemovePeer(ben);
