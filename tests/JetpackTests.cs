@@ -31,14 +31,15 @@ public class JetpackTests
     static void Click(string name) { ReferenceManager.Instance.Find(name).GetComponent<Button>().onClick.Invoke(); }
 
     /// <summary>A classmate's lobby properties, as PhotonLobby sets them on every client.</summary>
-    static Hashtable Props(string studentId, string name)
+    static Hashtable Props(string name)
     {
+        string studentId = (System.Array.IndexOf(new[] { "Ada", "Ben", "Cleo", "Dev" }, name) + 1).ToString();
         return new Hashtable { { "name", name }, { "grade", "2" }, { "location", "Springfield" }, { "color", "Blue" }, { "is_girl", "False" },
             { "PrimaryColorId", "2" }, { "IconId", "7" }, { "PatternId", "12" }, { "VisorId", "10" }, { "student_id", studentId }, { "sprint_id", "0" },
             { "arrived_in_game_scene", false }, { "countdown_leader", false }, { "average_fps", 30 } };
     }
 
-    /// <summary>Ada signs in, picks Jetpack Party on the dashboard and her round opens its lobby.</summary>
+    /// <summary>Cleo signs in, picks an addition round of Jetpack Party on the dashboard and plays: its lobby opens.</summary>
     static void EnterLobby(TestBackend server)
     {
         Host.Reset();
@@ -46,15 +47,15 @@ public class JetpackTests
         Scenes.Persistent();
         Host.Step(1f / 60f);
         server.Use();
-        Request(r => r.SignIn("ada", "rocket7"));
-        Request(r => r.GetStats());
-        // What DashboardMissionController does for the Jetpack Party mission.
-        Data.Instance.currentGameType = GameType.JetpackParty;
-        MultiplayerData.Instance.maxRoundPlayers = 4;
-        MultiplayerData.Instance.multiplayerGameType = GameType.JetpackParty;
-        URLs.photonLobbyVersion = URLs.photonLobbyVersionNumber + ".jpp";
-        SceneLoader.Instance.LoadArcadeSprint(GameMode.Game, MathProcedure.Addition);
-        Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "JetpackPartyLobby" && PhotonNetwork.connected), SceneManager.GetActiveScene().name + string.Join("\n", Host.Exceptions));
+        Request(r => r.SignIn("cleo", "nova5"));
+        Data.Instance.currentStudent.finished_walkthrough = true;
+        SceneLoader.Instance.NavigateToDashboard();
+        Assert.True(Host.RunUntil(() => ReferenceManager.Instance.Find("DashboardHud") != null && Text("DashboardProfileCreditsLabel") != ""));
+        Host.Run(0.5f);
+        Click("MissionAdditionButton");
+        Click("MissionJetpackPartyButton");
+        Click("DashboardPlayButton");
+        Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "JetpackPartyLobby" && PhotonNetwork.connected));
     }
 
     [Fact]
@@ -74,13 +75,13 @@ public class JetpackTests
             Assert.True(PhotonNetwork.isMasterClient);
             Assert.Equal("Waiting on 1 more player to join...", Text("JetpackPartySubTitleLabel"));
 
-            var ben = PhotonHost.AddPeer(Props("2", "Ben"));
-            var cleo = PhotonHost.AddPeer(Props("3", "Cleo"));
+            var ben = PhotonHost.AddPeer(Props("Ben"));
+            var ada = PhotonHost.AddPeer(Props("Ada"));
             Host.Step(1f / 60f);
-            Assert.Contains("Ada", Slot(1, "NameLabel"));
+            Assert.Contains("Cleo", Slot(1, "NameLabel"));
             Assert.Contains("Ben", Slot(2, "NameLabel"));
-            Assert.Contains("Cleo", Slot(3, "NameLabel"));
-            PhotonHost.RemovePeer(cleo);
+            Assert.Contains("Ada", Slot(3, "NameLabel"));
+            PhotonHost.RemovePeer(ada);
             ben.SetCustomProperties(new Hashtable { { "is_ready_in_lobby", true } });
             Host.Step(1f / 60f);
             Assert.Equal("-", Slot(3, "NameLabel"));
@@ -100,14 +101,14 @@ public class JetpackTests
 
     static string Row(string panel, int i) { return ReferenceManager.Instance.Find(panel).transform.Find("Row" + i + "/NameLabel").GetComponent<TextMeshProUGUI>().text; }
 
-    /// <summary>Ada opens a class room and the classmates named join it.</summary>
+    /// <summary>Cleo opens a class room and the classmates named join it.</summary>
     static PhotonPlayer[] Lobby(TestBackend server, int roundSeconds, params string[] names)
     {
         EnterLobby(server);
         MultiplayerData.Instance.roundTimeSeconds = roundSeconds;
         Click("ChooseClassButton");
         Assert.True(Host.RunUntil(() => PhotonNetwork.room != null));
-        return names.Select((name, i) => PhotonHost.AddPeer(Props((i + 2).ToString(), name))).ToArray();
+        return names.Select(name => PhotonHost.AddPeer(Props(name))).ToArray();
     }
 
     /// <summary>Everyone gets ready; the countdown leader sends them all to the game scene.</summary>
@@ -130,7 +131,7 @@ public class JetpackTests
         }
     }
 
-    /// <summary>Ada and Ben get ready in a class lobby and arrive in the game; Ada, the master, starts the round.</summary>
+    /// <summary>Cleo and Ben get ready in a class lobby and arrive in the game; Cleo, the master, starts the round.</summary>
     static PhotonPlayer StartRound(TestBackend server, int roundSeconds)
     {
         var ben = Lobby(server, roundSeconds, "Ben")[0];
@@ -166,12 +167,12 @@ public class JetpackTests
             var data = MultiplayerData.Instance;
             Assert.True(Host.RunUntil(() => !string.IsNullOrEmpty(data.multiplayerRound.id)));
             Assert.Contains(PhotonHost.Sent, s => s.method == "MasterSubmitedMultiplayerRoundRPC" && (string)s.args[0] == data.multiplayerRound.id);
-            Assert.Equal(new[] { 2, 1 }, new[] { data.multiplayerRound.student_1_id, data.multiplayerRound.student_2_id });
+            Assert.Equal(new[] { 2, 3 }, new[] { data.multiplayerRound.student_1_id, data.multiplayerRound.student_2_id });
             var players = GameObject.FindGameObjectsWithTag("Player");
             Assert.Equal(2, players.Length);
             var me = players.Single(p => p.GetComponent<PhotonView>().isLocal);
 
-            // The master's spawner sends pickups in; Ada flies into a diamond, Ben reports fifty.
+            // The master's spawner sends pickups in; Cleo flies into a diamond, Ben reports fifty.
             // (Pickups crossing the screen may have been caught or lost before.)
             Assert.True(Host.RunUntil(() => GameObject.FindGameObjectsWithTag("Diamond").Length > 0, 30f));
             var diamond = GameObject.FindGameObjectsWithTag("Diamond")[0];
@@ -183,7 +184,7 @@ public class JetpackTests
             PhotonHost.PeerRPC(ben, Scenes.JetpackEventView, "SomePlayerUpdatedDiamondsRPC", ben, 50);
             Host.Step(1f / 60f);
             Assert.StartsWith("Ben: <b><color=#A6E9FF>50", Row("RankingPanel", 1));
-            Assert.StartsWith("Ada", Row("RankingPanel", 2));
+            Assert.StartsWith("Cleo", Row("RankingPanel", 2));
 
             // A solar flare: the right answer raises the shield, so the eruption leaves her diamonds.
             var state = GameObject.FindGameObjectWithTag("HUD").GetComponent<StateController>();
@@ -200,7 +201,7 @@ public class JetpackTests
             Assert.False(me.transform.Find("Bubble").gameObject.activeSelf);
             Assert.True(Host.RunUntil(() => data.GetMyPhotonPlayer().gamePoints == 0, 12f));
 
-            // Ben leaves: he quits the ranking and, alone, Ada's round is over.
+            // Ben leaves: he quits the ranking and, alone, Cleo's round is over.
             PhotonHost.RemovePeer(ben);
             Host.Step(1f / 60f);
             Assert.Contains("QUIT", Row("RankingPanel", 2));
@@ -237,11 +238,11 @@ public class JetpackTests
     }
 
     [Fact]
-    public void WhenTheMasterLeavesAdaTakesOverTheSpawnerOnceHoweverManyLeave()
+    public void WhenTheMasterLeavesCleoTakesOverTheSpawnerOnceHoweverManyLeave()
     {
         using (var server = new TestBackend())
         {
-            var peers = Lobby(server, 180, "Ben", "Cleo", "Dev");
+            var peers = Lobby(server, 180, "Ben", "Ada", "Dev");
             PhotonNetwork.SetMasterClient(peers[0]);
             Host.Step(1f / 60f);
             ToGame(peers);
@@ -269,7 +270,7 @@ public class JetpackTests
     {
         using (var server = new TestBackend())
         {
-            var peers = Lobby(server, 180, "Ben", "Cleo");
+            var peers = Lobby(server, 180, "Ben", "Ada");
             ToGame(peers);
             PhotonHost.PeerRPC(peers[0], Scenes.JetpackEventView, "SomePlayerIsInGameSceneRPC", peers[0]);
             Host.Run(21f);
@@ -302,11 +303,11 @@ public class JetpackTests
             Assert.True(Host.RunUntil(() => PhotonNetwork.room != null));
             Assert.Equal("public", PhotonNetwork.room.CustomProperties["scope"]);
             Assert.Equal(4, PhotonNetwork.room.MaxPlayers);
-            PhotonHost.AddPeer(Props("2", "Ben"));
-            PhotonHost.AddPeer(Props("3", "Cleo"));
+            PhotonHost.AddPeer(Props("Ben"));
+            PhotonHost.AddPeer(Props("Ada"));
             Host.Step(1f / 60f);
             Assert.Equal("Waiting on 3 more players to be ready", Text("JetpackPartySubTitleLabel"));
-            PhotonHost.AddPeer(Props("4", "Dev"));
+            PhotonHost.AddPeer(Props("Dev"));
             Host.Step(1f / 60f);
             Assert.False(PhotonNetwork.room.IsOpen);
             Assert.True((bool)PhotonNetwork.player.CustomProperties["countdown_leader"]);
@@ -318,10 +319,10 @@ public class JetpackTests
     public void MultiplayerDataOrdersPlayersKeepsReadyFlagsAndFillsTheRound()
     {
         Host.Reset();
-        PhotonNetwork.player.SetCustomProperties(Props("1", "Ada"));
+        PhotonNetwork.player.SetCustomProperties(Props("Ada"));
         PhotonHost.JoinRoom();
-        var ben = PhotonHost.AddPeer(Props("2", "Ben"));
-        var cleo = PhotonHost.AddPeer(Props("3", "Cleo"));
+        var ben = PhotonHost.AddPeer(Props("Ben"));
+        var cleo = PhotonHost.AddPeer(Props("Cleo"));
         var data = MultiplayerData.Instance;
         data.AddPlayer();
         data.SetPlayerReady(ben);
