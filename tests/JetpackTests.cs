@@ -285,6 +285,20 @@ public class JetpackTests
             Assert.Equal("There were connection difficulties starting your round", Text("PersistentErrorLabel"));
             Assert.Equal(0, Sent("StartGameRPC"));
         }
+        using (var server = new TestBackend())
+        {
+            // The master never shows: of those here, Cleo runs faster than Ada, so she steps up and starts.
+            var peers = Lobby(server, 180, "Ben", "Ada");
+            PhotonNetwork.SetMasterClient(peers[0]);
+            peers[1].SetCustomProperties(new Hashtable { { "average_fps", 0 } });
+            Host.Step(1f / 60f);
+            ToGame(peers);
+            PhotonHost.PeerRPC(peers[1], Scenes.JetpackEventView, "SomePlayerIsInGameSceneRPC", peers[1]);
+            Host.Run(23f);
+            Assert.True(PhotonNetwork.isMasterClient);
+            Assert.Equal(1, Sent("StartGameRPC"));
+            Assert.Equal(MultiplayerGameState.GameInProgress, Network().multiplayerGameState);
+        }
     }
 
     [Fact]
