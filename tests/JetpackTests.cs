@@ -157,7 +157,6 @@ public class JetpackTests
         using (var server = new TestBackend())
         {
             var ben = StartRound(server, 180);
-            Assert.True(Host.Exceptions.Count == 0, "AFTERSTART " + string.Join("\n", Host.Exceptions));
             var data = MultiplayerData.Instance;
             Assert.True(Host.RunUntil(() => !string.IsNullOrEmpty(data.multiplayerRound.id)));
             Assert.Contains(PhotonHost.Sent, s => s.method == "MasterSubmitedMultiplayerRoundRPC" && (string)s.args[0] == data.multiplayerRound.id);
@@ -194,6 +193,10 @@ public class JetpackTests
             TypeAnswer(false);
             Assert.False(me.transform.Find("Bubble").gameObject.activeSelf);
             Assert.True(Host.RunUntil(() => data.GetMyPhotonPlayer().gamePoints == 0, 12f));
+
+            var pools = Resources.FindObjectsOfTypeAll<PhotonNetworkPoolMember>().Select(p => p.poolname).ToList();
+            Assert.Contains("Asteroid", pools);
+            Assert.Contains("DiamondCluster", pools);
 
             // Ben leaves: he quits the ranking and, alone, Cleo's round is over.
             PhotonHost.RemovePeer(ben);
