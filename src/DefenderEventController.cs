@@ -262,12 +262,16 @@ public class DefenderEventController : MonoBehaviour, IEventController
         if (gameIsOver) { return; }
         health += healthPoints;
 		// Health is capped at 100. Negative amounts, such as a spaceship hit, lower it with no
-		// floor and never trigger GameOver here.
+		// floor, and a health of 0 or less ends the game.
 		if(health > 100)
 		{
 			health = 100;
 		}
         infoController.SetHealthBarPercent(health);
+        if (health <= 0)
+        {
+            GameOver();
+        }
     }
 
 	/// <summary>

@@ -487,7 +487,7 @@ public class PlatformEventController : MonoBehaviour, IEventController
 
         Vector3 position = new Vector3(Screen.width * 0.7f, Screen.height * 0.4f, 0.0f);
         pointsLabelSpawner.SpawnMathProblemLabels(position,
-            screenOverlayDisplay, 4, attempt,
+            screenOverlayDisplay, points, attempt,
             0, 0, scale, 0.15f, true);
     }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Thinksquirrel.CShake;
 using TMPro;
 using UnityEngine;
@@ -7,40 +6,38 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The single-player games' scenes, "Platform", "Racer" and "Defender": the camera, the round's HUD,
-/// the event controller, the player, the spawners and the prefabs they clone. Objects are built
-/// switched off and switched on together at the end, so every Awake finds the whole scene, as
-/// Unity's scene load gives. Prefabs are kept under a switched-off "Prefabs" object.
+/// the event controller, the player, the spawners and the prefabs they clone. The scene's objects are
+/// built under one switched-off object named after the scene and switched on together at the end, so
+/// every Awake finds the whole scene, as Unity's scene load gives. Prefabs are built under another
+/// switched-off object and registered as assets (Prefabs/name).
 /// </summary>
 public static partial class Scenes
 {
-    static List<GameObject> roots;
-    static Transform prefabs;
+    static Transform scene, prefabs;
 
     static partial void RegisterSinglePlayer()
     {
-        Host.RegisterScene("Platform", () => Build(BuildPlatform));
-        Host.RegisterScene("Racer", () => Build(BuildRacer));
-        Host.RegisterScene("Defender", () => Build(BuildDefender));
+        Host.RegisterScene("Platform", () => Build("Platform", BuildPlatform));
+        Host.RegisterScene("Racer", () => Build("Racer", BuildRacer));
+        Host.RegisterScene("Defender", () => Build("Defender", BuildDefender));
     }
 
-    static void Build(Action build)
+    static void Build(string name, Action build)
     {
-        roots = new List<GameObject>();
-        var holder = new GameObject("Prefabs");
-        holder.SetActive(false);
-        prefabs = holder.transform;
+        scene = new GameObject(name).transform;
+        prefabs = new GameObject("Prefabs").transform;
+        scene.gameObject.SetActive(false);
+        prefabs.gameObject.SetActive(false);
         build();
-        foreach (var root in roots) root.SetActive(true);
+        for (int i = 0; i < prefabs.childCount; i++) Resources.Register("Prefabs/" + prefabs.GetChild(i).name, prefabs.GetChild(i).gameObject);
+        scene.gameObject.SetActive(true);
     }
 
-    /// <summary>A top-level scene object, switched on when the whole scene is built.</summary>
+    /// <summary>An object of the scene, awake when the whole scene is built.</summary>
     static GameObject Root(string name, string tag, params Type[] components)
     {
-        var go = new GameObject(name);
-        go.SetActive(false);
+        var go = Make(name, scene, components);
         if (tag != null) go.tag = tag;
-        foreach (var type in components) go.AddComponent(type);
-        roots.Add(go);
         return go;
     }
 
@@ -141,28 +138,32 @@ public static partial class Scenes
                 Make("Streak" + i + side + "Particles", t, typeof(ParticleSystem));
             }
         foreach (var key in new[] { "Left", "Right", "Down", "Up" })
-            Make("FirstImage", Make(key + "VirtualControl", t, typeof(DownStateButton)).transform, typeof(Image));
+        {
+            var control = Make(key + "VirtualControl", t).transform;
+            Make("FirstImage", control, typeof(Image));
+            Make("SecondImage", control, typeof(Image));
+            control.gameObject.AddComponent<DownStateButton>();
+        }
 
         Root("RankingPanel", null, typeof(HUDRankingPanelController));
         Root("WorldDisplay", null, typeof(Canvas));
         Root("ScreenOverlayDisplay", null, typeof(Canvas));
         foreach (var n in new[] { "PointsLabel", "PointsLabelWorld" })
         {
-            var label = Prefab(n, typeof(TextMeshProUGUI), typeof(Rigidbody2D), typeof(PointsLabelLifespan));
-            Resources.Register("Prefabs/" + n, label);
+            Prefab(n, typeof(TextMeshProUGUI), typeof(Rigidbody2D), typeof(PointsLabelLifespan));
         }
         return hud;
     }
 
     // ---- Platform ------------------------------------------------------------------------------
 
-    /// <summary>A ground block: its top at its y, 2400 wide around its x, on the Ground layer; it
+    /// <summary>A ground block: its top at its y, 3400 wide around its x, on the Ground layer; it
     /// chains the next block and places an orb pattern. All heights share one top: the stand-in's
     /// box colliders have no slopes.</summary>
     static GameObject PlatformBlock(string name, Transform parent, string start, string end)
     {
         var block = Layer(Make(name, parent), "Ground");
-        block.AddComponent<PolygonCollider2D>().points = Square(-1200, -600, 1200, 0);
+        block.AddComponent<PolygonCollider2D>().points = Square(-1700, -600, 1700, 0);
         var next = block.AddComponent<PlatformSpawnNextBlock>();
         next.startHeight = start;
         next.endHeight = end;
@@ -198,9 +199,9 @@ public static partial class Scenes
         pool.blockBA = PlatformBlock("PlatformBlockBA", prefabs, "B", "A");
         pool.blockBB = PlatformBlock("PlatformBlockBB", prefabs, "B", "B");
 
-        var ground = PlatformBlock("PlatformBlock", null, "A", "A");
-        ground.SetActive(false);
-        roots.Add(ground);
+        PlatformBlock("PlatformBlock", scene, "A", "A");
+        var start = Layer(Root("PlatformStartGround", null), "Ground");
+        start.AddComponent<PolygonCollider2D>().points = Square(-9000, -600, -1690, 0);
 
         var robot = Layer(Root("Robot", "Player", typeof(SpriteRenderer), typeof(AudioSource), typeof(InputState)), "Player");
         robot.transform.position = new Vector3(0, 150, 0);
@@ -228,11 +229,137 @@ public static partial class Scenes
         asteroid.AddComponent<PlatformRollingAsteroidCollisionManager>();
     }
 
+    // ---- Racer and Defender -------------------------------------------------------------------
+
+    /// <summary>A falling object that a "Boundary" wall below the screen takes back into its pool.</summary>
+    static GameObject Faller<T>(string name, string tag, float size, params Type[] components) where T : Collider2D
+    {
+        var go = Prefab(name, typeof(SpriteRenderer), typeof(AudioSource));
+        if (tag != null) go.tag = tag;
+        Body<T>(go, 0, size);
+        Death(go);
+        var boundary = go.AddComponent<DestroyOnTargetContact>();
+        boundary.tag = "Boundary";
+        boundary.instantDestroy = false;
+        foreach (var type in components) go.AddComponent(type);
+        return go;
+    }
+
+    /// <summary>The walls around the play area that take fallen and stray objects back.</summary>
+    static void Boundaries(float width, float height)
+    {
+        foreach (var box in new[] { new Rect(-width, -height - 400, 2 * width, 400), new Rect(-width, height, 2 * width, 400),
+            new Rect(-width - 400, -height, 400, 2 * height), new Rect(width, -height, 400, 2 * height) })
+        {
+            var wall = Root("Boundary", "Boundary");
+            wall.AddComponent<PolygonCollider2D>().points = Square(box.xMin, box.yMin, box.xMax, box.yMax);
+        }
+    }
+
+    static MathObjectSpawner MathSpawner(string name, Transform parent, GameObject prefab, float y)
+    {
+        var spawner = Make(name, parent, typeof(MathObjectSpawner));
+        spawner.tag = "Spawner";
+        spawner.transform.position = new Vector3(0, y, 0);
+        spawner.GetComponent<MathObjectSpawner>().prefab = prefab;
+        return spawner.GetComponent<MathObjectSpawner>();
+    }
+
     static void BuildRacer()
     {
+        var cam = GameCamera();
+        GameHud();
+        Root("EventController", "EventController", typeof(RacerEventController));
+        Boundaries(3000, 2500);
+
+        var ship = Layer(Root("RacerShip", "Player", typeof(SpriteRenderer), typeof(AudioSource), typeof(InputState)), "Player");
+        ship.transform.position = new Vector3(0, -600, 0);
+        Body<PolygonCollider2D>(ship, 0, 160);
+        var bubble = Make("Bubble", ship.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+        var movement = ship.AddComponent<RacerShipMovement>();
+        movement.bubble = bubble;
+        movement.wooshClips = Clips();
+        var crash = ship.AddComponent<RacerShipCollisionController>();
+        crash.bubble = bubble;
+        crash.explosionClips = Clips();
+        crash.explosions = Make("Explosions", ship.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        crash.miniExplosions = Make("MiniExplosions", ship.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        var flasher = Make("Flash", ship.transform, typeof(SpriteRenderer), typeof(FlashingObject));
+        var disabler = ship.AddComponent<PlayerDisabler>();
+        disabler.flashingObjects = new[] { flasher };
+        disabler.NonLoopingDamageSystems = new ParticleSystem[0];
+        ship.AddComponent<RacerPowerupManager>().windParticles = Make("Wind", ship.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+
+        // Dodged asteroids pay once they are past the ship.
+        var asteroid = Faller<CircleCollider2D>("RacerAsteroid", null, 160, typeof(RacerLittleDefeatedPositionTrigger));
+        asteroid.GetComponent<RacerLittleDefeatedPositionTrigger>().y = -900;
+        var tracker = Faller<CircleCollider2D>("RacerTrackerAsteroid", null, 160, typeof(RacerTrackerAsteroidMovement), typeof(RacerLittleDefeatedPositionTrigger));
+        tracker.GetComponent<RacerLittleDefeatedPositionTrigger>().y = -900;
+        var opponent = Layer(Faller<PolygonCollider2D>("RacerSpaceshipOpponent", null, 160, typeof(RacerSpaceshipOpponentMovement)), "Obsticles");
+        opponent.AddComponent<RacerSpaceShipOpponentCollision>().bubble = Make("Bubble", opponent.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+        var spawner = Make("RacerAsteroidSpawner", cam.transform, typeof(RacerSpawner));
+        spawner.tag = "Spawner";
+        spawner.transform.localPosition = new Vector3(0, 1400, 0);
+        var racer = spawner.GetComponent<RacerSpawner>();
+        racer.prefab = asteroid;
+        racer.trackerPrefab = tracker;
+        racer.spaceshipPrefab = opponent;
+        racer.healthPrefab = Faller<CircleCollider2D>("RacerHealth", null, 160, typeof(RacerHealthCollisionManager));
+        racer.windPrefab = Faller<CircleCollider2D>("RacerWind", null, 160, typeof(RacerWindCollisionManager));
+
+        var wave = Layer(Faller<BoxCollider2D>("RacerRadiationWave", null, 1, typeof(RacerQuestionStartedPositionTrigger)), "Radiation");
+        wave.GetComponent<BoxCollider2D>().size = new Vector2(5000, 200);
+        MathSpawner("RacerMathSpawner", cam.transform, wave, 1400);
     }
 
     static void BuildDefender()
     {
+        GameCamera();
+        GameHud();
+        Root("EventController", "EventController", typeof(DefenderEventController));
+        Boundaries(3000, 2500);
+        var planet = Root("Planet", "Planet");
+        planet.AddComponent<PolygonCollider2D>().points = Square(-3000, -1500, 3000, -1100);
+        Root("masterAsteriodTargetPosition", null).transform.position = new Vector3(0, -1300, 0);
+
+        var turret = Root("DefenderTurret", null).transform;
+        var blaster = Make("DefenderTurretBlaster", turret, typeof(AudioSource), typeof(InputState), typeof(Rigidbody2D), typeof(DefenderTurretRotation));
+        blaster.transform.position = new Vector3(0, -1000, 0);
+        blaster.GetComponent<Rigidbody2D>().isKinematic = true;
+        var lasers = blaster.AddComponent<DefenderLaserSpawner>();
+        lasers.smallLaserClips = Clips();
+        lasers.smallLaserPrimary = lasers.bigLaserClip = Clips()[0];
+        lasers.laserPrefab = lasers.laserLowQual = Laser("DefenderLaser", null, typeof(DefenderLaserCollisionManager), typeof(DefenderLaserVisualManager));
+        lasers.bombPrefab = lasers.bombPrefabsLowQual = Laser("DefenderBombLaser", "BombLaser", typeof(DefenderLaserCollisionManager), typeof(DefenderLaserVisualManager));
+        lasers.superLaserPrefab = lasers.superLaserPrefabLowQual = Laser("DefenderSuperLaser", null, typeof(DefenderSuperLaserCollisionManager), typeof(DefenderSuperLaserVisualManager));
+
+        var spawner = Root("DefenderAsteroidSpawner", "Spawner", typeof(DefenderSpawner));
+        spawner.transform.position = new Vector3(0, 1400, 0);
+        var waves = spawner.GetComponent<DefenderSpawner>();
+        waves.prefab = waves.prefabLowQual = Asteroid("DefenderAsteroid", "Asteroid");
+        waves.healthPrefab = waves.healthPrefabLowQual = Asteroid("DefenderHealthAsteroid", "HealthAsteroid");
+        waves.bombPrefab = waves.bombPrefabLowQual = Asteroid("DefenderBombAsteroid", "BombAsteroid");
+        waves.shipPrefab = waves.shipPrefabLowQual = Asteroid("DefenderSpaceship", "DefenderSpaceship");
+        MathSpawner("DefenderMathAsteroidSpawner", scene, Asteroid("DefenderMathsteroid", "Mathsteroid", typeof(RacerQuestionStartedPositionTrigger)), 1400)
+            .velocity = new Vector2(0, -200);
+    }
+
+    /// <summary>An asteroid (or ship) that crashes into the planet; sized by DefenderAsteroidCrashIntoPlanet's scale.</summary>
+    static GameObject Asteroid(string name, string tag, params Type[] components)
+    {
+        var go = Faller<CircleCollider2D>(name, tag, 1, components);
+        go.transform.localScale = new Vector3(180, 180, 1);
+        go.AddComponent<DefenderAsteroidCrashIntoPlanet>().crashsystem = Make("Crash", go.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        return go;
+    }
+
+    static GameObject Laser(string name, string tag, params Type[] components)
+    {
+        var go = Faller<BoxCollider2D>(name, tag, 40);
+        go.AddComponent<DefenderLaserMovement>();
+        foreach (var part in new[] { "Laser1", "Laser2" }) Make(part, go.transform, typeof(SpriteRenderer));
+        foreach (var part in new[] { "TinyDots", "Lightning" }) Make(part, go.transform, typeof(ParticleSystem));
+        foreach (var type in components) go.AddComponent(type);
+        return go;
     }
 }
