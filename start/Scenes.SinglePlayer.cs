@@ -309,7 +309,7 @@ public static partial class Scenes
 
         var wave = Layer(Faller<BoxCollider2D>("RacerRadiationWave", null, 1, typeof(RacerQuestionStartedPositionTrigger)), "Radiation");
         wave.GetComponent<BoxCollider2D>().size = new Vector2(5000, 200);
-        MathSpawner("RacerMathSpawner", cam.transform, wave, 1400);
+        MathSpawner("RacerMathSpawner", cam.transform, wave, 1400).interval = 6;
     }
 
     static void BuildDefender()
