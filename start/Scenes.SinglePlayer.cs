@@ -7,9 +7,9 @@ using UnityEngine.UI;
 /// <summary>
 /// The single-player games' scenes, "Platform", "Racer" and "Defender": the camera, the round's HUD,
 /// the event controller, the player, the spawners and the prefabs they clone. The scene's objects are
-/// built under one switched-off object named after the scene and switched on together at the end, so
-/// every Awake finds the whole scene, as Unity's scene load gives. Prefabs are built under another
-/// switched-off object and registered as assets (Prefabs/name).
+/// built under a switched-off root (SceneRoot) and switched on together at the end, so every Awake
+/// finds the whole scene. Prefabs are built under another switched-off root and registered as assets
+/// (Prefabs/name).
 /// </summary>
 public static partial class Scenes
 {
@@ -17,17 +17,15 @@ public static partial class Scenes
 
     static partial void RegisterSinglePlayer()
     {
-        Host.RegisterScene("Platform", () => Build("Platform", BuildPlatform));
-        Host.RegisterScene("Racer", () => Build("Racer", BuildRacer));
-        Host.RegisterScene("Defender", () => Build("Defender", BuildDefender));
+        Host.RegisterScene(SceneLoader.SceneName(GameType.Platform), () => Build(BuildPlatform));
+        Host.RegisterScene(SceneLoader.SceneName(GameType.Racing), () => Build(BuildRacer));
+        Host.RegisterScene(SceneLoader.SceneName(GameType.Defender), () => Build(BuildDefender));
     }
 
-    static void Build(string name, Action build)
+    static void Build(Action build)
     {
-        scene = new GameObject(name).transform;
-        prefabs = new GameObject("Prefabs").transform;
-        scene.gameObject.SetActive(false);
-        prefabs.gameObject.SetActive(false);
+        scene = SceneRoot().transform;
+        prefabs = SceneRoot().transform;
         build();
         for (int i = 0; i < prefabs.childCount; i++) Resources.Register("Prefabs/" + prefabs.GetChild(i).name, prefabs.GetChild(i).gameObject);
         scene.gameObject.SetActive(true);
@@ -91,67 +89,21 @@ public static partial class Scenes
         return cam;
     }
 
-    /// <summary>
-    /// The round's HUD as the game scenes hold it: the "HUD"-tagged canvas with the round's
-    /// controllers, its named labels, bars, keypad, menus and streak meter, the ranking panel, the
-    /// virtual arrow keys and the world and overlay canvases; the points label prefabs.
-    /// </summary>
+    /// <summary>The round's HUD (Scenes.Hud) with what the single-player games add: the virtual arrow
+    /// keys of InputState and the world and overlay canvases the points labels go to.</summary>
     static GameObject GameHud()
     {
-        var hud = Root("HUD", "HUD", typeof(Canvas), typeof(PauseMenuController), typeof(PostGameMenuController),
-            typeof(ProgressBarController), typeof(TimeController), typeof(StateController), typeof(QuestionDisplayController),
-            typeof(MathController), typeof(PointsLabelSpawner), typeof(InfoController), typeof(ButtonInputController),
-            typeof(FlashMessageController));
-        var t = hud.transform;
-        Action<Transform, string[]> labels = (parent, names) => { foreach (var n in names) Make(n, parent, typeof(TextMeshProUGUI)); };
-        var top = Make("InfoTopPanel", t).transform;
-        labels(top, new[] { "InfoClockLabel", "InfoCountdownLabel", "InfoReasonLabel", "InfoSubReasonLabel", "InfoCreditsLabel", "InfoMasteredFractionLabel" });
-        foreach (var bar in new[] { "InfoHealthBar", "InfoEnergyBar" }) Make("Fill", Make(bar, top).transform);
-
-        var question = Make("GameQuestionPanel", t).transform;
-        labels(question, new[] { "GameQuestionFirstOperandLabel", "GameQuestionSecondOperandLabel", "GameQuestionProcedureLabel", "GameQuestionAnswerLabel", "GameQuestionCorrectLabel" });
-        foreach (var n in new[] { "GameQuestionCorrectMeshLine", "GameQuestionFirstOperandGlowMeshLine", "GameQuestionSecondOperandGlowMeshLine", "GameQuestionAnswerGlowMeshLine" })
-            Make(n, question, typeof(UIMeshLine));
-        var learning = Make("LearningQuestionPanel", t).transform;
-        foreach (var part in new[] { "FirstOperand", "SecondOperand", "Procedure", "Equals", "Answer" })
-            labels(learning, new[] { "Learning" + part + "Label", "Learning" + part + "PlainTextLabel" });
-        var info = Make("LearningInfoPanel", t).transform;
-        labels(info, new[] { "LearningPageLabel", "LearningInstructionLabel" });
-        Make("LearningNextRoundButton", info, typeof(Button));
-
-        var post = Make("PostGameMenuBlur", t).transform;
-        labels(post, new[] { "PostGameCreditsEarnedLabel", "PostGameGamePlayTimeLabel", "PostGamePlayTimeLabel2", "PostGameLearningCardsLabel",
-            "PostGameNewlyMasteredLabel", "PostGameMasteredFractionLabel", "PostGameSemiMasteredFractionLabel", "PostGameNewlySemiMasteredLabel", "PostGameLevelLabel" });
-        Make("PostGameNextRoundButton", post, typeof(Button));
-        Make("PostGameMainMenuButton", post, typeof(Button));
-        var pause = Make("PauseMenuBlur", t).transform;
-        labels(pause, new[] { "PausedLabel", "PausedResumeButtonLabel", "PausedMainMenuButtonLabel", "PausedLogoutButtonLabel" });
-        Make("PausedResumeButton", pause, typeof(Button));
-        labels(t, new[] { "PauseDeniedLabel" });
-        Make("PauseButton", t, typeof(Button));
-        labels(Make("FlashMessage", t).transform, new[] { "FlashMessageLabel" });
-        for (int i = 0; i < 10; i++) Make("NumberButton" + i, t, typeof(Button));
-        for (int i = 1; i <= 4; i++)
-            foreach (var side in new[] { "L", "R" })
-            {
-                Make("Streak" + i + side, t, typeof(Image));
-                Make("Streak" + i + side + "Particles", t, typeof(ParticleSystem));
-            }
+        var hud = Hud(scene);
+        var controls = hud.transform.Find("VirtualControls");
         foreach (var key in new[] { "Left", "Right", "Down", "Up" })
         {
-            var control = Make(key + "VirtualControl", t).transform;
+            var control = Make(key + "VirtualControl", controls).transform;
             Make("FirstImage", control, typeof(Image));
             Make("SecondImage", control, typeof(Image));
             control.gameObject.AddComponent<DownStateButton>();
         }
-
-        Root("RankingPanel", null, typeof(HUDRankingPanelController));
         Root("WorldDisplay", null, typeof(Canvas));
         Root("ScreenOverlayDisplay", null, typeof(Canvas));
-        foreach (var n in new[] { "PointsLabel", "PointsLabelWorld" })
-        {
-            Prefab(n, typeof(TextMeshProUGUI), typeof(Rigidbody2D), typeof(PointsLabelLifespan));
-        }
         return hud;
     }
 
@@ -186,7 +138,7 @@ public static partial class Scenes
     {
         GameCamera();
         GameHud();
-        var controller = Root("EventController", "EventController", typeof(AudioSource), typeof(PlatformEventController), typeof(PlatformObjectPool));
+        var controller = EventController(scene, typeof(AudioSource), typeof(PlatformEventController), typeof(PlatformObjectPool));
         var events = controller.GetComponent<PlatformEventController>();
         events.explosions = Clips();
         events.platformDustSpeedControllers = new PlatformDustSpeedController[0];
@@ -269,7 +221,7 @@ public static partial class Scenes
     {
         var cam = GameCamera();
         GameHud();
-        Root("EventController", "EventController", typeof(RacerEventController));
+        EventController(scene, typeof(RacerEventController));
         Boundaries(3000, 2500);
 
         var ship = Layer(Root("RacerShip", "Player", typeof(SpriteRenderer), typeof(AudioSource), typeof(InputState)), "Player");
@@ -316,7 +268,7 @@ public static partial class Scenes
     {
         GameCamera();
         GameHud();
-        Root("EventController", "EventController", typeof(DefenderEventController));
+        EventController(scene, typeof(DefenderEventController));
         Boundaries(3000, 2500);
         var planet = Root("Planet", "Planet");
         planet.AddComponent<PolygonCollider2D>().points = Square(-3000, -1500, 3000, -1100);

@@ -20,13 +20,6 @@ public class SinglePlayerTests
     {
         Host.Reset();
         Scenes.Register();
-        // TEMP until the quality section lands on main.
-        var q = new GameObject("QualitySection");
-        UnityEngine.Object.DontDestroyOnLoad(q);
-        foreach (var n in new[] { "HighQualityButton", "MedQualityButton", "LowQualityButton" })
-            Scenes.Make(n, q.transform, typeof(UnityEngine.UI.Button), typeof(UnityEngine.UI.ProceduralImage.ProceduralImage));
-        Scenes.Make("QualityFPSLabel", q.transform, typeof(TextMeshProUGUI));
-        Scenes.Make("QualitySpeedLabel", q.transform, typeof(TextMeshProUGUI));
         Scenes.Persistent();
         Host.Run(0.1f);
         server.Use();
