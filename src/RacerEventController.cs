@@ -318,8 +318,8 @@ public class RacerEventController : MonoBehaviour, IEventController
         // Credits scale with streak and weight, e.g. a streak of 50 and weight 2 give 50/25 * 0.85
         // * 2 = 3.4, stored as 3.
         float points = (stateController.streakPercent/25) * 0.85f * weight;
-        // A zero result is raised to 1, so even with no streak each object still earns a credit.
-        points = (!points.Equals(0)) ? points : 1;
+        // A result under one credit is raised to 1, so even with no streak each object still earns a credit.
+        points = ((int)points != 0) ? points : 1;
         Data.Instance.AddCredits((int)points);
         SpawnSmallPointsLabel((int)points, obj);
         AudioManager.Instance.PlayGameRandomMallet();

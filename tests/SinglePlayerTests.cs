@@ -208,4 +208,137 @@ public class SinglePlayerTests
             NoErrors();
         }
     }
+
+    /// <summary>Opens the game's scene with the round in Data as RequestHandler leaves it, and plays the countdown.</summary>
+    static T Open<T>(GameType game) where T : Component
+    {
+        Host.Reset();
+        Scenes.Register();
+        Scenes.Persistent();
+        Host.Run(0.1f);
+        Data.Instance.currentStudent = Student.CreateFromJSON("{\"id\":\"1\",\"color\":\"Green\"}");
+        Data.Instance.currentStatistics = RoundTests.LoadStatistics("{\"school_name\":\"Maple\",\"total_problems_count\":10}", new System.Collections.Generic.Dictionary<string, string>());
+        Data.Instance.currentSprint = Sprint.CreateFromJSON("{\"id\":\"9\",\"type\":\"Sprint::Game\",\"level\":\"1\",\"procedure\":\"+\",\"problems\":["
+            + "{\"id\":\"1\",\"first_operand\":2,\"procedure\":\"+\",\"second_operand\":3,\"answer\":5,\"blank_position\":3,\"level\":1}]}");
+        Data.Instance.currentSprint.SetCurrentStats(Data.Instance.currentStatistics);
+        SceneManager.LoadScene(SceneLoader.SceneName(game));
+        UnityEngine.Random.InitState(7);
+        Host.Run(5f);
+        Assert.True(Hud<StateController>().roundStarted);
+        return GameObject.FindGameObjectWithTag("EventController").GetComponent<T>();
+    }
+
+    /// <summary>The credits one object earns at each streak and weight.</summary>
+    static int[] Credits(IEventController events, params int[] streakAndWeight)
+    {
+        var earned = new int[streakAndWeight.Length / 2];
+        for (int i = 0; i < earned.Length; i++)
+        {
+            Hud<StateController>().streakPercent = streakAndWeight[2 * i];
+            int before = Data.Instance.CurrentCredits();
+            events.EarnCreditsFromObject(GameObject.FindGameObjectWithTag("HUD"), streakAndWeight[2 * i + 1]);
+            earned[i] = Data.Instance.CurrentCredits() - before;
+        }
+        Assert.Equal("<sprite=0> " + Data.Instance.CurrentCredits().ToString("D5"), Label("InfoCreditsLabel"));
+        return earned;
+    }
+
+    [Fact]
+    public void CreditsGrowWithTheStreakQuarterAndWeightAndAreAtLeastOne()
+    {
+        Assert.Equal(new[] { 1, 1, 2, 10 }, Credits(Open<PlatformEventController>(GameType.Platform), 1, 1, 24, 1, 50, 1, 100, 2));
+        Assert.Equal(new[] { 1, 1, 3, 6 }, Credits(Open<RacerEventController>(GameType.Racing), 1, 1, 26, 1, 50, 2, 100, 2));
+        Assert.Equal(new[] { 1, 3, 6, 24 }, Credits(Open<DefenderEventController>(GameType.Defender), 1, 1, 26, 1, 50, 1, 100, 2));
+        NoErrors();
+    }
+
+    [Fact]
+    public void PlatformHealthAndEnergyStayUnderFullAndTheAsteroidRunsOverAnEmptyRobot()
+    {
+        var events = Open<PlatformEventController>(GameType.Platform);
+        var state = Hud<StateController>();
+        var asteroid = GameObject.FindGameObjectWithTag("RollingAsteroid").GetComponent<PlatformRollingAsteroidMovement>();
+        events.AddHealth(30);
+        events.AddEnergy(30);
+        Assert.Equal(100f, events.GetHealth());
+        Assert.Equal(1f, Fill("InfoEnergyBar").x);
+        state.streakPercent = 51;
+        events.LittleObjectBeatPlayer();
+        Assert.Equal(new[] { 85f, 46f }, new[] { events.GetHealth(), state.streakPercent });
+        events.BigObjectBeatPlayer();
+        events.AddHealth(-59);
+        Assert.Equal(1f, events.GetHealth());
+        Assert.False(asteroid.isRollingOverPlayer);
+        events.AddHealth(-0.5f);
+        Assert.True(asteroid.isRollingOverPlayer);
+        Assert.True(Host.RunUntil(() => events.IsGameOver(), 10f), "the asteroid missed");
+        Assert.True(Host.RunUntil(() => ReferenceManager.Instance.Find("PostGameMenuBlur").activeInHierarchy, 5f));
+
+        // The answer's label shows the points it earned.
+        var attempt = new Attempt(Data.Instance.currentSprint.problems[0]) { correct = true, weight = 2 };
+        events.DisplayMathProblemResults(12, attempt);
+        Host.Step(0.01f);
+        Assert.Contains(GameObject.FindObjectsOfType<PointsLabelLifespan>(), l => l.GetComponent<TextMeshProUGUI>().text == "<sprite=0> 12");
+    }
+
+    [Fact]
+    public void RacerAndDefenderHealthEndsTheRoundAtZeroWhateverTheHit()
+    {
+        var racer = Open<RacerEventController>(GameType.Racing);
+        var state = Hud<StateController>();
+        state.streakPercent = 26;
+        racer.LittleObjectBeatPlayer();
+        Assert.Equal(16, state.streakPercent);
+        racer.AddHealth(50);
+        Assert.Equal(1f, Fill("InfoHealthBar").x);
+        for (int i = 0; i < 3; i++) racer.BigObjectBeatPlayer();
+        Assert.False(racer.IsGameOver());
+        racer.BigObjectBeatPlayer();
+        Assert.True(racer.IsGameOver());
+        Assert.False(GameObject.FindGameObjectWithTag("Player") != null);
+
+        var defender = Open<DefenderEventController>(GameType.Defender);
+        defender.GotHealth(25);
+        defender.LittleObjectBeatPlayer();
+        Assert.Equal(0.95f, Fill("InfoHealthBar").x, 3);
+        for (int i = 0; i < 3; i++) defender.BigObjectBeatPlayer();
+        Assert.False(defender.IsGameOver());
+        // A shot spaceship takes the last 20.
+        defender.GotHealth(-25);
+        Assert.True(defender.IsGameOver());
+        Assert.False(GameObject.Find("DefenderTurretBlaster") != null);
+        NoErrors();
+    }
+
+    [Fact]
+    public void BlocksChainAtTheirEndHeightAndTheTurretFiresMoreLasersOnAStreak()
+    {
+        Open<PlatformEventController>(GameType.Platform);
+        Host.Run(3f);
+        var chained = GameObject.FindObjectsOfType<PlatformSpawnNextBlock>().Where(b => b.spawnedObject != null).ToArray();
+        Assert.True(chained.Length > 3);
+        Assert.True(chained.Select(b => b.spawnedObject.GetComponent<PlatformSpawnNextBlock>()).Any(b => b.startHeight == "B"));
+        Assert.All(chained, b => Assert.Equal(b.endHeight, b.spawnedObject.GetComponent<PlatformSpawnNextBlock>().startHeight));
+
+        Open<DefenderEventController>(GameType.Defender);
+        var lasers = GameObject.Find("DefenderTurretBlaster").GetComponent<DefenderLaserSpawner>();
+        var fired = new System.Collections.Generic.List<int>();
+        foreach (int streak in new[] { 26, 51, 76 })
+        {
+            lasers.SetFactor(streak);
+            int before = GameObject.FindObjectsOfType<DefenderLaserMovement>().Length;
+            Input.PressKey(KeyCode.Space);
+            Host.Step(1f / 60f);
+            Input.ReleaseKey(KeyCode.Space);
+            fired.Add(GameObject.FindObjectsOfType<DefenderLaserMovement>().Length - before);
+            Host.Run(0.2f);
+        }
+        Assert.Equal(new[] { 1, 3, 5 }, fired);
+        lasers.AddBombs(1);
+        Input.PressKey(KeyCode.Space);
+        Host.Step(1f / 60f);
+        Input.ReleaseKey(KeyCode.Space);
+        Assert.True(GameObject.Find("DefenderBombLaser(Clone)") != null);
+        NoErrors();
+    }
 }
