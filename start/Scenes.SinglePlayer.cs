@@ -161,6 +161,10 @@ public static partial class Scenes
         Make("JumpSystem", robot.transform, typeof(ParticleSystem));
         robot.AddComponent<PlatformRobotMovement>().jumpClips = Clips();
         Death(robot);
+        // The agent-store looks: pattern, visor and icon from the equipped unlockables.
+        Make("Booster", robot.transform, typeof(ParticleSystem));
+        foreach (var part in new[] { "pattern", "Visor", "Icon" }) Make(part, robot.transform, typeof(SpriteRenderer));
+        robot.AddComponent<PlatformRobotVisualManager>();
 
         var station = Prefab("PlatformPowerStation", typeof(SpriteRenderer), typeof(Rigidbody2D));
         station.tag = "PowerStation";
@@ -241,6 +245,11 @@ public static partial class Scenes
         disabler.flashingObjects = new[] { flasher };
         disabler.NonLoopingDamageSystems = new ParticleSystem[0];
         ship.AddComponent<RacerPowerupManager>().windParticles = Make("Wind", ship.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        foreach (var part in new[] { "Pattern", "Icon" }) Make(part, ship.transform, typeof(SpriteRenderer));
+        var boost = Make("MainBoost", ship.transform).transform;
+        foreach (var part in new[] { "BoosterO", "Booster" }) Make(part, boost, typeof(ParticleSystem));
+        ship.AddComponent<RacerPatternAndIconDisplayController>();
+        ship.AddComponent<RacerPlayerVisualManager>();
 
         // Dodged asteroids pay once they are past the ship.
         var asteroid = Faller<CircleCollider2D>("RacerAsteroid", null, 160, typeof(RacerLittleDefeatedPositionTrigger));
@@ -284,6 +293,8 @@ public static partial class Scenes
         lasers.laserPrefab = lasers.laserLowQual = Laser("DefenderLaser", null, typeof(DefenderLaserCollisionManager), typeof(DefenderLaserVisualManager));
         lasers.bombPrefab = lasers.bombPrefabsLowQual = Laser("DefenderBombLaser", "BombLaser", typeof(DefenderLaserCollisionManager), typeof(DefenderLaserVisualManager));
         lasers.superLaserPrefab = lasers.superLaserPrefabLowQual = Laser("DefenderSuperLaser", null, typeof(DefenderSuperLaserCollisionManager), typeof(DefenderSuperLaserVisualManager));
+        Make("Fuse", blaster.transform, typeof(ParticleSystem));
+        blaster.AddComponent<DefenderTurretVisualManager>().patternRender = Make("Pattern", blaster.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
 
         var spawner = Root("DefenderAsteroidSpawner", "Spawner", typeof(DefenderSpawner));
         spawner.transform.position = new Vector3(0, 1400, 0);

@@ -98,6 +98,13 @@ public class SinglePlayerTests
         Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneLoader.DashboardScene), "not submitted");
     }
 
+    /// <summary>The part shows the image the server serves for the equipped unlockable.</summary>
+    static bool Equipped(GameObject owner, string part)
+    {
+        var sprite = owner.transform.Find(part).GetComponent<SpriteRenderer>().sprite;
+        return sprite != null && sprite.texture.GetRawTextureData().Length > 8 && sprite.texture.GetRawTextureData()[1] == 'P';
+    }
+
     static Vector3 Fill(string bar)
     {
         return ReferenceManager.Instance.Find(bar).transform.Find("Fill").localScale;
@@ -123,6 +130,7 @@ public class SinglePlayerTests
         {
             Countdown(server, GameType.Platform);
             var robot = GameObject.FindGameObjectWithTag("Player");
+            Assert.True(Host.RunUntil(() => Equipped(robot, "pattern") && Equipped(robot, "Visor") && Equipped(robot, "Icon"), 5f), "no looks");
             Input.PressKey(KeyCode.UpArrow);
             Host.Run(0.2f);
             Input.ReleaseKey(KeyCode.UpArrow);
@@ -152,6 +160,7 @@ public class SinglePlayerTests
             var log = new System.Collections.Generic.List<string>();
             Application.logMessageReceived += (message, stack, type) => log.Add(message);
             var ship = GameObject.FindGameObjectWithTag("Player");
+            Assert.True(Host.RunUntil(() => Equipped(ship, "Pattern") && Equipped(ship, "Icon"), 5f), "no looks");
             Input.PressKey(KeyCode.RightArrow);
             Host.Run(2f);
             Input.ReleaseKey(KeyCode.RightArrow);
@@ -183,6 +192,7 @@ public class SinglePlayerTests
         {
             Countdown(server, GameType.Defender);
             var turret = GameObject.Find("DefenderTurretBlaster");
+            Assert.True(Host.RunUntil(() => Equipped(turret, "Pattern"), 5f), "no looks");
             Aim(new Vector3(-1000, 0, 0));
             Host.Step(1f / 60f);
             Assert.InRange(turret.transform.eulerAngles.z, 44.9f, 45.1f);
@@ -209,19 +219,10 @@ public class SinglePlayerTests
         }
     }
 
-    /// <summary>Opens the game's scene with the round in Data as RequestHandler leaves it, and plays the countdown.</summary>
-    static T Open<T>(GameType game) where T : Component
+    /// <summary>Opens the game's scene for ada's round and plays the countdown.</summary>
+    static T Open<T>(TestBackend server, GameType game) where T : Component
     {
-        Host.Reset();
-        Scenes.Register();
-        Scenes.Persistent();
-        Host.Run(0.1f);
-        Data.Instance.currentStudent = Student.CreateFromJSON("{\"id\":\"1\",\"color\":\"Green\"}");
-        Data.Instance.currentStatistics = RoundTests.LoadStatistics("{\"school_name\":\"Maple\",\"total_problems_count\":10}", new System.Collections.Generic.Dictionary<string, string>());
-        Data.Instance.currentSprint = Sprint.CreateFromJSON("{\"id\":\"9\",\"type\":\"Sprint::Game\",\"level\":\"1\",\"procedure\":\"+\",\"problems\":["
-            + "{\"id\":\"1\",\"first_operand\":2,\"procedure\":\"+\",\"second_operand\":3,\"answer\":5,\"blank_position\":3,\"level\":1}]}");
-        Data.Instance.currentSprint.SetCurrentStats(Data.Instance.currentStatistics);
-        SceneManager.LoadScene(SceneLoader.SceneName(game));
+        StartGame(server, game);
         UnityEngine.Random.InitState(7);
         Host.Run(5f);
         Assert.True(Hud<StateController>().roundStarted);
@@ -246,99 +247,111 @@ public class SinglePlayerTests
     [Fact]
     public void CreditsGrowWithTheStreakQuarterAndWeightAndAreAtLeastOne()
     {
-        Assert.Equal(new[] { 1, 1, 2, 10 }, Credits(Open<PlatformEventController>(GameType.Platform), 1, 1, 24, 1, 50, 1, 100, 2));
-        Assert.Equal(new[] { 1, 1, 3, 6 }, Credits(Open<RacerEventController>(GameType.Racing), 1, 1, 26, 1, 50, 2, 100, 2));
-        Assert.Equal(new[] { 1, 3, 6, 24 }, Credits(Open<DefenderEventController>(GameType.Defender), 1, 1, 26, 1, 50, 1, 100, 2));
-        NoErrors();
+        using (var server = new TestBackend())
+        {
+            Assert.Equal(new[] { 1, 1, 2, 10 }, Credits(Open<PlatformEventController>(server, GameType.Platform), 1, 1, 24, 1, 50, 1, 100, 2));
+            Assert.Equal(new[] { 1, 1, 3, 6 }, Credits(Open<RacerEventController>(server, GameType.Racing), 1, 1, 26, 1, 50, 2, 100, 2));
+            Assert.Equal(new[] { 1, 3, 6, 24 }, Credits(Open<DefenderEventController>(server, GameType.Defender), 1, 1, 26, 1, 50, 1, 100, 2));
+            NoErrors();
+        }
     }
 
     [Fact]
     public void PlatformHealthAndEnergyStayUnderFullAndTheAsteroidRunsOverAnEmptyRobot()
     {
-        var events = Open<PlatformEventController>(GameType.Platform);
-        var state = Hud<StateController>();
-        var asteroid = GameObject.FindGameObjectWithTag("RollingAsteroid").GetComponent<PlatformRollingAsteroidMovement>();
-        events.AddHealth(30);
-        events.AddEnergy(30);
-        Assert.Equal(100f, events.GetHealth());
-        Assert.Equal(1f, Fill("InfoEnergyBar").x);
-        state.streakPercent = 51;
-        events.LittleObjectBeatPlayer();
-        Assert.Equal(new[] { 85f, 46f }, new[] { events.GetHealth(), state.streakPercent });
-        events.BigObjectBeatPlayer();
-        events.AddHealth(-59);
-        Assert.Equal(1f, events.GetHealth());
-        Assert.False(asteroid.isRollingOverPlayer);
-        events.AddHealth(-0.5f);
-        Assert.True(asteroid.isRollingOverPlayer);
-        Assert.True(Host.RunUntil(() => events.IsGameOver(), 10f), "the asteroid missed");
-        Assert.True(Host.RunUntil(() => ReferenceManager.Instance.Find("PostGameMenuBlur").activeInHierarchy, 5f));
+        using (var server = new TestBackend())
+        {
+            var events = Open<PlatformEventController>(server, GameType.Platform);
+            var state = Hud<StateController>();
+            var asteroid = GameObject.FindGameObjectWithTag("RollingAsteroid").GetComponent<PlatformRollingAsteroidMovement>();
+            events.AddHealth(30);
+            events.AddEnergy(30);
+            Assert.Equal(100f, events.GetHealth());
+            Assert.Equal(1f, Fill("InfoEnergyBar").x);
+            state.streakPercent = 51;
+            events.LittleObjectBeatPlayer();
+            Assert.Equal(new[] { 85f, 46f }, new[] { events.GetHealth(), state.streakPercent });
+            events.BigObjectBeatPlayer();
+            events.AddHealth(-59);
+            Assert.Equal(1f, events.GetHealth());
+            Assert.False(asteroid.isRollingOverPlayer);
+            events.AddHealth(-0.5f);
+            Assert.True(asteroid.isRollingOverPlayer);
+            Assert.True(Host.RunUntil(() => events.IsGameOver(), 10f), "the asteroid missed");
+            Assert.True(Host.RunUntil(() => ReferenceManager.Instance.Find("PostGameMenuBlur").activeInHierarchy, 5f));
 
-        // The answer's label shows the points it earned.
-        var attempt = new Attempt(Data.Instance.currentSprint.problems[0]) { correct = true, weight = 2 };
-        events.DisplayMathProblemResults(12, attempt);
-        Host.Step(0.01f);
-        Assert.Contains(GameObject.FindObjectsOfType<PointsLabelLifespan>(), l => l.GetComponent<TextMeshProUGUI>().text == "<sprite=0> 12");
+            // The answer's label shows the points it earned.
+            var attempt = new Attempt(Data.Instance.currentSprint.problems[0]) { correct = true, weight = 2 };
+            events.DisplayMathProblemResults(12, attempt);
+            Host.Step(0.01f);
+            Assert.Contains(GameObject.FindObjectsOfType<PointsLabelLifespan>(), l => l.GetComponent<TextMeshProUGUI>().text == "<sprite=0> 12");
+        }
     }
 
     [Fact]
     public void RacerAndDefenderHealthEndsTheRoundAtZeroWhateverTheHit()
     {
-        var racer = Open<RacerEventController>(GameType.Racing);
-        var state = Hud<StateController>();
-        state.streakPercent = 26;
-        racer.LittleObjectBeatPlayer();
-        Assert.Equal(16, state.streakPercent);
-        racer.AddHealth(50);
-        Assert.Equal(1f, Fill("InfoHealthBar").x);
-        for (int i = 0; i < 3; i++) racer.BigObjectBeatPlayer();
-        Assert.False(racer.IsGameOver());
-        racer.BigObjectBeatPlayer();
-        Assert.True(racer.IsGameOver());
-        Assert.False(GameObject.FindGameObjectWithTag("Player") != null);
+        using (var server = new TestBackend())
+        {
+            var racer = Open<RacerEventController>(server, GameType.Racing);
+            var state = Hud<StateController>();
+            state.streakPercent = 26;
+            racer.LittleObjectBeatPlayer();
+            Assert.Equal(16, state.streakPercent);
+            racer.AddHealth(50);
+            Assert.Equal(1f, Fill("InfoHealthBar").x);
+            for (int i = 0; i < 3; i++) racer.BigObjectBeatPlayer();
+            Assert.False(racer.IsGameOver());
+            racer.BigObjectBeatPlayer();
+            Assert.True(racer.IsGameOver());
+            Assert.False(GameObject.FindGameObjectWithTag("Player") != null);
 
-        var defender = Open<DefenderEventController>(GameType.Defender);
-        defender.GotHealth(25);
-        defender.LittleObjectBeatPlayer();
-        Assert.Equal(0.95f, Fill("InfoHealthBar").x, 3);
-        for (int i = 0; i < 3; i++) defender.BigObjectBeatPlayer();
-        Assert.False(defender.IsGameOver());
-        // A shot spaceship takes the last 20.
-        defender.GotHealth(-25);
-        Assert.True(defender.IsGameOver());
-        Assert.False(GameObject.Find("DefenderTurretBlaster") != null);
-        NoErrors();
+            var defender = Open<DefenderEventController>(server, GameType.Defender);
+            defender.GotHealth(25);
+            defender.LittleObjectBeatPlayer();
+            Assert.Equal(0.95f, Fill("InfoHealthBar").x, 3);
+            for (int i = 0; i < 3; i++) defender.BigObjectBeatPlayer();
+            Assert.False(defender.IsGameOver());
+            // A shot spaceship takes the last 20.
+            defender.GotHealth(-25);
+            Assert.True(defender.IsGameOver());
+            Assert.False(GameObject.Find("DefenderTurretBlaster") != null);
+            NoErrors();
+        }
     }
 
     [Fact]
     public void BlocksChainAtTheirEndHeightAndTheTurretFiresMoreLasersOnAStreak()
     {
-        Open<PlatformEventController>(GameType.Platform);
-        Host.Run(3f);
-        var chained = GameObject.FindObjectsOfType<PlatformSpawnNextBlock>().Where(b => b.spawnedObject != null).ToArray();
-        Assert.True(chained.Length > 3);
-        Assert.True(chained.Select(b => b.spawnedObject.GetComponent<PlatformSpawnNextBlock>()).Any(b => b.startHeight == "B"));
-        Assert.All(chained, b => Assert.Equal(b.endHeight, b.spawnedObject.GetComponent<PlatformSpawnNextBlock>().startHeight));
-
-        Open<DefenderEventController>(GameType.Defender);
-        var lasers = GameObject.Find("DefenderTurretBlaster").GetComponent<DefenderLaserSpawner>();
-        var fired = new System.Collections.Generic.List<int>();
-        foreach (int streak in new[] { 26, 51, 76 })
+        using (var server = new TestBackend())
         {
-            lasers.SetFactor(streak);
-            int before = GameObject.FindObjectsOfType<DefenderLaserMovement>().Length;
+            Open<PlatformEventController>(server, GameType.Platform);
+            Host.Run(3f);
+            var chained = GameObject.FindObjectsOfType<PlatformSpawnNextBlock>().Where(b => b.spawnedObject != null).ToArray();
+            Assert.True(chained.Length > 3);
+            Assert.True(chained.Select(b => b.spawnedObject.GetComponent<PlatformSpawnNextBlock>()).Any(b => b.startHeight == "B"));
+            Assert.All(chained, b => Assert.Equal(b.endHeight, b.spawnedObject.GetComponent<PlatformSpawnNextBlock>().startHeight));
+
+            Open<DefenderEventController>(server, GameType.Defender);
+            var lasers = GameObject.Find("DefenderTurretBlaster").GetComponent<DefenderLaserSpawner>();
+            var fired = new System.Collections.Generic.List<int>();
+            foreach (int streak in new[] { 26, 51, 76 })
+            {
+                lasers.SetFactor(streak);
+                int before = GameObject.FindObjectsOfType<DefenderLaserMovement>().Length;
+                Input.PressKey(KeyCode.Space);
+                Host.Step(1f / 60f);
+                Input.ReleaseKey(KeyCode.Space);
+                fired.Add(GameObject.FindObjectsOfType<DefenderLaserMovement>().Length - before);
+                Host.Run(0.2f);
+            }
+            Assert.Equal(new[] { 1, 3, 5 }, fired);
+            lasers.AddBombs(1);
             Input.PressKey(KeyCode.Space);
             Host.Step(1f / 60f);
             Input.ReleaseKey(KeyCode.Space);
-            fired.Add(GameObject.FindObjectsOfType<DefenderLaserMovement>().Length - before);
-            Host.Run(0.2f);
+            Assert.True(GameObject.Find("DefenderBombLaser(Clone)") != null);
+            NoErrors();
         }
-        Assert.Equal(new[] { 1, 3, 5 }, fired);
-        lasers.AddBombs(1);
-        Input.PressKey(KeyCode.Space);
-        Host.Step(1f / 60f);
-        Input.ReleaseKey(KeyCode.Space);
-        Assert.True(GameObject.Find("DefenderBombLaser(Clone)") != null);
-        NoErrors();
     }
 }
