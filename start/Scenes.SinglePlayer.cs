@@ -1,6 +1,5 @@
 using System;
 using Thinksquirrel.CShake;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -34,7 +34,7 @@ public class SinglePlayerTests
         Assert.Equal("ok", reply.result);
         Data.Instance.currentGameType = game;
         SceneLoader.Instance.LoadArcadeSprint(GameMode.Game, MathProcedure.Addition);
-        Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneLoader.SceneName(game)), "scene " + SceneManager.GetActiveScene().name + string.Join("\n", Host.Exceptions));
+        Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneLoader.SceneName(game)), "scene");
     }
 
     static void NoErrors()
@@ -168,7 +168,7 @@ public class SinglePlayerTests
             Assert.True(Host.RunUntil(() => Data.Instance.CurrentCredits() > 0, 30f), "no asteroid dodged");
 
             Answer(false);
-            Assert.True(Host.RunUntil(() => log.Any(m => m.StartsWith("Big beat player")), 30f), "the radiation missed " + string.Join(" | ", log));
+            Assert.True(Host.RunUntil(() => log.Any(m => m.StartsWith("Big beat player")), 30f), "the radiation missed");
             Answer(true);
             Assert.True(ship.transform.Find("Bubble").GetComponent<SpriteRenderer>().enabled);
             EndOfRound(2);
@@ -210,9 +210,11 @@ public class SinglePlayerTests
             var mathsteroid = GameObject.FindGameObjectWithTag("Mathsteroid");
             Assert.True(Host.RunUntil(() => mathsteroid.GetComponent<DeathScript>().dying, 5f), "the super laser missed");
             Assert.True(GameObject.Find("DefenderSuperLaser(Clone)") != null);
+            float health = Fill("InfoHealthBar").x;
             Answer(false);
             Assert.Equal(DefenderTurretLockMode.Free, turret.GetComponent<DefenderTurretRotation>().lockMode);
-            Assert.True(Host.RunUntil(() => Fill("InfoHealthBar").x <= 0.75f, 30f), "the mathsteroid missed the planet");
+            Assert.True(Host.RunUntil(() => mathsteroid.GetComponent<DeathScript>().dying, 30f), "the mathsteroid missed the planet");
+            Assert.True(Fill("InfoHealthBar").x <= health - 0.25f);
             EndOfRound(2);
             Assert.False(turret.activeInHierarchy);
             NoErrors();
