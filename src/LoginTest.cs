@@ -20,11 +20,11 @@ public class LoginTest : UITest {
 		// value. With no password field, nothing is filled.
 		InputField[] fields = Object.FindObjectsOfType<InputField>();
 		if (fields[0].contentType == InputField.ContentType.Password) {
-			fields[0].text = Username;
-			fields[1].text = Password;
-		} else if (fields[1].contentType == InputField.ContentType.Password) {
-			fields[1].text = Username;
 			fields[0].text = Password;
+			fields[1].text = Username;
+		} else if (fields[1].contentType == InputField.ContentType.Password) {
+			fields[1].text = Password;
+			fields[0].text = Username;
 		}
 
 		yield return Press("LoginButton");

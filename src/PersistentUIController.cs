@@ -220,9 +220,7 @@ public class PersistentUIController : Singleton<PersistentUIController> {
 		if (persistentPauseInstructions.activeInHierarchy) persistentPauseInstructions.SetActive (false);
 
 		if (disableVolumePanelCoroutine != null) StopCoroutine(disableVolumePanelCoroutine);
-		// The scene name here has a space ("Student Login"), while LevelLoaded compares against
-		// "StudentLogin".
-		disableVolumePanelCoroutine = StartCoroutine (DisablePauseMenu (3, sceneName != "Student Login"));
+		disableVolumePanelCoroutine = StartCoroutine (DisablePauseMenu (3, sceneName != "StudentLogin"));
 
 		persistentVolumePanel.SetActive(true);
 		persistentQualityButton.gameObject.SetActive(true);
@@ -259,7 +257,7 @@ public class PersistentUIController : Singleton<PersistentUIController> {
 	{
 		if (disableVolumePanelCoroutine != null){
 			StopCoroutine(disableVolumePanelCoroutine);
-			disableVolumePanelCoroutine = StartCoroutine (DisablePauseMenu (3, sceneName != "Student Login"));
+			disableVolumePanelCoroutine = StartCoroutine (DisablePauseMenu (3, sceneName != "StudentLogin"));
 		}
 	}
 
@@ -275,7 +273,7 @@ public class PersistentUIController : Singleton<PersistentUIController> {
 		if (disableVolumePanelCoroutine != null){
 			StopCoroutine(disableVolumePanelCoroutine);
 			// Passing true closes the menu on the next frame instead of after 3 seconds.
-			disableVolumePanelCoroutine = StartCoroutine (DisablePauseMenu ((!immidiatly ? 3 : 0), sceneName != "Student Login"));
+			disableVolumePanelCoroutine = StartCoroutine (DisablePauseMenu ((!immidiatly ? 3 : 0), sceneName != "StudentLogin"));
 		}
 	}
 

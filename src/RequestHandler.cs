@@ -1051,7 +1051,6 @@ public class RequestHandler : Singleton<RequestHandler>
         }
         else if (response.IsSuccess)
         {
-            del.RequestSuccess(String.Empty);
             SubmitStudentAction.Invoke(response.IsSuccess, ("Success fulled completed "), 0);
         }
         else

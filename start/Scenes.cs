@@ -49,12 +49,13 @@ public static partial class Scenes
     {
         Make("ReferenceManager", null, typeof(ReferenceManager));
         Make("LocalizationManager", null, typeof(LocalizationManager));
-        Make("RequestHandler", null, typeof(RequestHandler));
+        var requests = Make("RequestHandler", null, typeof(RequestHandler));
+        requests.GetComponent<RequestHandler>().pingText = Make("PingText", requests.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
         Make("Data", null, typeof(Data));
         Make("SceneLoader", null, typeof(SceneLoader));
-        Make("QualityController", null, typeof(QualityController));
         Make("MultiplayerData", null, typeof(MultiplayerData));
         Make("AudioManager", null, typeof(AudioManager));
+        Make("AutoLogoutController", null, typeof(AutoLogoutController));
 
         var ui = new GameObject("PersistentUI");
         ui.SetActive(false);
@@ -70,9 +71,10 @@ public static partial class Scenes
         Make("PersistentPauseButton", ui.transform, typeof(Button));
         Make("PersistentVolumePanel", ui.transform);
         Make("PersistentQualityButton", ui.transform, typeof(Button));
-        Make("PersistentQualitySection", ui.transform);
+        QualitySection(Make("PersistentQualitySection", ui.transform).transform);
         Make("PersistentPauseInstructions", ui.transform);
         ui.AddComponent<PersistentUIController>();
         ui.SetActive(true);
+        Make("QualityController", null, typeof(QualityController));
     }
 }
