@@ -4,12 +4,15 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 /// <summary>
 /// The start: what Unity runs first. Loads the first scene, runs the frame loop in real time, passes
-/// console keys to Input and prints the log and each scene it loads. Stops on Ctrl+C, when its input
-/// ends (one second later), or after the seconds given as its argument.
+/// console keys to Input, one a frame (characters go into the focused input field, as typing does), and
+/// prints the log and each scene it loads. Stops on Ctrl+C, when its input ends (one second later), or
+/// after the seconds given as its argument.
 /// </summary>
 public static class Program
 {
@@ -23,17 +26,17 @@ public static class Program
         Scenes.Register();
         Host.LoadFirstScene(Scenes.First);
 
-        var keys = new ConcurrentQueue<KeyCode>();
+        var keys = new ConcurrentQueue<char>();
         double endAt = limit;
         var clock = Stopwatch.StartNew();
         var reader = new Thread(() =>
         {
             if (!Console.IsInputRedirected)
             {
-                while (true) keys.Enqueue(ToKeyCode(Console.ReadKey(true).KeyChar));
+                while (true) keys.Enqueue(Console.ReadKey(true).KeyChar);
             }
             int c;
-            while ((c = Console.In.Read()) >= 0) keys.Enqueue(ToKeyCode((char)c));
+            while ((c = Console.In.Read()) >= 0) keys.Enqueue((char)c);
             endAt = Math.Min(endAt, clock.Elapsed.TotalSeconds + 1);
         }) { IsBackground = true };
         reader.Start();
@@ -44,13 +47,32 @@ public static class Program
         {
             foreach (var k in released) Input.ReleaseKey(k);
             released.Clear();
-            while (keys.TryDequeue(out var key))
+            if (keys.TryDequeue(out var typed) && !TypeInto(typed))
+            {
+                var key = ToKeyCode(typed);
                 if (key != KeyCode.None) { Input.PressKey(key); released.Add(key); }
+            }
             double now = clock.Elapsed.TotalSeconds;
             Host.Step((float)(now - last));
             last = now;
             Thread.Sleep(16);
         }
+    }
+
+    /// <summary>A printable character or backspace edits the focused input field; with none focused, the
+    /// first one is clicked first. Returns false when the scene has no input field.</summary>
+    static bool TypeInto(char c)
+    {
+        var fields = UnityEngine.Object.FindObjectsOfType<InputField>();
+        if (fields.Length == 0 || (c < ' ' && c != '\b')) return false;
+        var field = Array.Find(fields, f => f.isFocused);
+        if (field == null)
+        {
+            field = fields[0];
+            field.OnPointerClick(new PointerEventData(EventSystem.current));
+        }
+        field.text = c == '\b' ? field.text.Substring(0, Math.Max(0, field.text.Length - 1)) : field.text + c;
+        return true;
     }
 
     static KeyCode ToKeyCode(char c)

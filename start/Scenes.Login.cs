@@ -36,6 +36,7 @@ public static partial class Scenes
             Make("AlertPanelCloseButton", blur.transform, typeof(Button));
             Make("AlertTitleLabel", blur.transform, typeof(TextMeshProUGUI));
             Make("AlertDescriptionLabel", blur.transform, typeof(TextMeshProUGUI));
+            LanguagePanel(hud.transform);
             hud.AddComponent<LoginController>();
             hud.AddComponent<InputTabController>();
             hud.AddComponent<SecretPanelController>();

@@ -89,11 +89,20 @@ public class RequestTests
     }
 
     [Fact]
-    public void LoginSceneSignsInWithReturnAndLoadsTheDashboard()
+    public void StartGoesThroughTheLoginSceneToTheDashboard()
     {
         using (var server = new TestBackend())
         {
-            LoginScene(server);
+            Host.Reset();
+            Scenes.Register();
+            Host.LoadFirstScene(Scenes.First);
+            Host.Step(1f / 60f);
+            Input.PressKey(KeyCode.Space);
+            Host.Step(1f / 60f);
+            Input.ReleaseKey(KeyCode.Space);
+            Reach(SceneLoader.LoginScene);
+            server.Use();
+            Assert.True(Host.RunUntil(() => !RH.RequestInProgress(), 15));
             Type("ada", "rocket7");
             Input.PressKey(KeyCode.Return);
             Host.Step(1f / 60f);
@@ -322,6 +331,12 @@ public class RequestTests
             Ok(rh => rh.SubmitCtfMultiplayerRoundUpdateTeam1());
             ctf.ctfMultiplayerRoundTeam2.id = "999";
             Assert.Equal(404, Call(rh => rh.SubmitCtfMultiplayerRoundUpdateTeam1()).code);
+
+            PhotonHost.JoinRoom();
+            Input.PressKey(KeyCode.P);
+            Host.Step(1f / 60f);
+            Input.ReleaseKey(KeyCode.P);
+            Assert.Equal("Ping: 15ms M (player:" + PhotonNetwork.player.ID + ")", RH.pingText.text);
         }
     }
 
@@ -389,7 +404,7 @@ public class RequestTests
     }
 
     [Fact]
-    public void SceneLoaderMovesBetweenDashboardAndLogin()
+    public void SceneLoaderMovesBetweenDashboardAndLoginAndLogsOutWhenIdle()
     {
         using (var server = new TestBackend())
         {
@@ -399,7 +414,7 @@ public class RequestTests
             Reach(SceneLoader.DashboardScene);
             Assert.Equal("Welcome", ErrorShown());
 
-            SceneLoader.Instance.Logout(true);
+            Host.Run(15 * 60, 1f);
             Reach(SceneLoader.LoginScene);
             Assert.True(Host.RunUntil(() => !RH.RequestInProgress(), 15));
             Assert.StartsWith("You were logged out", ErrorShown());
