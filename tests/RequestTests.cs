@@ -178,7 +178,16 @@ public class RequestTests
             }
             login.Ping();
             Assert.True(Host.RunUntil(() => button.interactable, 15));
-            Assert.False(ReferenceManager.Instance.Find("AlertPanelContainer").activeSelf);
+            var alert = ReferenceManager.Instance.Find("AlertPanelContainer");
+            Assert.False(alert.activeSelf);
+            using (var fake = new FakeServer(path => "{\"acceptableBuildVersion\":\"8.0\",\"latestBuildVersion\":\"8.2\",\"alertTitle\":\"Maintenance\",\"alertDescription\":\"Back at 5\"}"))
+            {
+                RH.urlPrefix = fake.Url;
+                login.Ping();
+                Assert.True(Host.RunUntil(() => alert.activeSelf, 15));
+                Assert.Equal("Back at 5", Find<TextMeshProUGUI>("AlertDescriptionLabel").text);
+                RH.urlPrefix = server.Url;
+            }
 
             Find<Button>("ServerInfoButton").onClick.Invoke();
             Assert.Equal("Server @ " + server.Url, Find<Text>("ServerInfoText").text);
