@@ -8,7 +8,7 @@ public static partial class Scenes
     /// <summary>
     /// "StudentLogin": the persistent objects (a later load makes copies that destroy themselves), the
     /// spawner that resets the session, the crash reporter, and the login HUD with its fields, buttons,
-    /// secret code panel and alert banner.
+    /// secret code panel, alert banner and language buttons.
     /// </summary>
     static partial void RegisterLogin()
     {
