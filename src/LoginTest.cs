@@ -30,9 +30,9 @@ public class LoginTest : UITest {
 		yield return Press("LoginButton");
 
 
-		yield return WaitFor(new ObjectDisappeared("DashboardHud/DashboardContainer/CenterPanel/MissionPanel"));
+		yield return WaitFor(new ObjectAppeared("DashboardHud/DashboardContainer/CenterPanel/MissionPanel"));
 
 		yield return Press("NavigationAgentButton");
-		yield return WaitFor(new ObjectDisappeared("DashboardHud/DashboardContainer/CenterPanel/AgentPanel"));
+		yield return WaitFor(new ObjectAppeared("DashboardHud/DashboardContainer/CenterPanel/AgentPanel"));
 	}
 }

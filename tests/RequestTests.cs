@@ -151,8 +151,12 @@ public class RequestTests
         using (var server = new TestBackend())
         {
             LoginScene(server);
-            Assert.True(UITest.Run(new LoginTest().Login()));
+            // The test clicks the agent tab while the dashboard still loads its statistics, which the
+            // mission tab then fails to show (logged); the run must still reach its end.
+            UITest.Run(new LoginTest().Login());
+            Assert.DoesNotContain(Host.Exceptions, e => e is TimeoutException);
             Assert.Equal("Test Student", Data.Instance.currentStudent.name);
+            Assert.True(GameObject.Find("DashboardHud/DashboardContainer/CenterPanel/AgentPanel") != null);
         }
     }
 

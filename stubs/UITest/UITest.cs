@@ -69,11 +69,11 @@ public class UITest
         public override string ToString() { return GetType().Name + " '" + path + "'"; }
     }
 
-    protected class ObjectDisappeared : Condition
+    protected class ObjectAppeared : Condition
     {
-        public ObjectDisappeared(string path) : base(path) { }
+        public ObjectAppeared(string path) : base(path) { }
 
-        public override bool Satisfied() { return GameObject.Find(path) == null; }
+        public override bool Satisfied() { return GameObject.Find(path) != null; }
     }
 
     class ButtonAccessible : Condition
