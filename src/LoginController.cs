@@ -23,7 +23,9 @@ public class LoginController : MonoBehaviour, IRequestDelegate
     void Start()
     {
         loginButton.onClick.AddListener(() => { LoginTriggered(); });
-        Ping();
+        // RequestHandler answers one delegate: a request still running keeps its answer.
+        if (!RequestHandler.Instance.RequestInProgress())
+            Ping();
     }
 
     /// <summary>
