@@ -20,19 +20,19 @@ public class LoginTest : UITest {
 		// value. With no password field, nothing is filled.
 		InputField[] fields = Object.FindObjectsOfType<InputField>();
 		if (fields[0].contentType == InputField.ContentType.Password) {
-			fields[0].text = Username;
-			fields[1].text = Password;
-		} else if (fields[1].contentType == InputField.ContentType.Password) {
-			fields[1].text = Username;
 			fields[0].text = Password;
+			fields[1].text = Username;
+		} else if (fields[1].contentType == InputField.ContentType.Password) {
+			fields[1].text = Password;
+			fields[0].text = Username;
 		}
 
 		yield return Press("LoginButton");
 
 
-		yield return WaitFor(new ObjectDisappeared("DashboardHud/DashboardContainer/CenterPanel/MissionPanel"));
+		yield return WaitFor(new ObjectAppeared("DashboardHud/DashboardContainer/CenterPanel/MissionPanel"));
 
 		yield return Press("NavigationAgentButton");
-		yield return WaitFor(new ObjectDisappeared("DashboardHud/DashboardContainer/CenterPanel/AgentPanel"));
+		yield return WaitFor(new ObjectAppeared("DashboardHud/DashboardContainer/CenterPanel/AgentPanel"));
 	}
 }
