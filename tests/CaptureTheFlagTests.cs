@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -19,8 +18,9 @@ public class CaptureTheFlagTests
         public void RequestError(string error, int statusCode) { Assert.Fail(error); }
     }
 
-    /// <summary>The session as the login leaves it: Ada's credentials, student, statistics and store
-    /// categories (nothing equipped), a game sprint, Capture The Flag chosen.</summary>
+    /// <summary>Ada signed in through RequestHandler (student, statistics, store) and her mastery maps loaded
+    /// as the dashboard loads them, a game sprint with
+    /// known problems or one from the server, Capture The Flag chosen.</summary>
     static void SignedIn(TestBackend server, bool serverSprint)
     {
         Host.Reset();
@@ -28,12 +28,14 @@ public class CaptureTheFlagTests
         Scenes.Persistent();
         Host.Step(0.02f);
         server.Use();
-        foreach (var field in new[] { "username", "password" })
-            typeof(RequestHandler).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(RequestHandler.Instance, field == "username" ? "ada" : "rocket7");
+        var reply = new Reply();
+        RequestHandler.Instance.del = reply;
+        RequestHandler.Instance.SignIn("ada", "rocket7");
+        Assert.True(Host.RunUntil(() => reply.done, 10f));
+        reply.done = false;
+        RequestHandler.Instance.GetHeatmapStats("+");
+        Assert.True(Host.RunUntil(() => reply.done, 10f));
         var data = Data.Instance;
-        data.currentStudent = Student.CreateFromJSON("{\"id\":\"1\",\"name\":\"Ada Brooks\",\"is_girl\":true,\"color\":\"Green\"}");
-        data.currentStatistics = RoundTests.LoadStatistics("{\"current_grade\":\"3\",\"school_location\":\"Brookside\"}", new Dictionary<string, string>());
         // Every problem reads 2 + 3 = _ (answer 5).
         var problems = Enumerable.Range(1, 6).Select(i => "{\"id\":\"" + i + "\",\"first_operand\":2,\"procedure\":\"+\",\"second_operand\":3,"
             + "\"answer\":5,\"blank_position\":3,\"level\":1}");
@@ -42,29 +44,21 @@ public class CaptureTheFlagTests
         data.currentSprint.SetCurrentStats(data.currentStatistics);
         if (serverSprint)
         {
-            var reply = new Reply();
-            RequestHandler.Instance.del = reply;
+            reply.done = false;
             RequestHandler.Instance.GetAdditionSprint();
             Assert.True(Host.RunUntil(() => reply.done, 5f));
         }
         data.currentGameType = GameType.CaptureTheFlag;
-        // The store as the login loads it: one category per kind, Ada wearing the same item (its images on the server) in each.
-        var kinds = new[] { "COLOR", "ICON", "ASTROPATTERN", "BOTPATTERN", "VISOR" };
-        Resources.Load<AgentStoreUnlockableCategory>("ScriptableObjects/AgentStoreUnlockableCategories").PopulateData(
-            kinds.Select((uid, i) => new UnlockableCategory { id = "" + i, uid = uid }).ToArray());
-        var item = new Unlockable { id = "u", hex_color = "3C8CFF" };
-        foreach (var field in typeof(Unlockable).GetFields().Where(f => f.Name.EndsWith("_url")))
-            field.SetValue(item, server.Url + "/images/" + field.Name + ".png");
-        Resources.Load<AgentStoreUnlockables>("ScriptableObjects/AgentStoreUnlockables").PopulateData(new[] { item });
-        Resources.Load<AgentStoreUserEquipUnlockables>("ScriptableObjects/AgentStoreUseEquipUnlockables").userEquippedUnlockables =
-            kinds.Select((uid, i) => new UserEquippedUnlockables { unlockable_id = "u", unlockable_category_id = "" + i }).ToArray();
     }
 
     static PhotonPlayer Peer()
     {
-        return PhotonHost.AddPeer(new Hashtable { { "name", "Ben" }, { "team", "Z" }, { "state", "connected_to_lobby" }, { "game_points", 0 },
+        // Ben wears what Ada wears.
+        var properties = new Hashtable { { "name", "Ben" }, { "team", "Z" }, { "state", "connected_to_lobby" }, { "game_points", 0 },
             { "has_flag", false }, { "is_ready_in_lobby", true }, { "student_id", "2" }, { "sprint_id", "9" }, { "grade", "3" }, { "location", "Brookside" },
-            { "color", "Blue" }, { "is_girl", "False" }, { "PrimaryColorId", "u" }, { "IconId", "u" }, { "PatternId", "u" }, { "BotPatternId", "u" }, { "VisorId", "u" } });
+            { "color", "Blue" }, { "is_girl", "False" } };
+        foreach (var key in new[] { "PrimaryColorId", "IconId", "PatternId", "BotPatternId", "VisorId" }) properties[key] = PhotonNetwork.player.CustomProperties[key];
+        return PhotonHost.AddPeer(properties);
     }
 
     /// <summary>From the lobby (Ben ready, Ada clicks ready) to the arena, Ben's client arriving there on team B.</summary>
