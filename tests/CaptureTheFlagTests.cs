@@ -233,8 +233,10 @@ public class CaptureTheFlagTests
         }
     }
 
-    [Fact]
-    public void GameOverSubmitsTheRoundAndTeamsThenMainMenu()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void GameOverSubmitsTheRoundAndTeamsThenMovesOn(bool next)
     {
         using (var server = new TestBackend())
         {
@@ -249,9 +251,15 @@ public class CaptureTheFlagTests
             Assert.Contains("DRAW", Label("TeamSubText1").ToUpper());
             var team1 = Ctf.ctfMultiplayerRoundTeam1;
             Assert.Equal(Ctf.GetRoomCustomInt("ctf_multiplayer_team1_id").ToString(), team1.id);
-            Press("PostMultiMainMenuButton");
-            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneLoader.DashboardScene, 10f));
-            Assert.False(PhotonNetwork.connected);
+            var sprint = Data.Instance.currentSprint;
+            Press(next ? "PostMultiNextRoundButton" : "PostMultiMainMenuButton");
+            // Both leave the room first; Next plays the server's next sprint: a round through the lobby, or a test.
+            Assert.True(Host.RunUntil(() => !PhotonNetwork.connected, 5f));
+            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name != "CaptureTheFlag", 10f));
+            Host.Run(0.5f);
+            string type = Data.Instance.currentSprint.type;
+            Assert.Equal(!next ? SceneLoader.DashboardScene : type == "Sprint::Game" ? "CaptureTheFlagLobby" : "Test", SceneManager.GetActiveScene().name);
+            Assert.True(next != (Data.Instance.currentSprint == sprint));
             Assert.Empty(Host.Exceptions);
         }
     }
