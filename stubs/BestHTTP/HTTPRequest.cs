@@ -61,6 +61,7 @@ namespace BestHTTP
         public void Send()
         {
             int sentIn = session;
+            Host.BeginWork();
             Task.Run(() => Run(sentIn));
         }
 
@@ -99,6 +100,7 @@ namespace BestHTTP
                 Exception = e is OperationCanceledException ? new TimeoutException("Request timed out: " + uri) : e.InnerException as TimeoutException ?? e;
             }
             if (sentIn == session) Host.RunOnMainThread(() => callback?.Invoke(this, response));
+            Host.EndWork();
         }
 
         static async ValueTask<System.IO.Stream> Connect(SocketsHttpConnectionContext context, CancellationToken token)

@@ -21,6 +21,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo[]> methodCache = new Dictionary<(Type, string), MethodInfo[]>();
         static readonly List<(string name, AsyncOperation op, int frame)> pendingScenes = new List<(string, AsyncOperation, int)>();
         static float fixedAccumulator;
+        static int pendingWork;
 
         /// <summary>Exceptions thrown by scripts during messages, coroutines and invokes (Unity logs and goes on).</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
@@ -48,6 +49,12 @@ namespace UnityEngine
             sceneBuilders[name] = build;
             SceneManager.AddBuildScene(name);
         }
+
+        /// <summary>Background work (an HTTP request) that the next frame waits for, at most 20 s, so that
+        /// frames do not race the network: a reply arrives in the frame after the one that asked.</summary>
+        internal static void BeginWork() { System.Threading.Interlocked.Increment(ref pendingWork); }
+
+        internal static void EndWork() { System.Threading.Interlocked.Decrement(ref pendingWork); }
 
         /// <summary>Queues an action for the next frame, on the thread that runs the frames.</summary>
         public static void RunOnMainThread(Action action) { mainThread.Enqueue(action); }
@@ -101,6 +108,8 @@ namespace UnityEngine
         public static void Step(float dt)
         {
             Time.BeginFrame(dt);
+            var waited = System.Diagnostics.Stopwatch.StartNew();
+            while (System.Threading.Volatile.Read(ref pendingWork) > 0 && waited.Elapsed.TotalSeconds < 20) System.Threading.Thread.Sleep(1);
             while (mainThread.TryDequeue(out var action)) Guard(action);
             RunStarts();
             fixedAccumulator += Time.deltaTime;

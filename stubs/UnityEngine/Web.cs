@@ -59,6 +59,7 @@ namespace UnityEngine
                 catch (Exception e) { done(new byte[0], "Cannot read " + url + ": " + e.Message); }
                 return;
             }
+            Host.BeginWork();
             Task.Run(async () =>
             {
                 try
@@ -70,6 +71,7 @@ namespace UnityEngine
                     }
                 }
                 catch (Exception e) { done(new byte[0], e.Message); }
+                finally { Host.EndWork(); }
             });
         }
     }
