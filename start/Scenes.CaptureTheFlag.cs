@@ -76,9 +76,7 @@ public static partial class Scenes
         root.SetActive(false);
         var t = root.transform;
 
-        var cam = Make("Main Camera", t, typeof(Camera), typeof(CaptureTheFlagCameraController));
-        cam.tag = "MainCamera";
-        cam.GetComponent<Camera>().orthographic = true;
+        Make("Main Camera", t, typeof(Camera), typeof(CaptureTheFlagCameraController)).tag = "MainCamera";
 
         // The level: ground, both bases (goal triggers under the score manager) and both flags.
         var ground = CtfAdd<BoxCollider2D>("Ground", t);
@@ -151,13 +149,17 @@ public static partial class Scenes
 
         var world = Make("WorldDisplay", t, typeof(Canvas));
         var announcements = Make("Announcements", world.transform, typeof(VerticalLayoutGroup));
-        var bar = new GameObject("AnnouncementBar");
-        bar.SetActive(false);
-        var barScript = bar.AddComponent<CaptureTheFlagAnnouncementBar>();
-        barScript.notificationText = CtfAdd<TextMeshProUGUI>("AnnouncementText", bar.transform);
-        barScript.background = CtfAdd<ProceduralImage>("AnnouncementBackground", bar.transform);
-        barScript.border = CtfAdd<ProceduralImage>("AnnouncementBorder", bar.transform);
-        Resources.Register("Prefabs/CaptureTheFlagAnnouncementBar", bar);
+        var bar = Resources.Load<GameObject>("Prefabs/CaptureTheFlagAnnouncementBar");
+        if (bar == null)
+        {
+            bar = new GameObject("AnnouncementBar");
+            bar.SetActive(false);
+            var barScript = bar.AddComponent<CaptureTheFlagAnnouncementBar>();
+            barScript.notificationText = CtfAdd<TextMeshProUGUI>("AnnouncementText", bar.transform);
+            barScript.background = CtfAdd<ProceduralImage>("AnnouncementBackground", bar.transform);
+            barScript.border = CtfAdd<ProceduralImage>("AnnouncementBorder", bar.transform);
+            Resources.Register("Prefabs/CaptureTheFlagAnnouncementBar", bar);
+        }
         var announcer = Make("CaptureTheFlagAnnouncementManager", t);
         announcer.AddComponent<PhotonView>().viewID = 2;
         var manager = announcer.AddComponent<CaptureTheFlagAnnouncementManager>();
@@ -177,7 +179,7 @@ public static partial class Scenes
         events.tag = "EventController";
         events.AddComponent<PhotonView>().viewID = 1;
         var network = events.AddComponent<CaptureTheFlagNetworkManager>();
-        network.playerPrefab = CtfRobot();
+        network.playerPrefab = Resources.Load<GameObject>("Prefabs/CaptureTheFlagPlayer") ?? CtfRobot();
         network.playerSpawnPositionsTeamA = new List<Transform> { t.Find("SpawnTeamA") };
         network.playerSpawnPositionsTeamB = new List<Transform> { t.Find("SpawnTeamB") };
         events.AddComponent<CaptureTheFlagEventController>();
@@ -221,7 +223,7 @@ public static partial class Scenes
         hud.AddComponent<CaptureTheFlagQuestionButtonController>();
     }
 
-    /// <summary>The robot prefab (tag Player), an asset: built inactive so that it never wakes.</summary>
+    /// <summary>The robot prefab (tag Player), an asset kept across loads: built inactive so that it never wakes.</summary>
     static GameObject CtfRobot()
     {
         var robot = new GameObject("CaptureTheFlagPlayer");
