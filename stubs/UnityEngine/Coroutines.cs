@@ -103,8 +103,6 @@ namespace UnityEngine
 
         public float progress { get; private set; }
 
-        public bool allowSceneActivation = true;
-
         public event Action<AsyncOperation> completed;
 
         internal void Finish()

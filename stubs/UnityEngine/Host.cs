@@ -543,7 +543,6 @@ namespace UnityEngine
             foreach (var go in objects.ToArray())
                 if (!go.destroyed && go.transform.parent == null && !go.persistent) DestroyNow(go);
             SceneManager.SetActive(name);
-            Time.LevelLoaded();
             if (sceneBuilders.TryGetValue(name, out var build)) Guard(build);
             var scene = SceneManager.GetActiveScene();
             SceneManager.RaiseSceneLoaded(scene);

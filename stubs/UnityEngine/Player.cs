@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static float scaledTime, unscaled, delta, unscaledDelta, levelLoadTime;
+        static float scaledTime, unscaled, delta, unscaledDelta;
         internal static bool inFixedStep;
 
         public static float timeScale = 1f;
@@ -20,8 +20,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get { return unscaledDelta; } }
         public static float unscaledTime { get { return unscaled; } }
         public static float realtimeSinceStartup { get { return unscaled; } }
-        public static float timeSinceLevelLoad { get { return scaledTime - levelLoadTime; } }
-        public static float fixedTime { get { return scaledTime; } }
 
         internal static void BeginFrame(float dt)
         {
@@ -32,11 +30,9 @@ namespace UnityEngine
             scaledTime += delta;
         }
 
-        internal static void LevelLoaded() { levelLoadTime = scaledTime; }
-
         internal static void ResetState()
         {
-            scaledTime = unscaled = delta = unscaledDelta = levelLoadTime = 0;
+            scaledTime = unscaled = delta = unscaledDelta = 0;
             timeScale = 1f;
             frameCount = 0;
         }
@@ -56,7 +52,6 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition;
 
@@ -69,22 +64,17 @@ namespace UnityEngine
         /// <summary>Host side: the key comes up before the next frame.</summary>
         public static void ReleaseKey(KeyCode key)
         {
-            if (held.Remove(key)) up.Add(key);
+            held.Remove(key);
         }
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-        public static bool GetMouseButton(int button) { return held.Contains(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return up.Contains(KeyCode.Mouse0 + button); }
         public static bool anyKey { get { return held.Count > 0; } }
-        public static bool anyKeyDown { get { return down.Count > 0; } }
 
         internal static void EndFrame()
         {
             down.Clear();
-            up.Clear();
         }
 
         internal static void ResetState()
@@ -101,18 +91,14 @@ namespace UnityEngine
     {
         public static void Log(object message) { Application.Publish(Convert.ToString(message), Environment.StackTrace, LogType.Log); }
         public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Application.Publish(Convert.ToString(message), Environment.StackTrace, LogType.Warning); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Application.Publish(Convert.ToString(message), Environment.StackTrace, LogType.Error); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception e) { Application.Publish(e.GetType().Name + ": " + e.Message, e.StackTrace ?? "", LogType.Exception); }
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
@@ -131,13 +117,11 @@ namespace UnityEngine
         public static string absoluteURL = "";
         public static RuntimePlatform platform = RuntimePlatform.LinuxEditor;
         public static int targetFrameRate = -1;
-        public static bool runInBackground;
         public static string version = "1.0";
 
         /// <summary>The stand-in's data folder is the program's output folder.</summary>
         public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
         public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-        public static string persistentDataPath { get { return Path.Combine(Path.GetTempPath(), "unity-standin"); } }
 
         public static void RegisterLogCallback(LogCallback handler) { registered = handler; }
 
@@ -171,8 +155,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) { values[key] = value; }
         public static string GetString(string key, string defaultValue = "") { return values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
         public static void SetString(string key, string value) { values[key] = value; }
-        public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteKey(string key) { values.Remove(key); }
         public static void DeleteAll() { values.Clear(); }
         public static void Save() { }
     }

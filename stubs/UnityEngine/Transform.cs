@@ -42,8 +42,6 @@ namespace UnityEngine
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-
         /// <summary>Setting it turns the transform about z so that its x axis points that way (2D use).</summary>
         public Vector3 right
         {
@@ -103,38 +101,17 @@ namespace UnityEngine
             return current;
         }
 
-        public Transform FindChild(string path) { return Find(path); }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (var t = this; t != null; t = t.parentValue) if (t == p) return true;
-            return false;
-        }
-
-        public void Translate(Vector3 delta) { position += delta; }
-
-        public void Translate(float x, float y, float z) { position += new Vector3(x, y, z); }
-
         public void Rotate(Vector3 euler) { localRotation = localRotation * Quaternion.Euler(euler); }
 
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
-        public void SetAsLastSibling() { if (parentValue != null) SetSiblingIndex(parentValue.children.Count - 1); }
-
-        public int GetSiblingIndex() { return parentValue == null ? 0 : parentValue.children.IndexOf(this); }
-
         public void SetSiblingIndex(int index)
         {
             if (parentValue == null) return;
             parentValue.children.Remove(this);
             parentValue.children.Insert(Math.Min(Math.Max(index, 0), parentValue.children.Count), this);
-        }
-
-        public void DetachChildren()
-        {
-            foreach (var c in children.ToArray()) c.SetParent(null, true);
         }
 
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
@@ -169,8 +146,6 @@ namespace UnityEngine
     {
         internal bool awoken, started;
 
-        public bool useGUILayout = true;
-
         public static void print(object message) { Debug.Log(message); }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine, null); }
@@ -192,8 +167,6 @@ namespace UnityEngine
         public void StopAllCoroutines() { Host.StopAllCoroutines(this); }
 
         public void Invoke(string methodName, float time) { Host.Invoke(this, methodName, time, -1); }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Host.Invoke(this, methodName, time, repeatRate); }
 
         public void CancelInvoke() { Host.CancelInvoke(this, null); }
 
