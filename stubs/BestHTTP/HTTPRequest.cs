@@ -39,7 +39,8 @@ namespace BestHTTP
 
         static HTTPRequest()
         {
-            // A reply that arrives after Host.Reset belongs to the old run and is dropped.
+            // A reply that arrives after Host.Reset belongs to the old run and is dropped (checked on the frame loop,
+            // so none slips past a Reset running at the same time).
             Host.resetHooks += () => Interlocked.Increment(ref session);
         }
 
@@ -99,7 +100,7 @@ namespace BestHTTP
             {
                 Exception = e is OperationCanceledException ? new TimeoutException("Request timed out: " + uri) : e.InnerException as TimeoutException ?? e;
             }
-            if (sentIn == session) Host.RunOnMainThread(() => callback?.Invoke(this, response));
+            Host.RunOnMainThread(() => { if (sentIn == session) callback?.Invoke(this, response); });
             Host.EndWork();
         }
 
