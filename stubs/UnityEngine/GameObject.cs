@@ -179,8 +179,6 @@ namespace UnityEngine
 
         public string tag { get { return owner.tag; } set { owner.tag = value; } }
 
-        public bool CompareTag(string t) { return owner.tag == t; }
-
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
 
         public Component GetComponent(Type type) { return owner.GetComponent(type); }
