@@ -120,9 +120,9 @@ public class DashboardAgentClockController : MonoBehaviour
             minutes++;
         }
 
-        // Reports once on each multiple of 10 seconds; the flag stops the many frames within that
-        // same second from reporting again.
-        if ( seconds > 0 )
+        // Reports once on each multiple of 10 seconds, 0:00 included, but not the mark the clock
+        // opens on; the flag stops the many frames within that same second from reporting again.
+        if ( startTime > 1 )
         {
             if ( seconds % 10 == 0 )
             {

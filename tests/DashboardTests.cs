@@ -200,17 +200,22 @@ public class DashboardTests
     {
         using (var server = new TestBackend())
         {
-            Call(server, "POST", "student_agent_panel_sessions.json", "ben", "{\"seconds\":\"165\"}");
             Open(server, "ben");
             Click("NavigationAgentButton");
             Host.Run(1f);
-            Assert.Equal("00:14", Find("clockText").GetComponent<Text>().text);
-            Host.Run(5f);
-            Assert.Equal("175", Data.Instance.currentStatistics.time_spent_on_agent_store_today);
-            Assert.True(Host.RunUntil(() => Find("MissionPanel").activeSelf, 15f));
+            Assert.Equal("02:59", Find("clockText").GetComponent<Text>().text);
+            Assert.Equal("0", Data.Instance.currentStatistics.time_spent_on_agent_store_today);
+            Assert.True(Host.RunUntil(() => Find("MissionPanel").activeSelf, 185f, 0.1f));
             Assert.False(Find("NavigationAgentButton").GetComponent<Button>().interactable);
             Assert.Equal(Tr("YouOnlySpend3Mins"), Text("RobotMessageText"));
-            Assert.Equal("175", Call(server, "GET", "users/school_stats.json", "ben")["time_spent_on_agent_store_today"].ToString());
+            Assert.Equal("180", Data.Instance.currentStatistics.time_spent_on_agent_store_today);
+            Host.Step(0.1f);
+            Assert.Equal("180", Call(server, "GET", "users/school_stats.json", "ben")["time_spent_on_agent_store_today"].ToString());
+
+            Open(server, "ben");
+            Click("NavigationAgentButton");
+            Assert.True(Find("MissionPanel").activeSelf);
+            Assert.False(Find("clockText").activeSelf);
         }
     }
 
