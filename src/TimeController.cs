@@ -281,9 +281,11 @@ public class TimeController : MonoBehaviour
     {
         // Lerp is applied to the current scale each step, so the approach is faster than linear
         // and ends early once within 0.01 of the target; with Time.timeScale at zero deltaTime is
-        // zero and the loop never advances t.
+        // zero and the loop never advances t. A pause holds the fade, and the time scale at zero,
+        // until UnPause.
         for (float t = 0f; t < 1; t += Time.deltaTime / time)
         {
+            while (gamePaused) yield return null;
             Time.timeScale = Mathf.Lerp(Time.timeScale, value, t);
             if (Mathf.Abs(value - Time.timeScale) < 0.01f)
             {

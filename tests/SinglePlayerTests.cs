@@ -105,6 +105,11 @@ public class SinglePlayerTests
         return sprite != null && sprite.texture.GetRawTextureData().Length > 8 && sprite.texture.GetRawTextureData()[1] == 'P';
     }
 
+    static void Click(string button)
+    {
+        ReferenceManager.Instance.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+    }
+
     static Vector3 Fill(string bar)
     {
         return ReferenceManager.Instance.Find(bar).transform.Find("Fill").localScale;
@@ -207,6 +212,15 @@ public class SinglePlayerTests
             Assert.True(GameObject.Find("DefenderLaser(Clone)") != null);
 
             Answer(true);
+            // Paused as the problem closes, while the speed fades back up: time stands until Resume.
+            Assert.True(Host.RunUntil(() => !Hud<StateController>().inMathProblem, 5f));
+            Host.Run(0.05f);
+            Assert.InRange(Time.timeScale, 0.01f, 0.99f);
+            Click("PauseButton");
+            Host.Run(1f);
+            Assert.Equal(0f, Time.timeScale);
+            Click("PausedResumeButton");
+            Assert.True(Host.RunUntil(() => Time.timeScale == 1f, 2f));
             var mathsteroid = GameObject.FindGameObjectWithTag("Mathsteroid");
             Assert.True(Host.RunUntil(() => mathsteroid.GetComponent<DeathScript>().dying, 5f), "the super laser missed");
             Assert.True(GameObject.Find("DefenderSuperLaser(Clone)") != null);
