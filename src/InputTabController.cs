@@ -41,10 +41,12 @@ public class InputTabController : MonoBehaviour
             if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter))
             {
                 loginController.LoginTriggered();
-                // Nothing ever resets this flag, so Enter triggers the login at most once for this
-                // component's lifetime.
                 isEnterPressed = true;
             }
+        }
+        else if (!Input.GetKey(KeyCode.Return) && !Input.GetKey(KeyCode.KeypadEnter))
+        {
+            isEnterPressed = false;
         }
     }
 }

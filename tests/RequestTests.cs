@@ -103,6 +103,12 @@ public class RequestTests
             Reach(SceneLoader.LoginScene);
             server.Use();
             Assert.True(Host.RunUntil(() => !RH.RequestInProgress(), 15));
+            Type("ada", "wrong");
+            Input.PressKey(KeyCode.Return);
+            Host.Step(1f / 60f);
+            Input.ReleaseKey(KeyCode.Return);
+            Assert.True(Host.RunUntil(() => (ErrorShown() ?? "").StartsWith("Invalid login credentials"), 15));
+            // Return signs in again after a wrong password.
             Type("ada", "rocket7");
             Input.PressKey(KeyCode.Return);
             Host.Step(1f / 60f);
