@@ -152,10 +152,11 @@ public static partial class Scenes
 
         PlatformBlock("PlatformBlock", scene, "A", "A");
         var start = Layer(Root("PlatformStartGround", null), "Ground");
-        start.AddComponent<PolygonCollider2D>().points = Square(-9000, -600, -1690, 0);
+        start.AddComponent<PolygonCollider2D>().points = Square(-12000, -600, -1690, 0);
 
         var robot = Layer(Root("Robot", "Player", typeof(SpriteRenderer), typeof(AudioSource), typeof(InputState)), "Player");
-        robot.transform.position = new Vector3(0, 150, 0);
+        // On the start ground: the robot runs through the countdown and reaches the first block as it ends.
+        robot.transform.position = new Vector3(-8500, 150, 0);
         Body<CircleCollider2D>(robot, 300, 200);
         Make("JumpSystem", robot.transform, typeof(ParticleSystem));
         robot.AddComponent<PlatformRobotMovement>().jumpClips = Clips();
@@ -178,7 +179,7 @@ public static partial class Scenes
         spawner.GetComponent<PlatformMathSpawner>().prefab = station;
 
         var asteroid = Root("RollingAsteroid", "RollingAsteroid", typeof(SpriteRenderer));
-        asteroid.transform.position = new Vector3(-2900, 400, 0);
+        asteroid.transform.position = new Vector3(-11400, 400, 0);
         Body<CircleCollider2D>(asteroid, 300, 700);
         asteroid.AddComponent<PlatformRollingAsteroidMovement>();
         asteroid.AddComponent<PlatformRollingAsteroidCollisionManager>();

@@ -126,6 +126,7 @@ public class SinglePlayerTests
         Assert.True(Hud<StateController>().roundStarted);
         Assert.Equal("", Label("InfoCountdownLabel"));
         Assert.Equal(1f, Fill("InfoHealthBar").x);
+        Assert.Equal(0, Data.Instance.CurrentCredits());
     }
 
     [Fact]
