@@ -49,7 +49,7 @@ public static class PhotonHost
         var view = PhotonNetwork.FindView(viewID);
         if (view == null)
         {
-            Debug.LogWarning("Received RPC \"" + methodName + "\" for viewID " + viewID + " but this PhotonView does not exist!");
+            Debug.LogWarning("RPC " + methodName + " from a peer: view " + viewID + " is not here.");
             return;
         }
         try { view.Execute(methodName, args, sender); }

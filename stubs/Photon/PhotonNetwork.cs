@@ -142,7 +142,7 @@ public static class PhotonNetwork
                 && (expectedCustomRoomProperties == null || expectedCustomRoomProperties.All(e => Equals(r.CustomProperties[e.Key], e.Value)));
             if (!fits)
             {
-                Host.SendToAll("OnPhotonRandomJoinFailed", new object[] { new object[] { (short)32760, "No match found" } });
+                Host.SendToAll("OnPhotonRandomJoinFailed", new object[] { new object[] { (short)32760, "no open room fits the request" } });
                 return;
             }
             Join(local);
@@ -158,13 +158,12 @@ public static class PhotonNetwork
         {
             if (serverRoom != null && players.Count > 0)
             {
-                Host.SendToAll("OnPhotonCreateRoomFailed", new object[] { new object[] { (short)32766, "A game with the specified id already exist." } });
+                Debug.LogWarning("CreateRoom: the stand-in's one room is taken.");
                 return;
             }
             serverRoom = new Room { MaxPlayers = roomOptions == null ? (byte)0 : roomOptions.MaxPlayers };
             if (roomOptions != null && roomOptions.CustomRoomProperties != null) Merge(serverRoom.CustomProperties, roomOptions.CustomRoomProperties);
             Join(local);
-            Host.SendToAll("OnCreatedRoom");
             Host.SendToAll("OnJoinedRoom");
         });
         return true;
@@ -186,14 +185,10 @@ public static class PhotonNetwork
     {
         if (!inRoom)
         {
-            Debug.LogWarning("PhotonNetwork.room is null. You don't have to call LeaveRoom() when you're not in one.");
+            Debug.LogWarning("LeaveRoom: not in a room.");
             return false;
         }
-        Host.RunOnMainThread(() =>
-        {
-            LocalLeave();
-            Host.SendToAll("OnLeftRoom");
-        });
+        Host.RunOnMainThread(LocalLeave);
         return true;
     }
 
@@ -218,7 +213,7 @@ public static class PhotonNetwork
         if (!CanUseNetwork("CloseConnection")) return false;
         if (!isMasterClient)
         {
-            Debug.LogError("CloseConnection: Only the masterclient can kick another player.");
+            Debug.LogError("CloseConnection: only the master may remove a player.");
             return false;
         }
         if (kickPlayer == local) return LeaveRoom();
@@ -244,7 +239,7 @@ public static class PhotonNetwork
         if (!CanUseNetwork("InstantiateSceneObject " + prefabName)) return null;
         if (!isMasterClient)
         {
-            Debug.LogError("Failed to InstantiateSceneObject prefab: " + prefabName + ". Client is not the MasterClient in this room.");
+            Debug.LogError("InstantiateSceneObject " + prefabName + ": only the master may make room objects.");
             return null;
         }
         return Spawn(local, prefabName, position, rotation, true);
@@ -257,12 +252,12 @@ public static class PhotonNetwork
         var view = targetGo == null ? null : targetGo.GetComponent<PhotonView>();
         if (view == null || !instantiated.ContainsKey(targetGo))
         {
-            Debug.LogError("Failed to 'network-remove' GameObject because it's missing a valid InstantiationId on view: " + view + ". Not Destroying GameObject or PhotonViews!");
+            Debug.LogError("Destroy: " + targetGo + " was not made by PhotonNetwork.Instantiate; left as it is.");
             return;
         }
         if (!view.isLocal && !isMasterClient)
         {
-            Debug.LogError("Failed to 'network-remove' GameObject. Client is neither owner nor masterClient taking over for owner who left: " + view);
+            Debug.LogError("Destroy: " + view + " belongs to another player and this client is not the master; left as it is.");
             return;
         }
         instantiated.Remove(targetGo);
@@ -374,13 +369,13 @@ public static class PhotonNetwork
         var prefab = Resources.Load(prefabName, typeof(GameObject)) as GameObject;
         if (prefab == null)
         {
-            Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Verify the Prefab is in a Resources folder (and not in a subfolder)");
+            Debug.LogError("Instantiate " + prefabName + ": no such prefab is registered.");
             return null;
         }
         var prefabViews = prefab.GetComponentsInChildren<PhotonView>(true);
         if (prefabViews.Length == 0)
         {
-            Debug.LogError("Failed to Instantiate prefab:" + prefabName + ". Prefab must have a PhotonView component.");
+            Debug.LogError("Instantiate " + prefabName + ": the prefab has no PhotonView.");
             return null;
         }
         int owner = sceneObject ? 0 : creator.ID;

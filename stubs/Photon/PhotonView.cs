@@ -50,13 +50,13 @@ public class PhotonStream
     public void SendNext(object obj)
     {
         if (isWriting) data.Add(obj);
-        else Debug.LogError("Error: you cannot write/send to a stream that is in read mode!");
+        else Debug.LogError("PhotonStream: SendNext on a stream being read.");
     }
 
     public object ReceiveNext()
     {
         if (!isWriting) return data[readIndex++];
-        Debug.LogError("Error: you cannot read this stream that you are writing!");
+        Debug.LogError("PhotonStream: ReceiveNext on a stream being written.");
         return null;
     }
 
@@ -125,7 +125,7 @@ public class PhotonView : MonoBehaviour
                 catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw(); }
             }
         if (receivers == 0)
-            Debug.LogError("PhotonView with ID " + viewID + " has no method \"" + methodName + "\" marked with the [PunRPC](C#) or @PunRPC(JS) property! Args: "
+            Debug.LogError("RPC " + methodName + " on view " + viewID + ": no [PunRPC] method takes these arguments: "
                 + string.Join(", ", args.Select(a => a == null ? "null" : a.GetType().Name)));
     }
 

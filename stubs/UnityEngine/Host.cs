@@ -281,7 +281,7 @@ namespace UnityEngine
 
         internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation)
         {
-            if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (original == null) throw new ArgumentException("Instantiate: the original is null.");
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
             if (source == null)
             {
@@ -441,7 +441,7 @@ namespace UnityEngine
             if (routine == null) return null;
             if (!owner.gameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+                Debug.LogError("StartCoroutine on " + owner.name + ": the object is inactive.");
                 return null;
             }
             var co = new Coroutine(owner, routine, name);
