@@ -1,5 +1,5 @@
 // Stand-in for BestHTTP's HTTPRequest: only what the project's scripts call, sent over one shared HttpClient.
-// Fields go to the query string on GET/HEAD/DELETE and to a url-encoded body otherwise, unless RawData is set;
+// Fields go to the query string on GET/DELETE and to a url-encoded body otherwise, unless RawData is set;
 // the finished callback runs on the frame loop, with a null response and Exception set when no reply came.
 using System;
 using System.Collections.Generic;
@@ -17,11 +17,9 @@ namespace BestHTTP
     public enum HTTPMethods
     {
         Get,
-        Head,
         Post,
         Put,
-        Delete,
-        Patch
+        Delete
     }
 
     public sealed class HTTPRequest
@@ -72,7 +70,7 @@ namespace BestHTTP
             try
             {
                 string form = string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)));
-                bool inQuery = method == HTTPMethods.Get || method == HTTPMethods.Head || method == HTTPMethods.Delete;
+                bool inQuery = method == HTTPMethods.Get || method == HTTPMethods.Delete;
                 string url = uri.AbsoluteUri;
                 if (inQuery && form.Length > 0) url += (uri.Query.Length > 0 ? "&" : "?") + form;
                 using var message = new HttpRequestMessage(new HttpMethod(method.ToString().ToUpperInvariant()), url);

@@ -1,8 +1,7 @@
 // Stand-in for OrbCreation's SimpleXmlImporter and its Hashtable extensions, over System.Xml: an XML text
 // becomes a Hashtable tree. An element whose child elements all repeat one tag becomes an ArrayList of them
-// (tables carry their tag under ".tag.", the parent's attributes are dropped); other elements become tables
-// keyed by child tag and attribute name; text-only elements and attributes become trimmed strings (one pair
-// of surrounding quotes removed), and empty ones are left out.
+// (the parent's attributes are dropped); other elements become tables keyed by child tag and attribute name;
+// text-only elements and attributes become trimmed strings, and empty ones are left out.
 using System.Collections;
 using System.Linq;
 using System.Xml;
@@ -36,7 +35,6 @@ namespace OrbCreationExtensions
                 foreach (var child in children)
                 {
                     object value = ToNode(child, lowerCase);
-                    if (value is Hashtable) ((Hashtable)value)[".tag."] = lowerCase ? child.Name.ToLowerInvariant() : child.Name;
                     if (value != null) list.Add(value);
                 }
                 return list;
@@ -54,7 +52,6 @@ namespace OrbCreationExtensions
         static string Clean(string text)
         {
             text = text.Trim();
-            if (text.Length >= 2 && text[0] == '"' && text[text.Length - 1] == '"') text = text.Substring(1, text.Length - 2);
             return text.Length == 0 ? null : text;
         }
     }

@@ -59,11 +59,10 @@ namespace UnityEngine
 
         public Color color = Color.white;
         public Vector2 mainTextureOffset;
-        public Texture mainTexture;
 
         public Material() { }
 
-        public Material(Material source) { if (source != null) { color = source.color; mainTextureOffset = source.mainTextureOffset; mainTexture = source.mainTexture; } }
+        public Material(Material source) { if (source != null) { color = source.color; mainTextureOffset = source.mainTextureOffset; } }
 
         public void SetFloat(string property, float value) { floats[property] = value; }
 

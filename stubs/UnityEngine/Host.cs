@@ -500,17 +500,6 @@ namespace UnityEngine
             timed.Add(new Timed { owner = owner, method = method, at = Time.time + time, rate = rate });
         }
 
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            foreach (var t in timed) if (t.owner == owner && (method == null || t.method == method)) t.removed = true;
-            timed.RemoveAll(t => t.removed);
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return timed.Any(t => !t.removed && t.owner == owner && t.method == method);
-        }
-
         static void RunTimed()
         {
             foreach (var t in timed.ToArray())

@@ -127,8 +127,6 @@ namespace UnityEngine
 
         public static void Quit() { Host.SendToAll("OnApplicationQuit"); }
 
-        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
-
         internal static void Publish(string condition, string stackTrace, LogType type)
         {
             registered?.Invoke(condition, stackTrace, type);

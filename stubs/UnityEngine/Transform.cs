@@ -167,11 +167,5 @@ namespace UnityEngine
         public void StopAllCoroutines() { Host.StopAllCoroutines(this); }
 
         public void Invoke(string methodName, float time) { Host.Invoke(this, methodName, time, -1); }
-
-        public void CancelInvoke() { Host.CancelInvoke(this, null); }
-
-        public void CancelInvoke(string methodName) { Host.CancelInvoke(this, methodName); }
-
-        public bool IsInvoking(string methodName) { return Host.IsInvoking(this, methodName); }
     }
 }
