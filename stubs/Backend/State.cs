@@ -20,7 +20,8 @@ public class Prob
     public int blank;
     public int level;
 
-    // The heat-map key, written as the client's Problem.Equation() writes it.
+    // The heat-map key: the client's Problem.Equation() with * and / for its × and ÷, which Statistics puts back
+    // when it reads the maps.
     public string Key()
     {
         return blank == 1 ? "?" + op + b + "=" + answer : blank == 2 ? a + op + "?=" + answer : a + op + b + "=?";
@@ -50,7 +51,6 @@ public class StudentRec
     public bool isGirl, finishedWalkthrough, disabled, done, learningDone;
     public int credits, level, pendingCards;
     public string lastType = "", status = "offline", scope = "";
-    public JsonObject device = new JsonObject();
     // Mastery per pool ("+1" ... "/3"), then per equation key; the values Statistics reads as heat maps.
     public Dictionary<string, Dictionary<string, int>> heat = new Dictionary<string, Dictionary<string, int>>();
     // Test results and scores, by their Statistics field names.
@@ -112,7 +112,6 @@ public static class Db
     public static Dictionary<string, SprintRec> Sprints = new Dictionary<string, SprintRec>();
     public static Dictionary<string, JsonObject> Rounds = new Dictionary<string, JsonObject>();
     public static Dictionary<string, JsonObject> CtfTeams = new Dictionary<string, JsonObject>();
-    public static List<JsonObject> Errors = new List<JsonObject>();
     static readonly Random rnd = new Random();
     static int lastId = 20000;
 
@@ -514,6 +513,11 @@ public static class Db
             }
         }
         List<StudentRec> jp = cls.Where(x => places[x].Take(4).Sum() > 0).OrderByDescending(x => places[x][0]).ThenByDescending(x => places[x][4]).ToList();
+        bool jpQuestion = jp.IndexOf(me) >= 5;
+        if (jpQuestion)
+        {
+            jp[4] = me;
+        }
         string[] nth = { "1st", "2nd", "3rd", "4th" };
         for (int p = 1; p <= 5; p++)
         {
@@ -529,7 +533,7 @@ public static class Db
             }
             o[k + "_score"] = (x == null ? 0 : places[x][4]).ToString();
         }
-        o["jetpack_party_place_5_should_be_question"] = "false";
+        o["jetpack_party_place_5_should_be_question"] = jpQuestion ? "true" : "false";
         o["class_name"] = S(Classes[me.classId]["name"]);
         o["user_equipped_unlockables"] = new JsonArray(cls.SelectMany(x => x.equipped).Select(e => e.DeepClone()).ToArray());
         return o;
