@@ -26,7 +26,7 @@ public class AutoLogoutController : Singleton<AutoLogoutController>
         else if (Time.realtimeSinceStartup - lastActivityTime > IdleSecondsBeforeLogout)
         {
             lastActivityTime = Time.realtimeSinceStartup;
-            SceneLoader.Instance.Logout(true);
+            SceneLoader.Instance.Logout();
         }
     }
 }

@@ -17,6 +17,7 @@ public interface IEventController
     void DisplayMathProblemResults(int points, Attempt attempt);
     void TotalCreditsUpdated(int points);
     void EarnCreditsFromObject(GameObject obj, int weight);
+    void SetCurrentMathObject(GameObject currentMathObject);
     void StreakSet();
     void LittleObjectBeatPlayer();
     void BigObjectBeatPlayer();

@@ -33,7 +33,7 @@ public class RacerQuestionStartedPositionTrigger : MonoBehaviour {
             if (PixelPerfectCamera.scale * 200f * body2d.transform.position.y / Screen.height < slowmoHeight)
             {
                 triggeredSlomo = true;
-                ((Component)eventController).SendMessage("SetCurrentMathObject", gameObject);
+                eventController.SetCurrentMathObject(gameObject);
                 eventController.QuestionStarted();
             }
         }

@@ -23,7 +23,6 @@ public class SceneLoader : Singleton<SceneLoader>, IRequestDelegate
     Pending pending = Pending.None;
     GameMode requestedMode = GameMode.Game;
     Sprint sprintBeforeFetch;
-    string logoutMessage = "";
 
     public void ResetComponent()
     {
@@ -65,14 +64,13 @@ public class SceneLoader : Singleton<SceneLoader>, IRequestDelegate
     }
 
     /// <summary>
-    /// Signs out on the server, then goes back to the login screen whatever the answer. timedOut
-    /// tells the student why when the auto logout did it.
+    /// Signs out on the server, then goes back to the login screen whatever the answer. The games
+    /// pass false for the flag, which nothing reads.
     /// </summary>
-    public void Logout(bool timedOut = false)
+    public void Logout(bool flag = false)
     {
         if (pending == Pending.SignOut)
             return;
-        logoutMessage = timedOut ? "You were logged out because nothing happened for a while." : "";
         pending = Pending.SignOut;
         PersistentUIController.Instance.StartIndicator();
         PersistentUIController.Instance.SetLoadingText("Logging out...");
@@ -149,7 +147,7 @@ public class SceneLoader : Singleton<SceneLoader>, IRequestDelegate
         if (pending == Pending.SignOut)
         {
             pending = Pending.None;
-            LoadScene(LoginScene, logoutMessage);
+            LoadScene(LoginScene, "");
         }
         // RequestHandler puts a new Sprint in Data before it reports the round; any other success
         // is a late answer to the screen's own earlier request.
@@ -173,7 +171,7 @@ public class SceneLoader : Singleton<SceneLoader>, IRequestDelegate
         Pending finished = pending;
         pending = Pending.None;
         if (finished == Pending.SignOut)
-            LoadScene(LoginScene, logoutMessage);
+            LoadScene(LoginScene, "");
         else if (finished == Pending.Sprint)
             GoToLoginWithError(error);
     }

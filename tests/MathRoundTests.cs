@@ -227,6 +227,7 @@ public class MathRoundTests
         public void DisplayMathProblemResults(int points, Attempt attempt) { calls.Add(points + " w" + attempt.weight); }
         public void TotalCreditsUpdated(int points) { calls.Add("credits " + points); }
         public void EarnCreditsFromObject(GameObject obj, int weight) { }
+        public void SetCurrentMathObject(GameObject currentMathObject) { }
         public void StreakSet() { }
         public void LittleObjectBeatPlayer() { }
         public void BigObjectBeatPlayer() { }

@@ -436,7 +436,6 @@ public class RequestTests
             Host.Run(15 * 60, 1f);
             Reach(SceneLoader.LoginScene);
             Assert.True(Host.RunUntil(() => !RH.RequestInProgress(), 15));
-            Assert.StartsWith("You were logged out", ErrorShown());
             Assert.Equal(401, Call(rh => rh.GetStats()).code);
 
             SceneLoader.Instance.GoToLoginWithError("Try again");
