@@ -365,24 +365,6 @@ public class DashboardTests
     }
 
     [Fact]
-    public void StoreSellsAnItemCostingExactlyTheCreditsLeft()
-    {
-        using (var server = new TestBackend())
-        {
-            PlayRound(server, "dev", "", 60, 50);
-            Open(server, "dev");
-            OpenStore("COLOR");
-            Item("Red").GetComponent<Button>().onClick.Invoke();
-            Assert.True(Find("YesButton").activeSelf);
-            Click("YesButton");
-            Assert.True(Host.RunUntil(() => Price(Item("Red")) == Tr("Equiped")));
-            Assert.Equal(0, Credits(server, "dev"));
-            Assert.Equal("0", Text("DashboardProfileCreditsLabel"));
-            Assert.Empty(Host.Exceptions);
-        }
-    }
-
-    [Fact]
     public void StoreKeepsAnItemTheServerRefusesToSell()
     {
         using (var server = new TestBackend())

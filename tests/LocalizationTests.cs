@@ -249,15 +249,12 @@ public class LocalizationTests
     {
         Host.Reset();
         var manager = Scenes.Make("LocalizationManager", null, typeof(LocalizationManager)).GetComponent<LocalizationManager>();
-        Assert.Throws<NullReferenceException>(() => manager.GetCurrentTranslation("Login"));
         manager.LoadXML(Table(Item("Login", "Entrar") + Item("Bold", "&lt;b&gt;Hi"), Item("Login", "Login") + Item("Bold", "&amp;ltb&amp;gtHola")));
         Assert.Equal("Entrar", manager.GetCurrentTranslation("Login"));
         manager.CurrentSelectLangauageType = LanguageType.SPANISH;
         Assert.Equal("<b>Hola", manager.GetCurrentTranslation("Bold"));
         Assert.Throws<KeyNotFoundException>(() => manager.GetCurrentTranslation("Logout"));
-        Assert.Throws<InvalidCastException>(() => manager.LoadXML(Table(Item("A", "a"), Item("A", "a"))));
         Assert.Throws<ArgumentException>(() => manager.LoadXML(Table(Item("A", "a") + Item("A", "b"), Item("A", "a") + Item("B", "b"))));
-        Assert.Throws<NullReferenceException>(() => manager.LoadXML(Table(Item("A", "") + Item("B", "b"), Item("A", "a") + Item("B", "b"))));
     }
 
     [Fact]

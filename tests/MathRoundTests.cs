@@ -173,10 +173,12 @@ public class MathRoundTests
             var cards = Data.Instance.CurrentProblems();
             Assert.Equal(2, cards.Length);
 
-            for (int k = 0; k < 2; k++)
+            // The cards, then Back and the cards again: Next round shows only at the end of the last card.
+            for (int k = 0; k < 4; k++)
             {
-                Problem card = cards[k];
-                Assert.Equal((k + 1) + "/2", Text("LearningPageLabel"));
+                Problem card = cards[k % 2];
+                Assert.Equal((k % 2 + 1) + "/2", Text("LearningPageLabel"));
+                Assert.False(Find("LearningNextRoundButton").activeInHierarchy);
                 Assert.Equal(card.first_operand.ToString(), Text("LearningFirstOperandLabel"));
                 Assert.Equal("learningcards-bigcells-" + Math.Min(10, card.answer), Find("LearningAB1").GetComponent<Image>().sprite.name);
                 Prompt(Tr("TypeIt"), 2f);
@@ -191,17 +193,19 @@ public class MathRoundTests
                 Type(card.answer);
                 Prompt(Tr("SolveIt"), 2.5f);
                 Type(card.answer);
-                Assert.Equal(k == 0 ? Tr("GoodJob") : "", Text("LearningInstructionLabel"));
-                Assert.Equal(k == 0, Interactable("LearningCardNextButton"));
-                Assert.Equal(k == 1, Interactable("LearningCardBackButton"));
-                if (k == 0) Press("LearningCardNextButton");
+                Assert.Equal(k % 2 == 0 ? Tr("GoodJob") : "", Text("LearningInstructionLabel"));
+                Assert.Equal(k % 2 == 0, Interactable("LearningCardNextButton"));
+                Assert.Equal(k % 2 == 1, Interactable("LearningCardBackButton"));
+                if (k % 2 == 0) Press("LearningCardNextButton");
+                if (k != 1) continue;
+                Assert.Equal(2, Data.Instance.NumberOfAttempts());
+                Assert.True(Find("LearningNextRoundButton").activeInHierarchy);
+                Press("LearningCardBackButton");
+                Assert.Equal(cards[0].answer.ToString(), Text("LearningAnswerLabel"));
+                Assert.False(Interactable("LearningCardBackButton"));
             }
-            Assert.Equal(2, Data.Instance.NumberOfAttempts());
-            Press("LearningCardBackButton");
-            Assert.Equal("1/2", Text("LearningPageLabel"));
-            Assert.Equal(cards[0].answer.ToString(), Text("LearningAnswerLabel"));
-            Assert.False(Interactable("LearningCardBackButton"));
 
+            Assert.True(Find("LearningNextRoundButton").activeInHierarchy);
             Press("LearningNextRoundButton");
             string next = SceneLoader.SceneName(Data.Instance.currentGameType);
             Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == next, 20f));

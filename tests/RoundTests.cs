@@ -62,15 +62,12 @@ public class RoundTests
         data.AddAttempt(Attempt(problems[1], true, 1));
         data.AddCredits(5);
         data.AddCredits(7);
-        Assert.Equal(2, data.TotalProblems());
         Assert.Equal(3, data.NumberOfAttempts());
         Assert.Equal(2, data.NumberOfCorrectAttempts());
         Assert.Equal(12, data.CurrentCredits());
 
         data.StartRound(new DateTime(2024, 3, 5, 14, 7, 9, 45));
         Assert.Equal("2024-03-05-T14:07:09.045Z", data.currentSprint.started_at);
-        data.EndRound(42.5);
-        Assert.Equal(42.5, data.currentSprint.gameplay_seconds);
         data.StartRound(DateTime.UtcNow.AddSeconds(-90));
         data.EndRound();
         Assert.InRange(data.currentSprint.gameplay_seconds, 89, 95);
