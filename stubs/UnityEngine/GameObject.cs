@@ -124,10 +124,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             foreach (var c in components.ToArray())
@@ -150,9 +146,7 @@ namespace UnityEngine
             return Host.Objects().FirstOrDefault(go => go.name == name && go.activeInHierarchy);
         }
 
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-
-        public static GameObject FindWithTag(string tag)
+        public static GameObject FindGameObjectWithTag(string tag)
         {
             return Host.Objects().FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
         }
@@ -196,10 +190,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
 
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
-
-        public void SendMessage(string methodName) { owner.SendMessage(methodName); }
-
-        public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
     }
 
     public class Behaviour : Component

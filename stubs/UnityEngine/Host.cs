@@ -314,8 +314,6 @@ namespace UnityEngine
             t.localRotation = source.transform.localRotation;
             t.localScale = source.transform.localScale;
             rt.sizeDelta = srt.sizeDelta;
-            rt.anchorMin = srt.anchorMin;
-            rt.anchorMax = srt.anchorMax;
             rt.pivot = srt.pivot;
             if (parent != null) t.SetParentSilently(parent);
             foreach (var c in source.components)

@@ -149,12 +149,8 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue = 0) { return values.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
         public static void SetInt(string key, int value) { values[key] = value; }
-        public static float GetFloat(string key, float defaultValue = 0) { return values.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
-        public static void SetFloat(string key, float value) { values[key] = value; }
-        public static string GetString(string key, string defaultValue = "") { return values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
         public static void SetString(string key, string value) { values[key] = value; }
         public static void DeleteAll() { values.Clear(); }
-        public static void Save() { }
     }
 
     public enum DeviceType { Unknown, Handheld, Console, Desktop }
@@ -164,11 +160,14 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static DeviceType deviceType { get { return DeviceType.Desktop; } }
-        public static string deviceModel { get { return "Stand-in PC"; } }
+        public static string deviceModel { get { return Environment.MachineName; } }
         public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-        public static OperatingSystemFamily operatingSystemFamily { get { return OperatingSystemFamily.Linux; } }
+        public static OperatingSystemFamily operatingSystemFamily
+        {
+            get { return OperatingSystem.IsWindows() ? OperatingSystemFamily.Windows : OperatingSystem.IsMacOS() ? OperatingSystemFamily.MacOSX : OperatingSystem.IsLinux() ? OperatingSystemFamily.Linux : OperatingSystemFamily.Other; }
+        }
         public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
-        public static string processorType { get { return "x86_64"; } }
+        public static string processorType { get { return System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture.ToString(); } }
         public static int processorFrequency { get { return 0; } }
         public static int processorCount { get { return Environment.ProcessorCount; } }
     }

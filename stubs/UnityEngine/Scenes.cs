@@ -14,8 +14,6 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public bool isLoaded { get { return !string.IsNullOrEmpty(name); } }
-        public bool IsValid() { return isLoaded; }
     }
 
     public static class SceneManager
@@ -48,8 +46,6 @@ namespace UnityEngine.SceneManagement
 
         /// <summary>The scene loads at the end of the current frame.</summary>
         public static void LoadScene(string sceneName) { Host.RequestScene(sceneName, null); }
-
-        public static void LoadScene(int buildIndex) { LoadScene(buildScenes[buildIndex]); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
