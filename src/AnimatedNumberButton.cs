@@ -17,8 +17,9 @@ public class AnimatedNumberButton : Button
 
     private UnityEngine.UI.Image secondImage = null;
 
-    private void OnEnable()
+    protected override void OnEnable()
     {
+        base.OnEnable();
         Image[] images = GetComponentsInChildren<Image>();
         foreach (Image image in images)
         {

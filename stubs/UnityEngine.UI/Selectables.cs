@@ -16,6 +16,8 @@ namespace UnityEngine.UI
         /// touch calls OnPointerEnter, then OnPointerDown).</summary>
         protected bool IsPressed() { return isActiveAndEnabled && pointerInside && pointerDown; }
 
+        protected virtual void OnEnable() { }
+
         public virtual void OnPointerDown(PointerEventData eventData) { pointerDown = true; }
 
         public virtual void OnPointerUp(PointerEventData eventData) { pointerDown = false; }
