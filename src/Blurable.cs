@@ -18,13 +18,17 @@ public class Blurable : MonoBehaviour {
     }
 	
 	/// <summary>
-	/// Deactivates at once after starting the coroutine, and Unity stops coroutines on inactive
+	/// Deactivates once the blur coroutine has finished, since Unity stops coroutines on inactive
 	/// objects.
 	/// </summary>
 	public void Hide (float time) {
         gameObject.SetActive(true);
         image.material.SetFloat("_Size", maxBlur);
-        StartCoroutine(TransitionBlur(maxBlur, 0f, time));
+        StartCoroutine(HideAfterBlur(time));
+    }
+
+    private IEnumerator HideAfterBlur(float time) {
+        yield return StartCoroutine(TransitionBlur(maxBlur, 0f, time));
         gameObject.SetActive(false);
     }
 
