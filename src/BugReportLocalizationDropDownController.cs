@@ -13,6 +13,8 @@ public class BugReportLocalizationDropDownController : MonoBehaviour {
 
 	private List<Dropdown.OptionData> dropDownOptionList;
 
+	private Dictionary<Dropdown.OptionData, string> englishCaptions = new Dictionary<Dropdown.OptionData, string>();
+
 
 	void Awake () {
 
@@ -29,6 +31,10 @@ public class BugReportLocalizationDropDownController : MonoBehaviour {
 
 		dropDownOptionList = currentDropDown.options;
 
+		foreach (var option in dropDownOptionList) {
+			englishCaptions[option] = option.text;
+		}
+
 
 	}
 
@@ -36,8 +42,13 @@ public class BugReportLocalizationDropDownController : MonoBehaviour {
 
 		foreach (var option in dropDownOptionList) {
 
-			// Matching is on the exact English captions, so once an entry is translated it no
-			// longer matches and later switches leave it unchanged.
+			// Matching is on the exact English captions, so each entry is first restored to the
+			// English caption it had at startup.
+			string englishText;
+			if(englishCaptions.TryGetValue(option, out englishText)){
+				option.text = englishText;
+			}
+
 			if(option.text.Equals("Login")){
 				option.text = LocalizationManager.Instance.GetCurrentTranslation("Login");
 			}else if(option.text.Equals("Space Racer")){
