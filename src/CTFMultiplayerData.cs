@@ -996,7 +996,8 @@ public class CTFMultiplayerData : Singleton<CTFMultiplayerData> {
 
             foreach (var _player in PlayersWhoQuit) {
                 if (_player.team == team)
-                allPlayers.Add(_player);
+                    if (!allPlayers.Select(x => x.ID).Contains(_player.ID))
+                        allPlayers.Add(_player);
             }
     
             var ordered = allPlayers.OrderBy(x => x.ID);
