@@ -68,7 +68,7 @@ public class CacheController : Singleton<CacheController>
     public Texture2D LoadImage(string url)
     {
         Texture2D texture = new Texture2D(4, 4, TextureFormat.DXT1, false);
-        texture.LoadRawTextureData(File.ReadAllBytes(PathToImageCache(url)));
+        texture.LoadImage(File.ReadAllBytes(PathToImageCache(url)));
         texture.Apply();
         return texture;
     }

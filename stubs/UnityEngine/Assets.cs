@@ -24,8 +24,6 @@ namespace UnityEngine
 
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
-        public void LoadRawTextureData(byte[] bytes) { data = bytes ?? new byte[0]; }
-
         /// <summary>Keeps the bytes; the size stays what it was (no decoding in the stand-in).</summary>
         public bool LoadImage(byte[] bytes)
         {
