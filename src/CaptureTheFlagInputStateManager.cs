@@ -85,7 +85,7 @@ public class CaptureTheFlagInputStateManager : MonoBehaviour, IPunObservable {
 	public void TransmitInputState (bool forceZero = false)
 	{
 		if (controllingPlayer.ID == PhotonNetwork.player.ID) {
-			if (!readyForGame || !PhotonNetwork.connected) {
+			if (!readyForGame || (!PhotonNetwork.connected && !forceZero)) {
 				return;
 			}
 		}
