@@ -11,6 +11,7 @@ public class CaptureTheFlagNetworkManager : Photon.PunBehaviour, PersistentPause
 
     private Coroutine spawnAndStartCoroutine;
     private bool didSpawnPlayer = false;
+    private bool startGameRequested = false;
 
     private CaptureTheFlagEventController captureTheFlagEventController;
     private CaptureTheFlagPowerupSpawner captureTheFlagPowerupSpawner;
@@ -204,11 +205,11 @@ public class CaptureTheFlagNetworkManager : Photon.PunBehaviour, PersistentPause
                 CheckStartOrTerminateGame();
 
                 // A one-player test round skips waiting for others and starts right away.
-                if (Singleton<CTFMultiplayerData>.Instance.onePlayerTestRound)
+                if (Singleton<CTFMultiplayerData>.Instance.onePlayerTestRound && !startGameRequested)
                 {
                     print("CTFNM SpawnAndStartLoop() Start Game");
+                    startGameRequested = true;
                     StartCoroutine(StartGame());
-                    break;
                 }
             }
 
@@ -342,9 +343,10 @@ public class CaptureTheFlagNetworkManager : Photon.PunBehaviour, PersistentPause
 
         // The round starts when the countdown runs out or when all players report ready, whichever
         // comes first.
-        if(secondsUntilStart <= 0 || Singleton<CTFMultiplayerData>.Instance.AllPlayersAreReadyToStartGame())
+        if(!startGameRequested && (secondsUntilStart <= 0 || Singleton<CTFMultiplayerData>.Instance.AllPlayersAreReadyToStartGame()))
         {
             print("CTFNM CheckStartOrTerminateGame() START GAME");
+            startGameRequested = true;
             StartCoroutine(StartGame());
         }
     }
