@@ -6,7 +6,7 @@ using UnityEngine;
 /// do not show here.
 /// </summary>
 [Serializable]
-public class CaptureTheFlagPhotonPlayerData : MonoBehaviour {
+public class CaptureTheFlagPhotonPlayerData {
 
   public int ID;
 
