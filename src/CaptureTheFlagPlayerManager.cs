@@ -91,9 +91,9 @@ public class CaptureTheFlagPlayerManager : Photon.PunBehaviour, IQualitySubscrib
 
 	private void DelayedRefreshForFlag()
     {
-		// Runs 3 s after Start and clears "has_flag" for the controlling player. After that, the
+		// Runs 3 s after Start and, on the local player's own robot, clears "has_flag". After that, the
 		// flag state comes from the player's properties instead of any value left from before.
-		CTFMultiplayerData.Instance.SetPlayerCustomBool(this.controllingPlayer, "has_flag", false);
+		if(this.isMine)CTFMultiplayerData.Instance.SetPlayerCustomBool(this.controllingPlayer, "has_flag", false);
     }
 
 	public void SetupControllingPlayer(PhotonPlayer player)
@@ -180,7 +180,7 @@ public class CaptureTheFlagPlayerManager : Photon.PunBehaviour, IQualitySubscrib
 			eventController.controllingPlayerMovement = GetComponent<CaptureTheFlagPlayerMovement>();
 			eventController.controllingPlayerManager = this;
 			
-			this.captureTheFlagIndicatorManager.Initialize(this.myTeam, this.photonView.ownerId, this.gameObject);
+			this.captureTheFlagIndicatorManager.Initialize(this.myTeam, this.controllingPlayer.ID, this.gameObject);
 		}
 		
 		
@@ -241,7 +241,7 @@ public class CaptureTheFlagPlayerManager : Photon.PunBehaviour, IQualitySubscrib
 		{
 			flagIcon.SetActive(true);
 			flagIcon.transform.Find("flag").GetComponent<SpriteRenderer>().color = CTFMultiplayerData.Instance.GetOpponentTeamColor(this.controllingPlayer);
-			this.captureTheFlagIndicatorManager.PickedUpFlagIndicator(this.myTeam, this.photonView.ownerId);
+			this.captureTheFlagIndicatorManager.PickedUpFlagIndicator(this.myTeam, this.controllingPlayer.ID);
 		}
     }
 
@@ -250,7 +250,7 @@ public class CaptureTheFlagPlayerManager : Photon.PunBehaviour, IQualitySubscrib
 		if(this.active && this.readyForGame)
 		{
 			flagIcon.SetActive(false);
-			this.captureTheFlagIndicatorManager.DroppedFlagIndicator(this.myTeam, this.photonView.ownerId);
+			this.captureTheFlagIndicatorManager.DroppedFlagIndicator(this.myTeam, this.controllingPlayer.ID);
 		}
     }
 
@@ -259,7 +259,7 @@ public class CaptureTheFlagPlayerManager : Photon.PunBehaviour, IQualitySubscrib
 		if(this.active && this.readyForGame)
 		{
 			flagIcon.SetActive(false);
-			this.captureTheFlagIndicatorManager.Scored(this.myTeam, this.photonView.ownerId);
+			this.captureTheFlagIndicatorManager.Scored(this.myTeam, this.controllingPlayer.ID);
 		}
     }
 
