@@ -324,7 +324,7 @@ public class CaptureTheFlagPlayerMovement : MonoBehaviour, IPunObservable {
 					} else if(Mathf.Abs(newVelX) < 31) {
 						newVelX = 0f;
 					} else {
-						newVelX = newVelX < 0 ? newVelX + 200 : newVelX - 200;
+						newVelX = newVelX < 0 ? newVelX + 30 : newVelX - 30;
 					}
 				}
 
