@@ -66,6 +66,7 @@ public class CaptureTheFlagPowerupSpawner : MonoBehaviour, IMasterChangeSubscrib
 		while(PhotonNetwork.connected == false) {	yield return new WaitForEndOfFrame();	}
 		
 		isMasterClient = PhotonNetwork.isMasterClient;
+		if(prefabGeneratorCoroutine != null) {	StopCoroutine(prefabGeneratorCoroutine);	prefabGeneratorCoroutine = null;	}
 
 		if(isMasterClient) {
 			prefabGeneratorCoroutine = StartCoroutine(PrefabGenerator());
@@ -78,7 +79,7 @@ public class CaptureTheFlagPowerupSpawner : MonoBehaviour, IMasterChangeSubscrib
 	}
 	
 	/// <summary>
-	/// Runs forever until stopped by Disable. Each tick waits 10 seconds first, so nothing spawns
+	/// Runs forever until stopped by Disable or a master change. Each tick waits 10 seconds first, so nothing spawns
 	/// in the first 10 seconds.
 	/// </summary>
 	IEnumerator PrefabGenerator() {
