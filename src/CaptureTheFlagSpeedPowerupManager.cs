@@ -92,6 +92,17 @@ public class CaptureTheFlagSpeedPowerupManager : MonoBehaviour, IPunObservable {
 
 		isActive = activeRPC;
 		SetComponenetStates();
+		// Every client also restores the power-up on its own, so it returns even if the collector leaves.
+		if(!activeRPC)
+			StartCoroutine(ReactivateLocally());
+	}
+
+	IEnumerator ReactivateLocally() {
+		yield return new WaitForSeconds(10);
+		if(readyForGame && PhotonNetwork.connected) {
+			isActive = true;
+			SetComponenetStates();
+		}
 	}
 
 	/// <summary>
