@@ -52,7 +52,7 @@ public class CrashReporter : MonoBehaviour {
 
 	public void OnEnable () {	
 
-		if (!SendErrorsFromEditor) {
+		if (!SendErrorsFromEditor || instance != this) {
 			return;
 		}
 
@@ -64,7 +64,9 @@ public class CrashReporter : MonoBehaviour {
 	}
 
 	void OnDisable () {
-		Application.RegisterLogCallback (null);
+		if (instance == this) {
+			Application.RegisterLogCallback (null);
+		}
 	}
 
 	void OnGUI () {
