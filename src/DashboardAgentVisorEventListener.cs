@@ -10,6 +10,8 @@ using UnityEngine.UI;
 public class DashboardAgentVisorEventListener : DashboardAgentStoreEventListenerBase {
 
     private Image image;
+    private Texture2D visorTexture;
+    private Sprite visorSprite;
 
     public void Awake() {
         image = GetComponent<Image>();
@@ -26,6 +28,11 @@ public class DashboardAgentVisorEventListener : DashboardAgentStoreEventListener
 
     void OnApplicationQuit() {
         dashBoardAgentStoreEvent.UnRegisterListener(this);
+    }
+
+    void OnDestroy() {
+        if (visorSprite != null) Destroy(visorSprite);
+        if (visorTexture != null) Destroy(visorTexture);
     }
 
     public override void EventRaised(Unlockable unlockable) {
@@ -51,10 +58,10 @@ public class DashboardAgentVisorEventListener : DashboardAgentStoreEventListener
     /// without error.
     /// </summary>
     IEnumerator downloadImage(string url) {
-        Texture2D tex = new Texture2D(4, 4, TextureFormat.DXT1, false);
         bool fromCache = false;
         WWW www = new WWW(Singleton<CacheController>.Instance.CheckCache(url, ref fromCache));
         yield return www;
+        Texture2D tex = new Texture2D(4, 4, TextureFormat.DXT1, false);
 
         if (!fromCache && string.IsNullOrEmpty(www.error)) {
             Singleton<CacheController>.Instance.SaveInCache(url, www);
@@ -81,5 +88,9 @@ public class DashboardAgentVisorEventListener : DashboardAgentStoreEventListener
 
         Sprite sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
         image.sprite = sprite;
+        if (visorSprite != null) Destroy(visorSprite);
+        if (visorTexture != null) Destroy(visorTexture);
+        visorSprite = sprite;
+        visorTexture = tex;
     }
 }
