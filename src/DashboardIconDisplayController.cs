@@ -99,6 +99,9 @@ public class DashboardIconDisplayController : MonoBehaviour , IQualitySubscriber
             }
         }
 
+        if (!string.IsNullOrEmpty(www.error))
+            yield break;
+
         www.LoadImageIntoTexture(tex);
         switch(quality)
         {
