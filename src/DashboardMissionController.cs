@@ -87,8 +87,8 @@ public class DashboardMissionController : MonoBehaviour {
             UpdateProfilePanelSelectedProcedure();
         }
         SetListers();
-        // SetGameType also calls UpdateProfilePanelSelectedProcedure, which reads statistics, so
-        // statistics must be non-null by this point even when the guard above skipped.
+        // SetGameType also calls UpdateProfilePanelSelectedProcedure, which skips the profile
+        // panel update while statistics are still null.
         SetGameType();
     }
 
@@ -278,6 +278,9 @@ public class DashboardMissionController : MonoBehaviour {
 		missionSubtractionMeshLine.enabled = selectedProcedure == MathProcedure.Subtraction;
 		missionMultiplicationMeshLIne.enabled = selectedProcedure == MathProcedure.Multiplication;
 		missionDivisionMeshLIne.enabled = selectedProcedure == MathProcedure.Division;
+        if (statistics == null) {
+            return;
+        }
         // Relies on the MathProcedure enum order matching the unlock order (Addition first);
         // reordering the enum changes which selections count as arcade.
         if (selectedProcedure < statistics.GetCurrentProcedure()) {
