@@ -526,10 +526,10 @@ public class DashboardProgressController : MonoBehaviour {
 
 				else
 				{
-					// The two characters starting at the operator are parsed with '=' blanked.
-					// Example: "7+3=?" gives "+3", which is 3.
-					xFirstNumber = int.Parse(x.Substring(x.IndexOf(operation), 2).Replace('=', ' '));
-					yFirstNumber = int.Parse(y.Substring(x.IndexOf(operation), 2).Replace('=', ' '));
+					// The characters between the operator and '=' are parsed.
+					// Example: "7+10=?" gives "10", which is 10.
+					xFirstNumber = int.Parse(x.Substring(x.IndexOf(operation) + 1, x.IndexOf('=') - x.IndexOf(operation) - 1));
+					yFirstNumber = int.Parse(y.Substring(y.IndexOf(operation) + 1, y.IndexOf('=') - y.IndexOf(operation) - 1));
 					if (xFirstNumber > yFirstNumber)
 					{
 						return 1;
