@@ -43,6 +43,7 @@ public class DefenderLaserSpawner : MonoBehaviour, IQualitySubscriber
 
     void OnEnable()
     {
+        readyToShoot = true;
         StartCoroutine(OnEnableAction());
     }
 
@@ -302,6 +303,7 @@ public class DefenderLaserSpawner : MonoBehaviour, IQualitySubscriber
 
         audioSource.PlayOneShot(bigLaserClip);
         GameObject aSuperLaser = GetSuperLaser();
+        aSuperLaser.transform.rotation = Quaternion.Euler(0, 0, transform.eulerAngles.z - angleOffset);
         if (aSuperLaser.active == false)
         {
             aSuperLaser.SetActive(true);
