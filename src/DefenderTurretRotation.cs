@@ -51,10 +51,14 @@ public class DefenderTurretRotation : MonoBehaviour {
 
 		case DefenderTurretLockMode.OnTarget:
 			// Looks the target up only when none is cached. If no object has the tag, mathsteroid
-			// stays null and the line after the next throws.
+			// stays null and the turret is left as it is this frame.
 			if(mathsteroid == null)
 			{
 				mathsteroid = GameObject.FindGameObjectWithTag ("Mathsteroid");
+				if(mathsteroid == null)
+				{
+					break;
+				}
 			}
 
 			body2d.angularVelocity = 0;
