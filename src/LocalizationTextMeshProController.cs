@@ -30,7 +30,8 @@ public class LocalizationTextMeshProController : MonoBehaviour {
 
 	private void OnLangauageChanged(LanguageType langaugeType){
 
-	
+		if(textMeshProGUI!=null){
 		textMeshProGUI.text = LocalizationManager.Instance.GetCurrentTranslation(key);
+		}
 	}
 }
