@@ -160,7 +160,7 @@ public class MathController : MonoBehaviour
             case GameMode.Learning:
                 return learningProblemIndex > 0;
             case GameMode.Game:
-                return true;
+                return false;
             default:
                 return false;
         }
