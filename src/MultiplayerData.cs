@@ -181,9 +181,8 @@ public class MultiplayerData : Singleton<MultiplayerData> {
                 return wrappedPlayer;
             }
         }
-        // With no match the last wrapper is returned, not null, so callers edit another player's
-        // data; an empty list throws ArgumentOutOfRangeException.
-        return this.playersList[this.playersList.Count-1];
+        // With no match null is returned.
+        return null;
     }
 
     public PhotonPlayerWrapper GetMyPhotonPlayer()
@@ -200,7 +199,7 @@ public class MultiplayerData : Singleton<MultiplayerData> {
                 return wrappedPlayer;
             }
         }
-        return this.playersList[this.playersList.Count - 1];
+        return null;
     }
 
 
@@ -443,6 +442,6 @@ public class MultiplayerData : Singleton<MultiplayerData> {
     {
         // Compares arrived players against those who haven't quit, so a player who quit without
         // arriving does not block the start.
-        return NumberOfPlayersArrivedInGameScene() >= NumberOfPlayersWhoDidntQuit();
+        return this.playersList.Where(p => !p.didQuit && (bool)p.photonPlayer.CustomProperties["arrived_in_game_scene"]).Count() >= NumberOfPlayersWhoDidntQuit();
     }
 }
