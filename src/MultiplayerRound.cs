@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 [Serializable]
-public class MultiplayerRound : MonoBehaviour
+public class MultiplayerRound
 {
   public string created_at;
   public string updated_at;
@@ -26,8 +26,6 @@ public class MultiplayerRound : MonoBehaviour
   public MultiplayerRound () { }
 
   public static MultiplayerRound CreateFromJSON(string jsonString) {
-    // JsonUtility.FromJson doesn't create MonoBehaviour types and throws here; FromJsonOverwrite
-    // on an existing component is the supported path.
     MultiplayerRound round = JsonUtility.FromJson<MultiplayerRound>(jsonString);
 
     return round;
