@@ -27,6 +27,7 @@ public class PersistentUIController : Singleton<PersistentUIController> {
 	Color originalLoaderLabelColor;
 
 	bool hasStarted;
+	bool indicatorFadingOut;
 
 	//used for callbacks from the master scene and callers
 	public PersistentPauseDelegate pauseDelegate = null;
@@ -128,14 +129,15 @@ public class PersistentUIController : Singleton<PersistentUIController> {
 
 	/// <summary>
 	/// Time scale is restored because the fades and the frame-rate sampling both need time to run.
-	/// The fade is started only when the indicator is hidden, so repeated calls do not restart it.
+	/// The fade is started only when the indicator is hidden or fading out, so repeated calls do not restart it.
 	/// </summary>
 	public void StartIndicator()
 	{
 		Time.timeScale = 1;
 		if (persistentQualitySection.activeInHierarchy) persistentQualitySection.SetActive (false);
 		
-		if (!loadingIndicator.activeInHierarchy) {
+		if (!loadingIndicator.activeInHierarchy || indicatorFadingOut) {
+			indicatorFadingOut = false;
 			loadingIndicator.SetActive(true);
 			// This cancels any fade-out still running, which would otherwise hide the indicator at
 			// its end. It also stops the pause-menu timer, because that timer runs on this same
@@ -154,6 +156,7 @@ public class PersistentUIController : Singleton<PersistentUIController> {
 		
 		// The fade-out runs over one second and deactivates the indicator when it finishes.
 		StopAllCoroutines();
+		indicatorFadingOut = true;
 		StartCoroutine(LerpColor(1, true));
 		loadingIndicatorParticles.Stop();
 	}
