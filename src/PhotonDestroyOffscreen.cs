@@ -72,7 +72,7 @@ public class PhotonDestroyOffscreen : MonoBehaviour, IMasterChangeSubscriber {
 		// The flag is reset so a pooled object that is reactivated gets checked again.
 		offscreen = false;
 		if (shouldDestroy)
-			Destroy (gameObject);
+			PhotonNetwork.Destroy (gameObject);
 		else
 			gameObject.SetActive (false);
 	}
