@@ -12,8 +12,9 @@ public class PixelPerfectCamera : MonoBehaviour
         {
             // For example, a 480-pixel-high screen gives scale 3 and an orthographic size of 240 /
             // 3 = 80, half of the native 160.
+            float previousScale = scale;
             scale = Screen.height / nativeResolution.y;
-            pixelsToUnits *= scale;
+            pixelsToUnits = pixelsToUnits / previousScale * scale;
             Camera.main.orthographicSize = (Screen.height / 2.0f) / pixelsToUnits;
         }
     }
