@@ -309,9 +309,10 @@ public class PostMultiGameMenuController : MonoBehaviour, IRequestDelegate
 
 	private bool IsDisconnectedFromPhoton()
 	{
-		// Returns true only for JetpackParty. For any other game type it is always false.
-		return Singleton<Data>.Instance.currentGameType == GameType.JetpackParty &&
-		       jetpackPartyNetworkManager.IsDisconnectedFromPhoton();
+		// JetpackParty asks its network manager. Other game types check the Photon connection directly.
+		return Singleton<Data>.Instance.currentGameType == GameType.JetpackParty
+			? jetpackPartyNetworkManager.IsDisconnectedFromPhoton()
+			: !PhotonNetwork.connected;
 	}
 		
 	private enum RequestType
