@@ -142,8 +142,8 @@ public class QuestionDisplayController : MonoBehaviour
 
     /// <summary>
     /// Learning mode has no correct mark or glow lines, so those are nulled and ShowGlow returns
-    /// early. The button listener is added on every call, so calling this twice makes one press
-    /// raise NextRoundPressed twice.
+    /// early. The button listener is replaced on every call, so one press raises NextRoundPressed
+    /// once.
     /// </summary>
     public void ShowLearningDisplay()
     {
@@ -162,7 +162,13 @@ public class QuestionDisplayController : MonoBehaviour
         currentQuestionFirstOperandGlowMeshLine = null;
         currentQuestionSecondOperandGlowMeshLine = null;
         currentQuestionAnswerGlowMeshLine = null;
-        learningNextRoundButton.onClick.AddListener(() => eventController.NextRoundPressed());
+        learningNextRoundButton.onClick.RemoveListener(OnLearningNextRoundPressed);
+        learningNextRoundButton.onClick.AddListener(OnLearningNextRoundPressed);
+    }
+
+    private void OnLearningNextRoundPressed()
+    {
+        eventController.NextRoundPressed();
     }
 
     public void HideDisplays()
