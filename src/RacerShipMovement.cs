@@ -103,7 +103,7 @@ public class RacerShipMovement : MonoBehaviour, IPlayerMovement {
         // Only pushes back while speed is under the cap. Faster ships are stopped by the hard
         // clamp below.
         if(currentYPosition >= (topBoundary - boundarySlowdownRange) && horizontalVelocity > 0.0f && Mathf.Abs(horizontalVelocity) < verticalMaxSpeed) {
-            body2d.AddForce(new Vector2(0f, (topBoundary - currentYPosition)), ForceMode2D.Impulse);
+            body2d.AddForce(new Vector2(0f, (topBoundary - currentYPosition - boundarySlowdownRange)), ForceMode2D.Impulse);
         }
 
         // Hard clamp. The position is set directly, so overshoot cannot escape past the top edge.
