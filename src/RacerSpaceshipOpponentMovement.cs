@@ -35,6 +35,7 @@ public class RacerSpaceshipOpponentMovement : MonoBehaviour
     {
         if (updateCount++ > 5)
         {
+            updateCount = 0;
             // Scan a box 200 wide, from 100 to 3000 units ahead of the ship.
             Vector2 corner1 = new Vector2(transform.position.x - 100, transform.position.y + 100);
             Vector2 corner2 = new Vector2(transform.position.x + 100, transform.position.y + 3000);
