@@ -133,5 +133,6 @@ public class RankingAvatarController : AvatarControllerBase, IQualitySubscriber
 		// Uses the stored color field rather than colorUnlockableId, so it goes through the base
 		// overload that takes a Color.
 		base.DisplayMultiplayerAvatar(currentStudentId, isLocalPlayer, color, iconUnlockableId, visorUnlockableId, patternUnlockableId, isGirl);
+		SetupAvatarBaseSetting();
 	}
 }
