@@ -34,7 +34,7 @@ public abstract class Singleton<T> : MonoBehaviour where T : MonoBehaviour
     {
 		// A later duplicate destroys its whole GameObject, so don't put other components on a
 		// singleton's object.
-		if (instance == null)
+		if (instance == null || instance == this)
         {
             instance = this as T;
             DontDestroyOnLoad(gameObject);
