@@ -40,7 +40,7 @@ public class StateController : MonoBehaviour
 
     public void RoundEnd()
     {
-        roundEnded = false;
+        roundEnded = true;
     }
 
     public void QuestionStarted()
