@@ -156,7 +156,7 @@ public class Statistics
 	private bool loaded;
 	private MathProcedure procedure;
 	/// <summary>
-	/// Starts at 1 and is read by NextLevelSpelledOut.
+	/// Starts at 1.
 	/// </summary>
 	private int level = 1;
 
@@ -881,8 +881,8 @@ public class Statistics
 	}
 
 	/// <summary>
-	/// Label for the step after the private level field, which starts at 1; current_level is not
-	/// read. Order is addition, subtraction, multiplication, division, each through levels 1 to 3,
+	/// Label for the step after current_level within the current operation.
+	/// Order is addition, subtraction, multiplication, division, each through levels 1 to 3,
 	/// and after division level 3 the GameComplete text is returned. Translations are joined with
 	/// two spaces and the number follows the Level text with no space, e.g. "Addition" and "Level"
 	/// give "Addition  Level2". A level outside 1 to 3 gives an empty string.
@@ -891,7 +891,7 @@ public class Statistics
 	{
 		if (GetCurrentProcedure() == MathProcedure.Addition)
 		{
-			switch (level)
+			switch (current_level)
 			{
 				case 1:
 					return Singleton<LocalizationManager>.Instance.GetCurrentTranslation("Addition") + "  " + Singleton<LocalizationManager>.Instance.GetCurrentTranslation("Level") + "2";
@@ -903,7 +903,7 @@ public class Statistics
 		}
 		else if (GetCurrentProcedure() == MathProcedure.Subtraction)
 		{
-			switch (level)
+			switch (current_level)
 			{
 				case 1:
 					return Singleton<LocalizationManager>.Instance.GetCurrentTranslation("Subtraction") + "  " + Singleton<LocalizationManager>.Instance.GetCurrentTranslation("Level") + "2";
@@ -915,7 +915,7 @@ public class Statistics
 		}
 		else if (GetCurrentProcedure() == MathProcedure.Multiplication)
 		{
-			switch (level)
+			switch (current_level)
 			{
 				case 1:
 					return Singleton<LocalizationManager>.Instance.GetCurrentTranslation("Multiplication") + "  " + Singleton<LocalizationManager>.Instance.GetCurrentTranslation("Level") + "2";
@@ -927,7 +927,7 @@ public class Statistics
 		}
 		else if (GetCurrentProcedure() == MathProcedure.Division)
 		{
-			switch (level)
+			switch (current_level)
 			{
 				case 1:
 					return Singleton<LocalizationManager>.Instance.GetCurrentTranslation("Division") + "  " + Singleton<LocalizationManager>.Instance.GetCurrentTranslation("Level") + "2";
