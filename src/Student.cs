@@ -51,7 +51,7 @@ public class Student
   {
     // is_girl and finished_walkthrough are not checked. Every string field except
     // load_error_message must be non-empty.
-    if (id.Length == 0 || uid.Length == 0 || name.Length == 0 || email.Length == 0 || color.Length == 0)
+    if (string.IsNullOrEmpty(id) || string.IsNullOrEmpty(uid) || string.IsNullOrEmpty(name) || string.IsNullOrEmpty(email) || string.IsNullOrEmpty(color))
     {
       return false;
     }
@@ -65,11 +65,12 @@ public class Student
 
   public string ShortName()
   {
-    if (name.Split(' ').Length > 1)
+    if (name.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Length > 1)
     {
       // Gives the first word plus the first letter of the second. "Ada Mae King" becomes "Ada M",
       // and later words are dropped.
-      return name.Split(' ')[0] + " " + name.Split(' ')[1][0];
+      string[] parts = name.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+      return parts[0] + " " + parts[1][0];
     }
     return name.Split(' ')[0];
   }
