@@ -17,6 +17,7 @@ public class TimeHelper
   /// gives "1:05" because "#.##" formats 0 as empty.
   /// </summary>
   public static String SecondsToDisplay(double totalSeconds) {
+    totalSeconds = Math.Round(totalSeconds, 2);
     int minutes = (int)(totalSeconds / 60);
     int seconds = (int)(totalSeconds % 60);
     double milliseconds = (totalSeconds - (int)totalSeconds);
