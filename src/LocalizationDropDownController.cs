@@ -13,6 +13,8 @@ public class LocalizationDropDownController : MonoBehaviour {
 
 	private List<Dropdown.OptionData> dropDownOptionList;
 
+	private Dictionary<Dropdown.OptionData, string> englishCaptions = new Dictionary<Dropdown.OptionData, string>();
+
 
 	void Awake () {
 
@@ -35,6 +37,9 @@ public class LocalizationDropDownController : MonoBehaviour {
 
 		dropDownOptionList = currentDropDown.options;
 
+		foreach (var option in dropDownOptionList) {
+			englishCaptions[option] = option.text;
+		}
 
 	}
 
@@ -42,7 +47,13 @@ public class LocalizationDropDownController : MonoBehaviour {
 
 		foreach (var option in dropDownOptionList) {
 
-			// Entries whose text is not in this list are left as they are.
+			// Each entry is first restored to the English caption it had at startup. Entries whose
+			// text is not in this list are left as they are.
+			string englishText;
+			if(englishCaptions.TryGetValue(option, out englishText)){
+				option.text = englishText;
+			}
+
 			if(option.text.Equals("Login")){
 			option.text = LocalizationManager.Instance.GetCurrentTranslation("Login");
 			}else if(option.text.Equals("Space Racer")){
