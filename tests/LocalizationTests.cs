@@ -72,6 +72,8 @@ public class LocalizationTests
         Host.Step(1f / 60f);
         Assert.Equal("Login", text.GetComponent<Text>().text);
         Assert.Equal("Saving", tmp.GetComponent<TextMeshProUGUI>().text);
+        foreach (var dropdown in dropdowns)
+            Assert.Equal(new[] { "Please Select A Level", "Space Racer", "Other" }, dropdown.options.Select(o => o.text));
         Assert.Equal(LanguageType.ENGLISH, LocalizationManager.Instance.CurrentSelectLangauageType);
         Assert.Empty(Host.Exceptions);
     }
