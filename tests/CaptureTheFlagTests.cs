@@ -294,6 +294,27 @@ public class CaptureTheFlagTests
     }
 
     [Fact]
+    public void ACountdownThatEndsBeforeTheRobotsSpawnStartsTheRoundOnce()
+    {
+        using (var server = new TestBackend())
+        {
+            // Ben is the first player, so Ada's client waits for him to let the robots spawn; that comes
+            // only after the countdown has run out.
+            var peer = ToArena(server);
+            Ctf.SetRoomCustomInt("first_player_id", peer.ID);
+            Assert.True(Host.RunUntil(() => Ctf.SecondsUntilStart() < -2, 40f));
+            Assert.Null(Robot(PhotonNetwork.player));
+            Ctf.SetRoomCustomBool("room_is_ready_to_spawn_players", true);
+            Assert.True(Host.RunUntil(() => PhotonNetwork.room.CustomProperties["ctf_multiplayer_round_id"] is int, 5f));
+            var round = PhotonNetwork.room.CustomProperties["ctf_multiplayer_round_id"];
+            Host.Run(6f);
+            Assert.Equal(round, PhotonNetwork.room.CustomProperties["ctf_multiplayer_round_id"]);
+            Assert.Equal("CaptureTheFlag", SceneManager.GetActiveScene().name);
+            Assert.Empty(Host.Exceptions);
+        }
+    }
+
+    [Fact]
     public void MasterDecidesStompsReturnsAndCreditsTheScorer()
     {
         using (var server = new TestBackend())
