@@ -490,9 +490,9 @@ public class RequestTests
     [Fact]
     public void CorruptAnswersAreRefused()
     {
-        string stats = "<html>blocked</html>";
+        string stats = "<html>blocked</html>", login = "{\"data\":{\"id\":\"\"}}";
         using (var server = new FakeServer(path =>
-            path.EndsWith("sign_in.json") ? "{\"data\":{\"id\":\"\"}}"
+            path.EndsWith("sign_in.json") ? login
             : path.Contains("unlockable") ? "{\"" + path.Split('/').Last().Replace(".json", "") + "\":[]}"
             : path.EndsWith("school_stats.json") ? stats
             : path.Contains("sprints") ? "{\"id\":\"5\",\"type\":\"Sprint::Game\",\"problems\":[]}"
@@ -500,6 +500,8 @@ public class RequestTests
             : "{}"))
         {
             Session(server.Url);
+            Assert.Equal("Incoming login data is corrupt. \n Check your firewall!", Call(rh => rh.SignIn("ada", "rocket7")).error);
+            login = "{\"data\":{\"id\":\"7\"}}";
             Assert.Equal("Incoming login data is corrupt. \n Check your firewall!", Call(rh => rh.SignIn("ada", "rocket7")).error);
             Data.Instance.currentStudent = new Student { id = "1" };
             Assert.Equal("Incoming user data is corrupt. \n Check your firewall!\nFailed To Parse Statistics - <html...html>", Call(rh => rh.GetStats()).error);
