@@ -319,6 +319,9 @@ public class MathRoundTests
             var stats = Data.Instance.currentStatistics;
             Assert.Equal(new[] { "<sprite=0> 20", Tr("SuperFast"), "<sprite=1>" + Tr("Mastered"), "+2 " + Tr("LearningCards"),
                 (stats.total_problems_count - 1) + " " + Tr("ProblemsLeftUntil") + " " + stats.NextLevelSpelledOut() }, seen);
+            // The next step follows the student's level: after addition level 3 comes subtraction level 1.
+            stats.current_level = 3;
+            Assert.Equal(Tr("Subtraction") + "  " + Tr("Level") + "1", stats.NextLevelSpelledOut());
             Assert.Equal(-5f, label.GetComponent<Rigidbody2D>().gravityScale);
 
             // A wrong answer shows nothing; a collected object reuses the pooled label.
