@@ -398,6 +398,12 @@ public class RequestTests
             ui.StartIndicator();
             ui.SetLoadingText("Working");
             Assert.True(indicator.activeSelf);
+            // Started again while it fades out, it stays up.
+            ui.StopIndicator();
+            Host.Run(0.3f);
+            ui.StartIndicator();
+            Host.Run(1.2f);
+            Assert.True(indicator.activeSelf);
             ui.StopIndicator();
             Host.Run(1.2f);
             Assert.False(indicator.activeSelf);
