@@ -384,6 +384,13 @@ public class RequestTests
             Debug.LogException(new InvalidOperationException("later"));
             Assert.True(Host.RunUntil(() => reports.successes == 4, 15));
             Assert.Equal(4, reports.calls);
+
+            // Back at the login scene its new reporter removes itself, and the first one goes on reporting.
+            SceneManager.LoadScene(SceneLoader.LoginScene);
+            Host.Run(31f);
+            RH.del = reports;
+            Debug.LogException(new InvalidOperationException("after logout"));
+            Assert.True(Host.RunUntil(() => reports.successes == 5, 15));
         }
     }
 
