@@ -64,45 +64,45 @@ public class RacerShipMovement : MonoBehaviour, IPlayerMovement {
 
     void Update () {
         // left/right movement
-        float verticalVelocity = body2d.velocity.x;
+        float horizontalVelocity = body2d.velocity.x;
         float currentXPosition = this.transform.position.x;
         float horizontalMag = inputState.horizontalMag;
 
         // Input adds impulse only while speed stays under the cap in that direction. Above the
         // cap, input is ignored.
-        if(!disabled && horizontalMag < 0.0f && verticalVelocity > -horizontalMaxSpeed) {
+        if(!disabled && horizontalMag < 0.0f && horizontalVelocity > -horizontalMaxSpeed) {
             body2d.AddForce(new Vector2(this.horizontalSpeed * horizontalMag, 0f), ForceMode2D.Impulse);
         }
 
-        if(!disabled && horizontalMag > 0.0f && verticalVelocity < horizontalMaxSpeed) {
+        if(!disabled && horizontalMag > 0.0f && horizontalVelocity < horizontalMaxSpeed) {
             body2d.AddForce(new Vector2(this.horizontalSpeed * horizontalMag, 0f), ForceMode2D.Impulse);
         }
 
         // Within 25 of the right edge the added impulse is negative, half of mass times depth. At
         // 10 past the slowdown line with mass 1, it adds −5.
-        if(currentXPosition >= (rightBoundary - boundarySlowdownRange) && verticalVelocity > 0.0f) {
+        if(currentXPosition >= (rightBoundary - boundarySlowdownRange) && horizontalVelocity > 0.0f) {
             body2d.AddForce(new Vector2(((rightBoundary - currentXPosition - boundarySlowdownRange) * body2d.mass) / 2, 0f), ForceMode2D.Impulse);
         }
 
-        if(currentXPosition <= (leftBoundary + boundarySlowdownRange) && verticalVelocity < 0.0f) {
+        if(currentXPosition <= (leftBoundary + boundarySlowdownRange) && horizontalVelocity < 0.0f) {
             body2d.AddForce(new Vector2(((leftBoundary - currentXPosition + boundarySlowdownRange) * body2d.mass) / 2, 0f), ForceMode2D.Impulse);
         }
         
-        float horizontalVelocity = body2d.velocity.y;
+        float verticalVelocity = body2d.velocity.y;
         float currentYPosition = this.transform.position.y;
         float verticalMag = inputState.verticalMag;
 
-        if(!disabled && verticalMag < 0.0f && horizontalVelocity > -verticalMaxSpeed) {
+        if(!disabled && verticalMag < 0.0f && verticalVelocity > -verticalMaxSpeed) {
             body2d.AddForce(new Vector2(0f, this.verticalSpeed * verticalMag), ForceMode2D.Impulse);
         }
 
-        if(!disabled && verticalMag > 0.0f && horizontalVelocity < verticalMaxSpeed) {
+        if(!disabled && verticalMag > 0.0f && verticalVelocity < verticalMaxSpeed) {
             body2d.AddForce(new Vector2(0f, this.verticalSpeed * verticalMag), ForceMode2D.Impulse);
         }
 
         // Only pushes back while speed is under the cap. Faster ships are stopped by the hard
         // clamp below.
-        if(currentYPosition >= (topBoundary - boundarySlowdownRange) && horizontalVelocity > 0.0f && Mathf.Abs(horizontalVelocity) < verticalMaxSpeed) {
+        if(currentYPosition >= (topBoundary - boundarySlowdownRange) && verticalVelocity > 0.0f && Mathf.Abs(verticalVelocity) < verticalMaxSpeed) {
             body2d.AddForce(new Vector2(0f, (topBoundary - currentYPosition - boundarySlowdownRange)), ForceMode2D.Impulse);
         }
 
@@ -114,7 +114,7 @@ public class RacerShipMovement : MonoBehaviour, IPlayerMovement {
 
         // The slowdown band lies below the bottom edge here, so the clamp below normally fires
         // first.
-        if(currentYPosition <= (bottomBoundary - boundarySlowdownRange) && horizontalVelocity < 0.0f && Mathf.Abs(horizontalVelocity) < verticalMaxSpeed) {
+        if(currentYPosition <= (bottomBoundary - boundarySlowdownRange) && verticalVelocity < 0.0f && Mathf.Abs(verticalVelocity) < verticalMaxSpeed) {
             body2d.AddForce(new Vector2(0f, (bottomBoundary - currentYPosition)), ForceMode2D.Impulse);
         }
 
