@@ -204,9 +204,12 @@ public class DashboardController : MonoBehaviour , IRequestDelegate
 			progressPanel.SetActive(false);
 			leaderboardPanel.SetActive(false);
 
-			// Leaving for the agent tab drops a pending save. If the tour is not done this has no
-			// effect, because SaveStudent is only reached after the tour finishes.
-			shouldSaveStudent = false;
+			// A pending save is sent on the way to the agent tab, as on the other tabs. During the
+			// tour nothing is pending, because shouldSaveStudent is only set when the tour finishes.
+			if (shouldSaveStudent)
+			{
+				SaveStudent();
+			}
 
             navigationAgentButtonLabel.color = Color.white;
             navigationMissionButtonLabel.color = SyneZa.BMColor.WhiteAlpha();

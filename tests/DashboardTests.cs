@@ -117,8 +117,10 @@ public class DashboardTests
         }
     }
 
-    [Fact]
-    public void NewStudentTourRunsAgentThenProgressTabThenPlaySavesTheStudentAndLoadsTheNextRound()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void NewStudentTourRunsAgentThenProgressTabThenPlaySavesTheStudentAndLoadsTheNextRound(bool agentTabFirst)
     {
         using (var server = new TestBackend())
         {
@@ -137,6 +139,12 @@ public class DashboardTests
             Click("NavigationProgressButton");
             Assert.Equal(Tr("WalkthroughProgress"), Text("RobotMessageSmallText"));
             Assert.False((bool)Call(server, "POST", "sign_in.json", "ben")["data"]["finished_walkthrough"]);
+            if (agentTabFirst)
+            {
+                // The agent tab sends the finished tour before play is pressed.
+                Click("NavigationAgentButton");
+                Assert.True(Host.RunUntil(() => (bool)Call(server, "POST", "sign_in.json", "ben")["data"]["finished_walkthrough"]));
+            }
 
             Click("DashboardPlayButton");
             Assert.True(Host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Test"));
