@@ -1056,6 +1056,7 @@ public class RequestHandler : Singleton<RequestHandler>
         else
         {
             del.RequestError(response.Message, response.StatusCode);
+            SubmitStudentAction.Invoke(false, response.Message, response.StatusCode);
         }
         hasRequestInProgress = false;
     }

@@ -320,6 +320,12 @@ public class RequestTests
             Ok(rh => rh.SignIn("ben", "comet3"));
             Assert.Equal("Red", Data.Instance.currentStudent.color);
             Assert.True(Data.Instance.currentStudent.finished_walkthrough);
+
+            // A save the server refuses answers the callback too.
+            Data.Instance.currentStudent.id = "1";
+            int refused = 0;
+            RH.SubmitStudent((ok, message, code) => { Assert.False(ok); refused = code; });
+            Assert.True(Host.RunUntil(() => refused == 403, 15));
         }
     }
 
