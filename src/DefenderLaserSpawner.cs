@@ -63,8 +63,7 @@ public class DefenderLaserSpawner : MonoBehaviour, IQualitySubscriber
             audioSource.PlayOneShot(Random.value > 0.7f ? smallLaserClips[Random.Range(0, smallLaserClips.Length - 1)] : smallLaserPrimary);
 
         
-            // While bombs remain, a shot fires one bomb in place of the laser spread. The early
-            // return skips the cooldown, so bombs can fire every frame.
+            // While bombs remain, a shot fires one bomb in place of the laser spread.
             if(bombCount > 0)
             {
                 bombCount--;
@@ -74,7 +73,6 @@ public class DefenderLaserSpawner : MonoBehaviour, IQualitySubscriber
                 {
                     aBomb.SetActive(true);
                 }
-                return;
             }
             else
             {

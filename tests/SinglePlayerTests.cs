@@ -363,11 +363,14 @@ public class SinglePlayerTests
                 Host.Run(0.2f);
             }
             Assert.Equal(new[] { 1, 3, 5 }, fired);
-            lasers.AddBombs(1);
+            // Held for three frames, within the cooldown: one bomb of three.
+            lasers.AddBombs(3);
             Input.PressKey(KeyCode.Space);
             Host.Step(1f / 60f);
+            Host.Step(1f / 60f);
+            Host.Step(1f / 60f);
             Input.ReleaseKey(KeyCode.Space);
-            Assert.True(GameObject.Find("DefenderBombLaser(Clone)") != null);
+            Assert.Single(GameObject.FindObjectsOfType<Transform>(), t => t.name == "DefenderBombLaser(Clone)");
             NoErrors();
         }
     }
