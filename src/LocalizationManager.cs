@@ -37,6 +37,12 @@ public class LocalizationManager : Singleton<LocalizationManager> {
 
 	private bool hasPopulatedLanguageDictionaries;
 
+	public bool HasPopulatedLanguageDictionaries {
+		get {
+			return hasPopulatedLanguageDictionaries;
+		}
+	}
+
 
 	/// <summary>
 	/// Awake this instance.

@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -15,17 +16,20 @@ public class LocalizationTextDisableController : MonoBehaviour {
 
     private void OnEnable()
     {
-		Init();
+		StartCoroutine(Init());
     }
 
 
-	private void Init(){
+	private IEnumerator Init(){
 
 		
 		textMeshProGUI = this.gameObject.GetComponent<TextMeshProUGUI>();
 
-			// Throws if key is missing from the current language's dictionary or the dictionaries
-			// are not loaded yet.
+			// Waits until the dictionaries have loaded, as ChangeLanguage does. Throws if key is
+			// missing from the current language's dictionary.
+			while (!LocalizationManager.Instance.HasPopulatedLanguageDictionaries) {
+				yield return new WaitForEndOfFrame ();
+			}
 			textMeshProGUI.text = LocalizationManager.Instance.GetCurrentTranslation(key);
 
 		

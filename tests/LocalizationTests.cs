@@ -30,7 +30,14 @@ public class LocalizationTests
     [Fact]
     public void TableLoadsAtStartAndAnswersInCurrentLanguage()
     {
-        var manager = LoadedTable();
+        Host.Reset();
+        Scenes.Persistent();
+        // A label enabled before the table has loaded is translated once it has.
+        var label = Inactive("Label", typeof(TextMeshProUGUI), typeof(LocalizationTextDisableController));
+        label.GetComponent<LocalizationTextDisableController>().key = "MachineSpeed";
+        label.SetActive(true);
+        Assert.True(Host.RunUntil(() => label.GetComponent<TextMeshProUGUI>().text == "Machine speed:", 1f));
+        var manager = LocalizationManager.Instance;
         Assert.Equal("Machine speed:", manager.GetCurrentTranslation("MachineSpeed"));
         manager.CurrentSelectLangauageType = LanguageType.SPANISH;
         Assert.Equal("Velocidad de la máquina:", manager.GetCurrentTranslation("MachineSpeed"));
