@@ -125,9 +125,8 @@ public class CaptureTheFlagPostMultiGameMenuController : MonoBehaviour, IRequest
     RefreshCTFScoreBoard ();
     Singleton<CTFMultiplayerData>.Instance.CreateCtfMultiplayerRoundTeams ();
 
-    // This dereferences currentSprint before the null check below, so a null sprint throws here.
-    postMultiCreditsEarnedLabel.text = "<sprite=0> " + Singleton<Data>.Instance.currentSprint.points.ToString();
     if (Singleton<Data>.Instance.currentSprint != null) {
+      postMultiCreditsEarnedLabel.text = "<sprite=0> " + Singleton<Data>.Instance.currentSprint.points.ToString();
       postMultiLevelLabel.text = Singleton<Data>.Instance.currentSprint.StrigifiedProcedure (StringCase.Upper) + "\n" + Singleton<LocalizationManager>.Instance.GetCurrentTranslation ("Level") + Singleton<Data>.Instance.currentSprint.level;
 
       int masteredTotal = Singleton<Data>.Instance.currentSprint.MasteredTotal ();

@@ -117,9 +117,9 @@ public class PostMultiGameMenuController : MonoBehaviour, IRequestDelegate
 	{
 		Singleton<JavaScriptCommunicator>.Instance.CacheStep("Post Multi Shown");
 		postMultiMenu.SetActive(true);
-		postMultiCreditsEarnedLabel.text = "<sprite=0> " + Singleton<Data>.Instance.currentSprint.points;
 		if (Singleton<Data>.Instance.currentSprint != null)
 		{
+			postMultiCreditsEarnedLabel.text = "<sprite=0> " + Singleton<Data>.Instance.currentSprint.points;
 			// Default placing, used when this player is not found in the ordered list.
 			postMultiPlaceLabel.text = "1<size=-10>st";
 			postMultiLevelLabel.text = Singleton<Data>.Instance.currentSprint.StrigifiedProcedure(StringCase.Upper) + "\n" +
